@@ -1,0 +1,186 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.IO;
+using Telos.Context;
+using Telos.Server.Persistence;
+using Telos.Server.Control;
+using PelsaZa.SGE.Entidade;
+using PelsaZa.SGE.Siderurgia.Producao.Entidade;
+
+namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
+{
+	/// <summary>
+	/// Builds one in-memory table of controller values per element and lot, filled from the daily
+	/// text exports and handed to GerarProducaoSistema.
+	/// </summary>
+	public class ControlePLC : TelosControlSv
+	{	
+		const string Campo_Elemento = "Elemento";
+		const string Campo_Lote = "Lote";
+		const string Campo_Valor = "Valor";
+		const string Campo_Carga = "Carga";
+        
+		/// <summary>
+		/// Reused across loop iterations; always reassigned by the Find or NewRow step before it is
+		/// written.
+		/// </summary>
+		private DataRow row = null;
+		private DataSet dset = new DataSet();
+		private DataTable tabela = new DataTable("ProducaoPLC");
+			
+		public ControlePLC(TelosPersistenceBroker pb) : base(pb)
+		{
+			//	cria a tabela para criar na tabela os valores vindos de cada arquivoPLC gerado
+			tabela.Columns.Add(Campo_Elemento);
+			tabela.Columns.Add(Campo_Lote);
+			tabela.Columns.Add(Campo_Valor);
+			tabela.Columns.Add(Campo_Carga);
+			// The key is element plus lot, so every read of the same pair adds to a single row
+			// instead of adding duplicates.
+			tabela.PrimaryKey = new DataColumn[]  {tabela.Columns[Campo_Elemento], tabela.Columns[Campo_Lote]};
+		}
+        
+		/// <summary>
+		/// Lê os arquivos PLC da data informada e acumula os valores de cada elemento.
+		/// </summary>
+		/// <param name="dataStart">DateTime</param>
+		/// <param name="geraprod">bool</param>
+		/// <param name="geraperf">bool</param>
+		public void GeraProducaoPLC (DateTime dataStart, bool geraprod, bool geraperf)
+		{		
+			ConfiguracaoProducao Config = new ConfiguracaoProducao(telosPb);
+			ArquivosTXT ArquivosTXT = new ArquivosTXT(telosPb);
+			ElementosPLC ElementosPLC = new ElementosPLC(telosPb);
+
+			Config.EmpresaConfiguracao = ((Hashtable)Thread.Session.CustomValue)["EmpresaCorrente"].ToString();
+			Config.Load();
+
+			// The first seven lines of each export are skipped; the element name is checked
+			// against the seventh line and values start on the eighth.
+			int SaltoLinha = 7;
+			decimal ValorElemento = new decimal(0);
+			string line = "";
+			string elemento = "";
+			string TipoCarga = "";
+
+			// Day and month carry no leading zero and the year keeps its last two digits, so 5
+			// March 2024 gives "_5_3_24".
+			string Extensao =  "_" + dataStart.Day.ToString() + "_" + dataStart.Month.ToString() + "_" + dataStart.Year.ToString().Substring(2,2);
+
+			// This replaces the collection built above; it is null unless both flags are true.
+			ArquivosTXT = PegarArquivos(geraperf,geraprod);
+
+			if (!Config.CaminhoArquivoPLC.Equals(null))
+			{
+				foreach(ArquivoTXT arquivo in ArquivosTXT)
+				{
+					// The export is reopened once for each element, so every element reads the
+					// file from the top.
+					ElementosPLC = PegarElementos(arquivo);
+					foreach(ElementoPLC elem in  ElementosPLC)
+					{					
+						using (StreamReader arq = new StreamReader(Config.CaminhoArquivoPLC + arquivo.TituloArquivo + Extensao + ".txt"))
+						{
+							//	Calcula o número de linhas ignoradas no arquivo PLC para não ler os dados errados.
+							for (int i=0;i<SaltoLinha;i++ )
+							{
+								line = arq.ReadLine();
+							}
+                        
+							//	Testa se o primeiro elemnto do arquivo PLC é o mesmo que está cadastrado desta forma pode não pode ser o mesmo elemento
+							elemento = line.Substring((int)elem.ColunaInicial,(int)elem.ColunaFinal);
+							// A file whose header at that position does not match the registered
+							// name adds nothing for this element.
+							if (elemento==elem.NomeElemento)
+							{
+								//	Faz a leitura das linhas no arquivoPLC até Chegar ao Fim do Arquivo.
+								while (line != null)
+								{
+									//	Pega o Valor correspondente ao elemento cadastrado para este arquivoPLC
+									line = arq.ReadLine();
+									if (line == null) break;
+									// Convert.ToInt32 throws on blank or non-numeric text, so one
+									// bad data line stops the whole run.
+									ValorElemento = (Convert.ToInt32(line.Substring((int)elem.ColunaInicial , (int)elem.ColunaFinal )));
+
+									//	Adiciona uma nova Linha na tabela
+									row = tabela.Rows.Find(new object[] {elem.NomeElemento,elem.LoteElemento});
+									bool novaLinha = row == null;
+									if (novaLinha)
+									{
+										row = tabela.NewRow();
+										// A new row starts at zero so the addition below also
+										// works on the first value.
+										row[Campo_Valor] = 0;
+									}
+							
+									if (line!=null)
+									{
+										// A linha caso não exista na tabela será criada
+										row[Campo_Elemento]=elem.NomeElemento;
+										row[Campo_Lote]=elem.LoteElemento;
+										row[Campo_Valor]=Convert.ToDecimal(row[Campo_Valor])+ValorElemento;
+                              
+										if (elem.AbaCarvao) {TipoCarga="C";}
+										else if (elem.AbaMinerio) {TipoCarga="M";}									
+										else if (elem.AbaFundente) {TipoCarga="F";};
+										row[Campo_Carga]=TipoCarga;
+										// Rows are added only after their fields are set, because
+										// Add needs a non-null key.
+										if (novaLinha) tabela.Rows.Add(row);									
+									}
+								}
+						
+							} 			
+						}
+					}
+					//	Adiciona as informações da tabela no dset.
+					if (!dset.Tables.Contains(tabela.TableName))
+						dset.Tables.Add(tabela);			
+				}				
+				
+				//	Grava os Valores na Tabela de Produção criando a remessa em cada folha.							
+				GerarProducaoSistema(this.dset);
+			}
+			else
+			{
+				throw new Exception("O Diretório de Criação do Arquivo de Remessa não foi informado!");
+			}
+			
+		}
+
+		private ElementosPLC PegarElementos(ArquivoTXT arquivo)
+		{
+			//	retorna os elementos vinculados ao arquivo
+			ElementosPLC list = new ElementosPLC(telosPb);
+			list.FilterByArquivoElemento(arquivo);
+			list.LoadSet();
+			
+			// Returns null when nothing is linked, not an empty collection.
+			return list.HasObjects ? list : null;
+		}
+
+
+		private ArquivosTXT PegarArquivos (bool geraperf, bool geraprod)
+		{
+			//	Retorna os arquivos que pertencem aquela configuração 
+			ArquivosTXT list = new ArquivosTXT(telosPb);
+						
+			if (geraperf==true)
+			{
+				if (geraprod==true)
+				{
+					list.LoadSet();
+				}
+			}	
+			
+			// Returns null when nothing was loaded, including when either flag is false.
+			return list.HasObjects ? list : null;
+		}
+
+		public void GerarProducaoSistema(DataSet dset)
+		{
+		}    
+	}
+}

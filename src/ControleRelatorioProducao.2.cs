@@ -1,0 +1,563 @@
+using System;
+using System.Data;
+using Telos.Context;
+using Telos.Server;
+using Telos.Server.Args;
+using Telos.Server.Control;
+using Telos.Server.Persistence;
+using Telos.Server.Persistence.Req;
+using PelsaZa.SGE.Entidade;
+using PelsaZa.SGE.Siderurgia.Entidade;
+using Telos.Server.EventHandlers;
+using System.Collections;
+
+namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
+{
+	public partial class ControleRelatorioProducao : TelosControlSv
+	{
+		/// <summary>
+		/// Builds a two-table summary for the period and furnace: the first table holds one
+		/// consumption row per furnace and item, the second holds total production per furnace. A
+		/// forno of 0 means every furnace, and a periodofim equal to DateTime.MinValue leaves the
+		/// period open-ended.
+		/// </summary>
+		public DataSet RelatorioProducaoGusa_Sintetico(Object periodoinicio, Object periodofim, Object forno)
+		{
+			DataSet retorno= new DataSet();
+
+			DataTable Table=new DataTable(TABELA_RESULT);
+			DataTable Table2 = new DataTable("Gusa");
+
+
+			Empresa objEmpresa=new Empresa(telosPb);
+			objEmpresa.LoadByEKey(((Hashtable)this.Thread.Session.CustomValue)["EmpresaCorrente"].ToString());
+			ConfiguracoesProducao objConfigProducoes = new ConfiguracoesProducao(telosPb);
+
+			objConfigProducoes.FilterByEmpresaConfiguracao(((Hashtable)this.Thread.Session.CustomValue)["EmpresaCorrente"].ToString());
+			objConfigProducoes.LoadSet();
+
+			// When PesagemFinos is set, the gross charcoal figures also add the fines quantities
+			// recorded in PesagensFinos for each production. Otherwise gross uses only the fines
+			// fields stored on each charcoal charge.
+			bool verifFinos = objConfigProducoes.CurrentObject.PesagemFinos;
+
+			#region Estrutura da Tabela Produtividade Fornos
+			Table.Columns.Add("Codigo");
+			Table.Columns.Add("Descricao");
+			Table.Columns.Add(COLUNA_CONSUMOREAL);
+			Table.Columns.Add("Forno");
+			Table.Columns.Add("CodForno");
+			Table.Columns.Add("Unidade");
+			Table.Columns.Add(COLUNA_CONSUMOREALESPEC);
+			Table.Columns.Add("ConsumoBruto");
+			Table.Columns.Add("ConsumoBrutoEspec");
+
+			#endregion
+
+			#region Montagem da tabela do Consumo Geral
+			//colunas que identificam a linha de forma unica na tabela
+			DataRow Linha;
+			PesagensFinos objPF;
+			PelsaZa.SGE.Siderurgia.Entidade.ProducoesGusa objProducoesGusa;
+			PelsaZa.SGE.Entidade.Forno objForno;
+			PelsaZa.SGE.Siderurgia.Entidade.Cargas objCargas;
+			PelsaZa.SGE.Siderurgia.Entidade.CargasCarvao objCarvao;
+			PelsaZa.SGE.Siderurgia.Entidade.CargasMinerios objMinerio;
+			PelsaZa.SGE.Siderurgia.Entidade.CargasMateriasPrimasFundentes objMatPrimFund;
+			PelsaZa.SGE.Siderurgia.Entidade.TratamentosCargas objCargTrat;
+			// Rows are keyed by furnace AutoId plus Descricao, so each furnace gets a single row
+			// per item and later productions accumulate into it. Charcoal rows use the configured
+			// material descriptions, ore and fluxes use fixed labels, and treatments use the
+			// material description prefixed with "(*)".
+			Table.PrimaryKey=new DataColumn [] {Table.Columns["Forno"], Table.Columns["Descricao"] };
+
+			#endregion
+
+			#region Estrutura da tabela de Producao
+
+			Table2.Columns.Add("TotalPeriodo");
+			Table2.Columns.Add("Forno");
+			// There is one production row per furnace. TotalPeriodo adds up ProducaoTotal over
+			// every production loaded for that furnace.
+			Table2.PrimaryKey=new DataColumn [] {Table2.Columns["Forno"] };
+
+
+
+			#endregion
+
+			#region Definicao dos objetos que sera utilizado
+
+			objPF = new PesagensFinos(telosPb);
+
+			objProducoesGusa = new PelsaZa.SGE.Siderurgia.Entidade.ProducoesGusa(telosPb);
+			objProducoesGusa.FilterByEmpresaProducao(objEmpresa);
+			objProducoesGusa.FilterByDataProducao(">=", (DateTime)periodoinicio );
+			
+			DateTime prodfim = System.Convert.ToDateTime(periodofim);
+			
+			// The end-date filter is applied only when periodofim converts to something other than
+			// DateTime.MinValue. periodoinicio, by contrast, is always cast straight to DateTime,
+			// so it must be a boxed DateTime.
+			if(!prodfim.Equals(new DateTime(1,1,1)))
+			{
+				objProducoesGusa.FilterByDataProducao("<=", (DateTime)periodofim );
+			}
+			
+			// forno must be a boxed int, because the unboxing cast throws for any other type, such
+			// as a long or a decimal.
+			if( (int)forno != 0 )
+			{
+				objForno = new Forno(telosPb);
+				objForno.Load((int)forno);
+				objProducoesGusa.FilterByFornoProducao(objForno);
+			}
+
+			objCargas = new PelsaZa.SGE.Siderurgia.Entidade.Cargas(telosPb);
+			objCarvao = new PelsaZa.SGE.Siderurgia.Entidade.CargasCarvao(telosPb);
+			objMinerio = new PelsaZa.SGE.Siderurgia.Entidade.CargasMinerios(telosPb);
+			objMatPrimFund = new PelsaZa.SGE.Siderurgia.Entidade.CargasMateriasPrimasFundentes(telosPb);
+			objCargTrat = new PelsaZa.SGE.Siderurgia.Entidade.TratamentosCargas(telosPb);
+
+			#endregion
+
+			#region Varredura das tabelas de acordo com o forno
+			// The productions are sorted by furnace before loading. The rows found below, however,
+			// are located by key, so the totals do not depend on this order.
+			objProducoesGusa.SortByFornoProducao();
+			objProducoesGusa.LoadSet();
+
+			foreach(PelsaZa.SGE.Siderurgia.Entidade.ProducaoGusa objItemProdutividade in objProducoesGusa)
+			{
+				// objCargas gets only a filter and no LoadSet. It is used as the parent filter for
+				// the four child queries below.
+				objCargas.Clear();
+				objCargas.FilterByProducaoCarga(objItemProdutividade);
+
+				objCarvao.Clear();
+				objCarvao.FilterByCargaCargaCarvao(objCargas);
+				objCarvao.LoadSet();
+
+				objMinerio.Clear();
+				objMinerio.FilterByCargaCargaMinerio(objCargas);
+				objMinerio.LoadSet();
+
+				objMatPrimFund.Clear();
+				objMatPrimFund.FilterByCargaMatFund(objCargas);
+				objMatPrimFund.LoadSet();
+
+				objCargTrat.Clear();
+				objCargTrat.FilterByCargaTratada(objCargas);
+				objCargTrat.LoadSet();
+
+				// Both lookups take the furnace from the first charcoal charge, which assumes this
+				// production has at least one charcoal charge. The row for cubic metres is the one
+				// checked for null, and it is assumed that the kilogram row is present whenever
+				// the cubic-metre row is.
+				DataRow row=Table.Rows.Find(new object [] {objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.AutoId, objConfigProducoes.CurrentObject.CodigoCarvaoMetroCubico.Descricao});
+				DataRow rowKg=Table.Rows.Find(new object [] {objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.AutoId, objConfigProducoes.CurrentObject.CodigoCarvaoKilograma.Descricao});
+				
+				Decimal TOTALPESOFINOS = 0;
+				Decimal TOTALPESO = 0;
+				Decimal TOTALM3 = 0;
+				Decimal TOTALM3FINOS = 0;
+				// The PesagensFinos quantities are reset for each production. If no weighing
+				// record is found, they stay at 0 for this production.
+				Decimal QUANT_FINOS = 0;
+				Decimal QUANT_M3 = 0;
+
+				foreach(PelsaZa.SGE.Siderurgia.Entidade.CargaCarvao objItemCarvao in objCarvao)
+				{
+					// Each charge value is rounded to 4 places before it is summed. For example,
+					// 1.23456 and 2.00004 add up to 1.2346 + 2.0000 = 3.2346.
+					TOTALPESOFINOS += Decimal.Round(objItemCarvao.FinoCarvao,4);
+					TOTALPESO += Decimal.Round(objItemCarvao.Quantidade,4);
+					TOTALM3 += Decimal.Round(objItemCarvao.QuantidadeMetro,4);
+					TOTALM3FINOS += Decimal.Round(objItemCarvao.FinoM3,4);
+				}
+				// MoveFirst is needed because the code below reads the production and furnace
+				// through objCarvao.CurrentObject.
+				objCarvao.MoveFirst();		
+
+				if(row == null)											
+				{
+					Linha = Table.NewRow();
+					Linha.BeginEdit();
+					Linha["Descricao"] = objConfigProducoes.CurrentObject.CodigoCarvaoKilograma.Descricao;
+					Linha[COLUNA_CONSUMOREAL] = Decimal.Round(TOTALPESO,4);
+
+					// A production of zero gives a specific consumption of 0 and avoids dividing
+					// by zero.
+					if(objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					{
+						Linha[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(Linha[COLUNA_CONSUMOREAL]) / objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+					}
+					else
+					{
+						Linha[COLUNA_CONSUMOREALESPEC] = Decimal.Round(0,4);
+					}
+
+					Linha["CodForno"] = objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.Descricao;
+					Linha["Forno"] = objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.AutoId;
+					Linha["Unidade"] = "KG";
+
+					if (!verifFinos)			
+					{
+						//coluna de consumo bruto
+						Linha["ConsumoBruto"] = Decimal.Round(TOTALPESOFINOS,3);
+					}
+					else
+					{
+						Materiais objMateriaisFinos = new Materiais(telosPb);
+						objMateriaisFinos.FilterByDescricao(objConfigProducoes.CurrentObject.CodigoCarvaoKilograma.Descricao);
+						objMateriaisFinos.LoadSet();
+
+						// This lookup has no Clear, which is unlike the ore and flux lookups, so
+						// these filters are added to whatever objPF already holds from earlier
+						// calls.
+						objPF.FilterByProducaoPesagem(objItemProdutividade);
+						objPF.FilterByMaterialPesagem(objMateriaisFinos.CurrentObject);
+
+						objPF.LoadSet();
+						if (objPF.HasObjects)
+						{
+							QUANT_FINOS = objPF.CurrentObject.QuantidadeFinos;
+							QUANT_M3 = objPF.CurrentObject.QuantidadeM3;
+						}
+						
+						// Gross consumption is the weighed fines plus the summed fines of the
+						// charcoal charges. For example, 120 + 35.5 = 155.5.
+						Linha["ConsumoBruto"] = QUANT_FINOS + Decimal.Round(TOTALPESOFINOS,3);
+
+					}
+										
+					if (objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					{
+						Linha["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(Linha["ConsumoBruto"])/objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+					}
+					else
+					{
+						Linha["ConsumoBrutoEspec"] = Decimal.Round(0,4);
+					}
+
+					Linha.EndEdit();
+					Table.Rows.Add(Linha);
+
+
+					Linha = Table.NewRow();
+					Linha.BeginEdit();
+					Linha["Descricao"] = objConfigProducoes.CurrentObject.CodigoCarvaoMetroCubico.Descricao;
+					Linha[COLUNA_CONSUMOREAL] = Decimal.Round(TOTALM3,3);
+					
+					if(objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					{
+						Linha[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(Linha[COLUNA_CONSUMOREAL]) / objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+					}
+					else
+					{
+						Linha[COLUNA_CONSUMOREALESPEC] = Decimal.Round(0,4);
+					}
+
+					Linha["CodForno"] = objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.Descricao;
+					Linha["Forno"] = objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.AutoId;
+					Linha["Unidade"] = "M3";
+
+					if (!verifFinos)		
+					{
+						Linha["ConsumoBruto"] = Decimal.Round(TOTALM3FINOS,4);
+					}
+					else
+					{
+						Materiais objMateriaisM3 = new Materiais(telosPb);
+						objMateriaisM3.FilterByDescricao(objConfigProducoes.CurrentObject.CodigoCarvaoMetroCubico.Descricao);
+						objMateriaisM3.LoadSet();
+						// The cubic-metre gross figure reuses the QUANT_M3 value read from the
+						// same kilogram-material weighing record fetched for the kilogram row.
+						Linha["ConsumoBruto"] = QUANT_M3 + Decimal.Round(TOTALM3FINOS,4);
+
+					}
+					
+					if (objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					{
+						Linha["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(Linha["ConsumoBruto"])/objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+					}
+					else
+					{
+						Linha["ConsumoBrutoEspec"] = Decimal.Round(0,4);
+					}
+					
+					Linha.EndEdit();
+					Table.Rows.Add(Linha);
+
+				}	
+				else
+				{
+					rowKg[COLUNA_CONSUMOREAL] = Decimal.Round(System.Convert.ToDecimal(rowKg[COLUNA_CONSUMOREAL]) + TOTALPESO,4);
+					
+					if(objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					{
+						// The specific consumption adds the accumulated real consumption divided
+						// by this production's total to the value already stored. For example,
+						// with 1000 stored and a specific value of 2 from 500 units, adding 800
+						// over 400 gives 1800 / 400 + 2 = 6.5.
+						rowKg[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(rowKg[COLUNA_CONSUMOREALESPEC]) + System.Convert.ToDecimal(rowKg[COLUNA_CONSUMOREAL])/objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4); //Corrigido na v1.000.15 - O ConsumoEspecCarvao não estava incrementado corretamente.
+					}
+					if (!verifFinos)			
+					{
+						rowKg["ConsumoBruto"] = Decimal.Round(System.Convert.ToDecimal(rowKg["ConsumoBruto"])+ TOTALPESOFINOS,3);
+
+					}
+					else
+					{
+						Materiais objMateriaisFinos = new Materiais(telosPb);
+						objMateriaisFinos.FilterByDescricao(objConfigProducoes.CurrentObject.CodigoCarvaoKilograma.Descricao);
+						objMateriaisFinos.LoadSet();
+
+						objPF.FilterByProducaoPesagem(objItemProdutividade);
+						objPF.FilterByMaterialPesagem(objMateriaisFinos.CurrentObject);
+
+						objPF.LoadSet();
+						if (objPF.HasObjects)
+						{
+							QUANT_FINOS = objPF.CurrentObject.QuantidadeFinos;
+							QUANT_M3 = objPF.CurrentObject.QuantidadeM3;
+						}
+
+						rowKg["ConsumoBruto"] = Decimal.Round(System.Convert.ToDecimal(rowKg["ConsumoBruto"])+ QUANT_FINOS + TOTALPESOFINOS,3);	
+					}
+					
+					if (objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					{
+						rowKg["ConsumoBrutoEspec"] = Decimal.Round(System.Convert.ToDecimal(rowKg["ConsumoBrutoEspec"]) + System.Convert.ToDecimal(rowKg["ConsumoBruto"])/objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+					}
+
+					row[COLUNA_CONSUMOREAL] = Decimal.Round(System.Convert.ToDecimal(row[COLUNA_CONSUMOREAL]) + TOTALM3,4);
+					
+					if (objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					{
+						row[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(row[COLUNA_CONSUMOREALESPEC]) + System.Convert.ToDecimal(row[COLUNA_CONSUMOREAL])/objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+					}
+
+					if (!verifFinos)				
+					{
+						row["ConsumoBruto"] = Decimal.Round(System.Convert.ToDecimal(row["ConsumoBruto"]) + TOTALM3FINOS,4);
+					}
+					else
+					{
+						Materiais objMateriaisM3 = new Materiais(telosPb);
+						objMateriaisM3.FilterByDescricao(objConfigProducoes.CurrentObject.CodigoCarvaoMetroCubico.Descricao);
+						objMateriaisM3.LoadSet();
+						row["ConsumoBruto"] = System.Convert.ToDecimal(row["ConsumoBruto"]) + QUANT_M3 + Decimal.Round(TOTALM3FINOS,4);
+
+					}
+					
+					if (objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					{
+						row["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(row["ConsumoBrutoEspec"])+Convert.ToDecimal(row["ConsumoBruto"])/objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+					}
+				}
+				
+				foreach(PelsaZa.SGE.Siderurgia.Entidade.CargaMinerio objItemMinerio in objMinerio)
+				{
+					// The number of charges is CargaFinal − CargaInicial + 1, counted inclusively.
+					// For example, charges 5 through 8 give 4.
+					decimal total = (decimal)((objItemMinerio.CargaCargaMinerio.CargaFinal-objItemMinerio.CargaCargaMinerio.CargaInicial) + 1);
+
+					// All ore materials for a furnace are combined into the single "Minério" row.
+					DataRow row1 = Table.Rows.Find(new object [] {objItemMinerio.CargaCargaMinerio.ProducaoCarga.FornoProducao.AutoId, "Minério"});
+
+					if(row1 == null)
+					{
+						Linha = Table.NewRow();
+						Materiais objMat = new Materiais(telosPb);
+						objMat.FilterByDescricao(objItemMinerio.MaterialCargaMinerio.Descricao);
+						objMat.LoadSet();
+						objPF.Clear();
+						objPF.FilterByProducaoPesagem(objItemProdutividade);
+						objPF.FilterByMaterialPesagem(objMat.CurrentObject);
+						objPF.LoadSet();
+						InserirLinhaMineiro(Linha,
+							Table,
+							objItemMinerio,
+							total,
+							objItemMinerio.CargaCargaMinerio.ProducaoCarga.FornoProducao.AutoId,
+							"Minério",
+							objItemMinerio.CargaCargaMinerio.ProducaoCarga.ProducaoTotal,
+							objPF.HasObjects?objPF.CurrentObject.QuantidadeFinos:0);
+					}
+					else
+					{
+						decimal total2 = 0;
+						decimal ConsumoEspecMineiro = 0;
+
+						total2 = Convert.ToDecimal(row1[COLUNA_CONSUMOREAL]);
+						ConsumoEspecMineiro = Convert.ToDecimal(row1["ConsumoBrutoEspec"]);
+
+						//não configurável, multiplica a quantidade de carga pelo número de panelas
+						total2 += (objItemMinerio.QuantidadeCargaMinerio * total);
+						row1[COLUNA_CONSUMOREAL] = total2;
+						if(objItemMinerio.CargaCargaMinerio.ProducaoCarga.ProducaoTotal!=0)
+						{
+							// Specific values are recomputed using only the current production's
+							// total, so they are not accumulated across productions the way the
+							// charcoal values are, and they are rounded to 3 places.
+							row1[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(row1[COLUNA_CONSUMOREAL]) / objItemMinerio.CargaCargaMinerio.ProducaoCarga.ProducaoTotal,3);
+						}
+						else
+						{
+							row1[COLUNA_CONSUMOREALESPEC] = Decimal.Round(0,3);
+						}
+
+						ConsumoEspecMineiro = Decimal.Round(objItemMinerio.FinoMinerio * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]);
+						row1["ConsumoBruto"] = ConsumoEspecMineiro;
+
+						if(objItemMinerio.CargaCargaMinerio.ProducaoCarga.ProducaoTotal!=0)
+						{
+							row1["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(row1["ConsumoBruto"]) / objItemMinerio.CargaCargaMinerio.ProducaoCarga.ProducaoTotal,3);	
+						}
+						else
+						{
+							row1["ConsumoBrutoEspec"] = Decimal.Round(0,3);	
+						}						
+					}
+				}
+
+				foreach(PelsaZa.SGE.Siderurgia.Entidade.CargaMateriaPrimaFundente objItemMatPrimFund in objMatPrimFund)
+				{
+					// The same inclusive charge count applies here. For example, charges 1 through
+					// 1 give 1.
+					decimal total = (decimal)(objItemMatPrimFund.CargaMatFund.CargaFinal -objItemMatPrimFund.CargaMatFund.CargaInicial + 1);
+
+					DataRow row1 = Table.Rows.Find(new object [] {objItemMatPrimFund.CargaMatFund.ProducaoCarga.FornoProducao.AutoId, "Matéria Prima e Fundentes"});
+					if(row1 == null)
+					{
+						Linha = Table.NewRow();
+						Materiais objMat = new Materiais(telosPb);
+						objMat.FilterByDescricao(objItemMatPrimFund.MaterialCargaMatPrimFund.Descricao);
+						objMat.LoadSet();
+						objPF.Clear();
+						objPF.FilterByProducaoPesagem(objItemProdutividade);
+						objPF.FilterByMaterialPesagem(objMat.CurrentObject);
+						objPF.LoadSet();
+						InserirLinhaMateriaPrima(Linha,
+							Table,
+							objItemMatPrimFund,
+							total,
+							objItemMatPrimFund.CargaMatFund.ProducaoCarga.FornoProducao.AutoId,
+							"Matéria Prima e Fundentes",
+							objItemMatPrimFund.CargaMatFund.ProducaoCarga.ProducaoTotal,
+							objPF.HasObjects?objPF.CurrentObject.QuantidadeFinos:0);
+					}
+					else
+					{
+						decimal total2 = 0;
+						decimal ConsumoEspecMatPrimFund = 0;
+
+						total2 = Convert.ToDecimal(row1[COLUNA_CONSUMOREAL]);
+						ConsumoEspecMatPrimFund = Convert.ToDecimal(row1["ConsumoBrutoEspec"]);
+						total2 += (objItemMatPrimFund.Quantidade *  total);
+						row1[COLUNA_CONSUMOREAL] = total2;
+						
+						if(objItemMatPrimFund.CargaMatFund.ProducaoCarga.ProducaoTotal!=0)
+						{
+							row1[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(row1[COLUNA_CONSUMOREAL]) / objItemMatPrimFund.CargaMatFund.ProducaoCarga.ProducaoTotal,3);
+						}
+						else
+						{
+							row1[COLUNA_CONSUMOREALESPEC] = Decimal.Round(0,3);
+						}
+
+						ConsumoEspecMatPrimFund =  Decimal.Round(objItemMatPrimFund.FinosMatPrim * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]);
+						row1["ConsumoBruto"] = ConsumoEspecMatPrimFund ;
+						if(objItemMatPrimFund.CargaMatFund.ProducaoCarga.ProducaoTotal!=0)
+						{
+							row1["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(row1["ConsumoBruto"]) / objItemMatPrimFund.CargaMatFund.ProducaoCarga.ProducaoTotal,3);
+						}
+						else
+						{
+							row1["ConsumoBrutoEspec"] = Decimal.Round(0,3);
+						}
+					}
+				}
+
+			   
+				foreach(PelsaZa.SGE.Siderurgia.Entidade.TratamentoCarga objItemTratamento in objCargTrat)
+				{
+					// Each treatment material gets its own row, labelled with its description
+					// prefixed by "(*)".
+					DataRow row1 = Table.Rows.Find(new object [] {objItemTratamento.CargaTratada.ProducaoCarga.FornoProducao.AutoId, "(*)" + objItemTratamento.MaterialTratamento.Descricao});
+					if(row1 == null)
+					{
+						Linha = Table.NewRow();
+						Linha["Descricao"] = "(*)" + objItemTratamento.MaterialTratamento.Descricao;
+						Linha[COLUNA_CONSUMOREAL] = objItemTratamento.QuantidadeTratamento;
+						// For a new treatment row, the specific columns hold the raw quantity
+						// rather than a value divided by production.
+						Linha[COLUNA_CONSUMOREALESPEC] = objItemTratamento.QuantidadeTratamento;
+						Linha["Forno"] = objItemTratamento.CargaTratada.ProducaoCarga.FornoProducao.AutoId;
+						Linha["CodForno"] = objItemTratamento.CargaTratada.ProducaoCarga.FornoProducao.Descricao;
+						Linha["Unidade"] = objItemTratamento.MaterialTratamento.UnidadeEstoque.Codigo;
+						Linha["ConsumoBruto"] = objItemTratamento.QuantidadeTratamento;
+						Linha["ConsumoBrutoEspec"] = objItemTratamento.QuantidadeTratamento;
+						Table.Rows.Add(Linha);
+					}
+					else
+					{
+						decimal total = 0;
+						decimal ConsumoEspecTratamento = 0;
+
+						total = Convert.ToDecimal(row1[COLUNA_CONSUMOREAL]);
+						ConsumoEspecTratamento = Convert.ToDecimal(row1["ConsumoBrutoEspec"]);
+						total += objItemTratamento.QuantidadeTratamento;
+						row1[COLUNA_CONSUMOREAL] = total;
+						// The specific value divides the accumulated total by the current
+						// treatment quantity instead of by production. For example, 10 + 5 = 15,
+						// and 15 / 5 = 3. A treatment quantity of 0 throws DivideByZeroException.
+						row1[COLUNA_CONSUMOREALESPEC] =Decimal.Round(Convert.ToDecimal(row1[COLUNA_CONSUMOREAL])/objItemTratamento.QuantidadeTratamento,3);
+						ConsumoEspecTratamento =  Decimal.Round(objItemTratamento.QuantidadeTratamento,4) + Convert.ToDecimal(row1["ConsumoBruto"]);
+						row1["ConsumoBruto"] = ConsumoEspecTratamento;
+						row1["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(row1["ConsumoBruto"])/objItemTratamento.QuantidadeTratamento,3);
+					}
+				}
+				
+			  
+			}
+			#endregion
+
+			retorno.Tables.Add(Table);
+
+			#region Montagem da tabela de Produtividade
+			// MoveFirst is called only when there are objects, so the second pass over the same
+			// loaded set starts from the beginning.
+			if(objProducoesGusa.HasObjects) objProducoesGusa.MoveFirst();
+
+			foreach(PelsaZa.SGE.Siderurgia.Entidade.ProducaoGusa objItemProducao in objProducoesGusa)
+			{
+				DataRow row2 = Table2.Rows.Find(objItemProducao.FornoProducao.AutoId);
+				
+				if(row2 == null)											
+				{
+					Linha = Table2.NewRow();
+					Linha.BeginEdit();
+					// The first production for each furnace sets TotalPeriodo, and later
+					// productions add to it. For example, 300 + 250 = 550.
+					Linha["TotalPeriodo"] = objItemProducao.ProducaoTotal;
+					
+					Linha["Forno"] = objItemProducao.FornoProducao.AutoId;
+					Linha.EndEdit();
+					Table2.Rows.Add(Linha);
+				}	
+				else
+				{
+					Decimal TOTALPROD = Convert.ToDecimal(row2["TotalPeriodo"]);
+					TOTALPROD += objItemProducao.ProducaoTotal;
+					row2["TotalPeriodo"]= TOTALPROD;
+				}
+			}
+
+			#endregion
+
+			retorno.Tables.Add(Table2);
+			return retorno;
+		}
+	}
+}

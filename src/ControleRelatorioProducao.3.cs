@@ -1,0 +1,347 @@
+using System;
+using System.Data;
+
+using Telos.Server;
+using Telos.Server.Control;
+using Telos.Server.Events;
+using Telos.Server.Exceptions;
+using Telos.Server.EventHandlers;
+using Telos.Server.Persistence;
+
+using PelsaZa.SGE.Entidade;
+using PelsaZa.SGE.Siderurgia.Entidade;
+
+namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
+{
+    public partial class ControleRelatorioProducao : TelosControlSv
+    {
+        /// <summary>
+        /// Builds two tables: per-material consumption rows and a "Gusa" table holding the period's
+        /// iron output. Every per-unit figure divides by that output, so a period with zero output
+        /// throws on division when any charge exists.
+        /// </summary>
+        public DataSet RelatorioProducaoGusa(object periodoinicio, object periodofim)
+        {
+            DataSet ds = new DataSet();
+
+            DataTable dt = new DataTable(TABELA_RESULT);
+            DataTable dtT = new DataTable("Gusa");
+
+            Empresa emp = new Empresa(telosPb);
+            emp.LoadByEKey(((System.Collections.Hashtable)Thread.Session.CustomValue)["EmpresaCorrente"].ToString());
+
+            PelsaZa.SGE.Entidade.ConfiguracoesProducao confprod =
+                                new PelsaZa.SGE.Entidade.ConfiguracoesProducao(this.telosPb);
+            confprod.FilterByEmpresaConfiguracao(((System.Collections.Hashtable)Thread.Session.CustomValue)["EmpresaCorrente"].ToString());
+            confprod.LoadSet();
+
+            bool exibeFinosNaoProcessado = confprod.CurrentObject.PesagemFinos;
+
+            dt.Columns.Add("Codigo");
+            dt.Columns.Add("Descricao");
+            dt.Columns.Add("ConsumoReal");
+            dt.Columns.Add("Forno");
+            dt.Columns.Add("CodForno");
+            dt.Columns.Add("Unidade");
+            dt.Columns.Add("ConsumoRealEspec");
+            dt.Columns.Add("ConsumoBruto");
+            dt.Columns.Add("ConsumoBrutoEspec");
+            
+            dtT.Columns.Add("TotalPeriodo");
+            dtT.Columns.Add("Forno");
+
+            DataRow nl;
+            DataRow nlT;
+
+            PesagensFinos pfinos = new PesagensFinos(telosPb);
+            ProducoesGusa prod = new ProducoesGusa(telosPb);
+            prod.FilterByEmpresaProducao(emp);
+            // periodoinicio must unbox to DateTime; any other boxed type throws here.
+            prod.FilterByDataProducao(">=", (DateTime)periodoinicio);
+            // A default DateTime (year 1) end date means no upper bound on the period.
+            if (Convert.ToDateTime(periodofim).Equals(new DateTime(1,1,1)) == false)
+            { 
+
+                prod.FilterByDataProducao("<=", (DateTime)periodofim);
+            }
+
+            Cargas crg = new Cargas(telosPb);
+            CargasCarvao cgcv = new CargasCarvao(telosPb);
+            CargasMinerios cgmin = new CargasMinerios(telosPb);
+            CargasMateriasPrimasFundentes cmpf = new CargasMateriasPrimasFundentes(telosPb);
+            TratamentosCargas tc = new TratamentosCargas(telosPb);
+
+            prod.LoadSet();
+
+            crg.Clear();
+            crg.FilterByProducaoCarga(prod);
+            cgcv.Clear();
+            cgcv.FilterByCargaCargaCarvao(crg);
+            cgcv.LoadSet();
+            cgmin.Clear();
+            cgmin.FilterByCargaCargaMinerio(crg);
+            cgmin.LoadSet();
+            cmpf.Clear();
+            cmpf.FilterByCargaMatFund(crg);
+            cmpf.LoadSet();
+            tc.Clear();
+            tc.FilterByCargaTratada(crg);
+            tc.LoadSet();
+
+            // All productions are summed into a single row keyed as furnace 1, whatever furnace
+            // they came from; dtT.Rows[0] below depends on this row existing.
+            foreach (ProducaoGusa pr in prod)
+            {
+                DataRow[] ofns = dtT.Select("Forno = " + 1);
+                if (ofns.Length <= 0)
+                {
+                    nlT = dtT.NewRow();
+
+                    nlT.BeginEdit();
+                    nlT["TotalPeriodo"] = pr.ProducaoTotal;
+                    nlT["Forno"] = 1;
+                    nlT.EndEdit();
+
+                    dtT.Rows.Add(nlT);
+                }
+                else
+                {
+                    decimal ofnpt = Convert.ToDecimal(ofns[0]["TotalPeriodo"]);
+                    ofnpt = ofnpt + pr.ProducaoTotal;
+                    ofns[0]["TotalPeriodo"] = ofnpt;
+                }
+            }
+
+            // Charcoal gets two fixed rows, one in kilograms and one in cubic metres, named from
+            // the production settings rather than from the charged materials.
+            if (cgcv.HasObjects)
+            {
+                decimal quantidadeFino = new decimal(0);
+                decimal quantidadeKg = new decimal(0);
+                decimal quantidadeM3 = new decimal(0);
+                decimal quantidadeFinoM3 = new decimal(0);
+                
+                foreach (CargaCarvao cc in cgcv)
+                {
+                    // Number of charges covered by the record, counting both ends: charges 5 to 7
+                    // give 3.
+                    decimal pcpd = cc.CargaCargaCarvao.CargaFinal - cc.CargaCargaCarvao.CargaInicial + 1;
+                    // Each product is rounded to 4 places before summing, so the totals can differ
+                    // slightly from rounding only the final sum.
+                    quantidadeFino = quantidadeFino + decimal.Round((cc.FinoCarvao * pcpd), 4);
+                    quantidadeKg = quantidadeKg + decimal.Round((cc.Quantidade * pcpd), 4);
+                    quantidadeM3 = quantidadeM3 + decimal.Round((cc.QuantidadeMetro * pcpd), 4);
+                    quantidadeFinoM3 = quantidadeFinoM3 + decimal.Round((cc.FinoM3 * pcpd), 4);
+                }
+
+                // The furnace name for both charcoal rows is taken from the first charcoal record
+                // only.
+                cgcv.MoveFirst();
+                nl = dt.NewRow();
+
+                nl.BeginEdit();
+
+                nl["Descricao"] = confprod.CurrentObject.CodigoCarvaoKilograma.Descricao;
+                nl["ConsumoReal"] = decimal.Round(quantidadeKg, 4);
+                nl["ConsumoRealEspec"] = Convert.ToDecimal(nl["ConsumoReal"]) / Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]);
+                nl["CodForno"] = cgcv.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.Descricao;
+                nl["Forno"] = 1;
+                nl["Unidade"] = "KG";
+
+                decimal cbruto = new decimal(0);
+                decimal cbrutofino = new decimal(0);
+                // Without fines weighing, the gross figure is only the fines recorded on the
+                // charges. With it, the separately weighed fines are added on top.
+                if(!exibeFinosNaoProcessado)
+                {
+                    nl["ConsumoBruto"] = decimal.Round(quantidadeFino, 4);
+                }
+                else
+                {
+                    Materiais mtfnfopd = new Materiais(this.telosPb);
+                    mtfnfopd.FilterByDescricao(confprod.CurrentObject.CodigoCarvaoKilograma.Descricao);
+                    mtfnfopd.LoadSet();
+
+                    // pfinos is not cleared here; it is the first use of the collection, and later
+                    // uses clear it before refiltering.
+                    pfinos.FilterByProducaoPesagem(prod);
+                    pfinos.FilterByMaterialPesagem(mtfnfopd.CurrentObject);
+                    pfinos.LoadSet();
+
+                    foreach (PesagemFinos p in pfinos)
+                    {
+                        cbruto = cbruto + p.QuantidadeFinos;
+                        cbrutofino = cbrutofino + p.QuantidadeM3;
+                    }
+
+                    // Charge fines are rounded to 3 places here but to 4 in the branch above.
+                    nl["ConsumoBruto"] = Convert.ToDecimal(cbruto) + decimal.Round(quantidadeFino, 3);
+                }
+
+                nl["ConsumoBrutoEspec"] = Convert.ToDecimal(nl["ConsumoBruto"]) /
+                                                 Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]);
+
+                nl.EndEdit();
+                dt.Rows.Add(nl);
+
+                nl = dt.NewRow();
+                nl.BeginEdit();
+                nl["Descricao"] = confprod.CurrentObject.CodigoCarvaoMetroCubico.Descricao;
+                nl["ConsumoReal"] = decimal.Round(quantidadeM3, 4);
+                nl["ConsumoRealEspec"] = Convert.ToDecimal(nl["ConsumoReal"]) / Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]);
+                nl["CodForno"] = cgcv.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.Descricao;
+                nl["Forno"] = 1;
+                nl["Unidade"] = "M3";
+                if (!exibeFinosNaoProcessado)
+                {
+                    nl["ConsumoBruto"] = decimal.Round(quantidadeFinoM3, 3);
+                }
+                else
+                {
+                    Materiais mtfnpd = new Materiais(this.telosPb);
+                    mtfnpd.FilterByDescricao(confprod.CurrentObject.CodigoCarvaoMetroCubico.Descricao);
+                    mtfnpd.LoadSet();
+
+                    // cbrutofino was filled by the fines loop in the kilogram row's branch; the
+                    // cubic-metre row reuses it, so the kilogram row must be built first.
+                    nl["ConsumoBruto"] = cbrutofino + decimal.Round(quantidadeFinoM3, 3);
+                }
+                nl["ConsumoBrutoEspec"] = Convert.ToDecimal(nl["ConsumoBruto"]) /
+                                                 Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]);
+                nl.EndEdit();
+                dt.Rows.Add(nl);
+            }
+
+            // Ore rows are merged by description under furnace 1. Weighed fines are added only
+            // once, when the row is first created.
+            foreach (CargaMinerio cm in cgmin)
+            {
+                decimal pcpd = cm.CargaCargaMinerio.CargaFinal - cm.CargaCargaMinerio.CargaInicial + 1;
+                // The description goes into the filter text unescaped, so a quote in it breaks the
+                // Select expression. The treatment loop escapes it.
+                DataRow[] dw = dt.Select("Forno = " + 1 + " and " + "Descricao = '" + cm.MaterialCargaMinerio.Descricao + "'");
+                if (dw.Length <= 0)
+                {
+                    nl = dt.NewRow();
+                    Materiais mtoff = new Materiais(this.telosPb);
+                    mtoff.FilterByDescricao(cm.MaterialCargaMinerio.Descricao);
+                    mtoff.LoadSet();
+                    pfinos.Clear();
+                    pfinos.FilterByProducaoPesagem(prod);
+                    pfinos.FilterByMaterialPesagem(mtoff.CurrentObject);
+                    pfinos.LoadSet();
+                    decimal cbruto = new decimal(0);
+
+                    foreach (PesagemFinos p in pfinos)
+                    {
+                        cbruto = cbruto + p.QuantidadeFinos;
+                    }
+
+                    // The first occurrence goes through InserirLinhaMineiro with the charge count,
+                    // furnace 1, the period output and the weighed fines.
+                    InserirLinhaMineiro(nl, dt, cm, pcpd, 1, cm.MaterialCargaMinerio.Descricao, 
+                                       Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]), cbruto);
+                }
+                else
+                {
+                    // Later records of the same ore add quantity times charge count, then
+                    // recompute the per-unit values against the period output, rounded to 4
+                    // places.
+                    decimal qtdcalen = Convert.ToDecimal(dw[0]["ConsumoReal"]);
+                    decimal qtfoft = Convert.ToDecimal(dw[0]["ConsumoBrutoEspec"]);
+                    qtdcalen = qtdcalen + (cm.QuantidadeCargaMinerio * pcpd);
+                    dw[0]["ConsumoReal"] = qtdcalen;
+                    dw[0]["ConsumoRealEspec"] = decimal.Round((Convert.ToDecimal(dw[0]["ConsumoReal"]) / Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"])), 4);
+                    qtfoft = decimal.Round(cm.FinoMinerio * pcpd, 4) + Convert.ToDecimal(dw[0]["ConsumoBruto"]);
+                    dw[0]["ConsumoBruto"] = qtfoft;
+                    dw[0]["ConsumoBrutoEspec"] = decimal.Round(Convert.ToDecimal(dw[0]["ConsumoBruto"]) / Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]), 4);
+                }
+            }
+
+            // Flux and raw-material rows follow the same merge rule as ore, keyed by description
+            // under furnace 1.
+            foreach (CargaMateriaPrimaFundente mpf in cmpf)
+            {
+                decimal pcpd = mpf.CargaMatFund.CargaFinal - mpf.CargaMatFund.CargaInicial + 1;
+                DataRow[] dw = dt.Select("Forno = " + 1 + " and " + "Descricao = '" + mpf.MaterialCargaMatPrimFund.Descricao + "'");
+                if (dw.Length <= 0)
+                {
+                    nl = dt.NewRow();
+                    Materiais mtoff = new Materiais(this.telosPb);
+                    mtoff.FilterByDescricao(mpf.MaterialCargaMatPrimFund.Descricao);
+                    mtoff.LoadSet();
+                    pfinos.Clear();
+                    pfinos.FilterByProducaoPesagem(prod);
+                    pfinos.FilterByMaterialPesagem(mtoff.CurrentObject);
+                    pfinos.LoadSet();
+                    decimal cbruto = new decimal(0);
+                    foreach (PesagemFinos p in pfinos)
+                    {
+                        cbruto = cbruto + p.QuantidadeFinos;
+                    }
+                    InserirLinhaMateriaPrima(nl, dt, mpf, pcpd, 1, mpf.MaterialCargaMatPrimFund.Descricao, Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]), cbruto);
+                }
+                else
+                {
+                    decimal qtdcalen = Convert.ToDecimal(dw[0]["ConsumoReal"]);
+                    decimal qtfoft = Convert.ToDecimal(dw[0]["ConsumoBrutoEspec"]);
+                    qtdcalen = qtdcalen + (mpf.Quantidade * pcpd);
+                    dw[0]["ConsumoReal"] = qtdcalen;
+                    dw[0]["ConsumoRealEspec"] = decimal.Round((Convert.ToDecimal(dw[0]["ConsumoReal"]) / Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"])), 4);
+
+                    qtfoft = decimal.Round(mpf.FinosMatPrim * pcpd, 4) + Convert.ToDecimal(dw[0]["ConsumoBruto"]);
+                    dw[0]["ConsumoBruto"] = qtfoft;
+                    dw[0]["ConsumoBrutoEspec"] = decimal.Round(Convert.ToDecimal(dw[0]["ConsumoBruto"]) / Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]), 4);
+                }
+            }
+
+            // Treatment rows are keyed by the real furnace id and a "(*)"-prefixed description, so
+            // they never merge with the furnace-1 rows above. Quotes are doubled so the Select
+            // filter stays valid.
+            foreach (TratamentoCarga tcr in tc)
+            {
+                DataRow[] dwt = dt.Select("Forno = " + tcr.CargaTratada.ProducaoCarga.FornoProducao.AutoId + " and Descricao = '" + ("(*)" + tcr.MaterialTratamento.Descricao).Replace("'", "''") + "'");
+                DataRow dw = dwt.Length > 0 ? dwt[0] : null;
+                if (dw == null)
+                {
+                    nl = dt.NewRow();
+                    nl["Descricao"] = "(*)" + tcr.MaterialTratamento.Descricao;
+                    // Unlike other materials, treatment quantities are not multiplied by a charge
+                    // count.
+                    nl["ConsumoReal"] = tcr.QuantidadeTratamento;
+                    // The first treatment row stores the raw quantity as its per-unit value, not a
+                    // ratio to iron output.
+                    nl["ConsumoRealEspec"] = tcr.QuantidadeTratamento;
+                    nl["Forno"] = tcr.CargaTratada.ProducaoCarga.FornoProducao.AutoId;
+                    nl["CodForno"] = tcr.CargaTratada.ProducaoCarga.FornoProducao.Descricao;
+                    nl["Unidade"] = tcr.MaterialTratamento.UnidadeEstoque.Codigo;
+                    nl["ConsumoBruto"] = tcr.QuantidadeTratamento;
+                    nl["ConsumoBrutoEspec"] = tcr.QuantidadeTratamento;
+
+                    dt.Rows.Add(nl);
+                }
+                else
+                {
+                    decimal slecl = Convert.ToDecimal(dw[COLUNA_CONSUMOREAL]);
+                    decimal sledf = Convert.ToDecimal(dw["ConsumoBrutoEspec"]);
+                    slecl = slecl + tcr.QuantidadeTratamento;
+                    dw[COLUNA_CONSUMOREAL] = slecl;
+                    // On merge, the per-unit value divides the running total by the current
+                    // record's quantity, not by the period output. For example, 10 + 5 gives 15 /
+                    // 5 = 3. A zero quantity throws here.
+                    dw[COLUNA_CONSUMOREALESPEC] = decimal.Round((Convert.ToDecimal(dw[COLUNA_CONSUMOREAL]) / tcr.QuantidadeTratamento), 3);
+                    sledf = decimal.Round(tcr.QuantidadeTratamento, 4) + Convert.ToDecimal(dw["ConsumoBruto"]);
+                    dw["ConsumoBruto"] = sledf;
+                    dw["ConsumoBrutoEspec"] = decimal.Round((Convert.ToDecimal(dw["ConsumoBruto"]) / tcr.QuantidadeTratamento), 3);
+                }
+            }
+
+            // Table order matters to callers that read by position: the consumption table comes
+            // first, then "Gusa".
+            ds.Tables.Add(dt);
+            ds.Tables.Add(dtT);
+
+            return ds;
+        }
+    }
+}
