@@ -1,10 +1,8 @@
 using System;
 using Telos.Context;
-using Telos.Shared;
 using Telos.Server.Control;
 using Telos.Server.Persistence;
 using PelsaZa.SGE.Siderurgia.Entidade;
-using Telos.Server.EventHandlers;
 using PelsaZa.SGE.Entidade;
 
 namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv

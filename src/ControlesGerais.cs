@@ -3,8 +3,6 @@ using System.Collections;
 using Telos.Server.Control;
 using Telos.Server.Persistence;
 using Telos.Context;
-using Telos.Shared;
-using Telos.Server.Exception;
 using PelsaZa.SGE.Entidade;
 
 namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv

@@ -1,0 +1,9 @@
+namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
+{
+	/// <summary>Códigos das mensagens do pacote ControlesGerais.</summary>
+	public enum eException
+	{
+		QtdSolicitadaMaior = 1,
+		MensagemFormato = 2
+	}
+}

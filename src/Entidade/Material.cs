@@ -1,0 +1,11 @@
+using System;
+using Telos.Server.Persistence;
+
+namespace PelsaZa.SGE.Entidade
+{
+	/// <summary>Material de estoque.</summary>
+	public class Material : TelosPersistentObject
+	{
+		public Material(TelosPersistenceBroker pb) : base(pb) {}
+	}
+}
