@@ -9,18 +9,13 @@ using Telos.Server;
 using Telos.Server.Persistence;
 using Telos.Server.Control;
 using Telos.Server.Persistence.Sql;
-using Telos.Server.EventHandlers;
-using Telos.Server.Workflow;
 using Telos.Context;
 
 using PelsaZa.SGE;
 using PelsaZa.SGE.Entidade;
 using PelsaZa.SGE.Siderurgia.Entidade;
-using PelsaZa.SGE.Siderurgia.Producao.Entidade;
 using PelsaZa.SGE.Siderurgia.Laboratorio.Entidade;
 using PelsaZa.SGE.ControleSv;
-using PelsaZa.SGE.Suprimentos.ControleMateriais.Entidade;
-using PelsaZa.SGE.Suprimentos.ControleMateriais.ControleSv;
 using PelsaZa.SGE.Siderurgia.ControleSv;
 
 

@@ -7,5 +7,6 @@ namespace PelsaZa.SGE.Entidade
 	public class Almoxarifado : TelosPersistentObject
 	{
 		public Almoxarifado(TelosPersistenceBroker pb) : base(pb) {}
+
 	}
 }

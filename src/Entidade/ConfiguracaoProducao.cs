@@ -10,5 +10,17 @@ namespace PelsaZa.SGE.Entidade
 
 		public string EmpresaConfiguracao { get { return GetString("EmpresaConfiguracao"); } set { SetProperty("EmpresaConfiguracao", value); } }
 		public string ControleSaldoLote { get { return GetString("ControleSaldoLote"); } set { SetProperty("ControleSaldoLote", value); } }
+		public bool AnaliseReferencia { get { return GetBool("AnaliseReferencia"); } set { SetProperty("AnaliseReferencia", value); } }
+		public LoteProducao LotePadrao { get { return (LoteProducao)GetReference("LotePadrao", typeof(LoteProducao)); } set { SetProperty("LotePadrao", value); } }
+		public TipoDocumentoEstoque DocEntradaTransferencia { get { return (TipoDocumentoEstoque)GetReference("DocEntradaTransferencia", typeof(TipoDocumentoEstoque)); } set { SetProperty("DocEntradaTransferencia", value); } }
+		public TipoDocumentoEstoque DocSaidaTransferencia { get { return (TipoDocumentoEstoque)GetReference("DocSaidaTransferencia", typeof(TipoDocumentoEstoque)); } set { SetProperty("DocSaidaTransferencia", value); } }
+		public TipoDocumentoEstoque DocEntradaProdutoAcabado { get { return (TipoDocumentoEstoque)GetReference("DocEntradaProdutoAcabado", typeof(TipoDocumentoEstoque)); } set { SetProperty("DocEntradaProdutoAcabado", value); } }
+		public TipoDocumentoEstoque DocSaidaProdutoAcabado { get { return (TipoDocumentoEstoque)GetReference("DocSaidaProdutoAcabado", typeof(TipoDocumentoEstoque)); } set { SetProperty("DocSaidaProdutoAcabado", value); } }
+	}
+
+	/// <summary>Coleção: Parâmetros de produção da empresa.</summary>
+	public class ConfiguracoesProducao : TelosPersistentCollection<ConfiguracaoProducao>
+	{
+		public ConfiguracoesProducao(TelosPersistenceBroker pb) : base(pb) {}
 	}
 }

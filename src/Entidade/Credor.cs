@@ -7,5 +7,6 @@ namespace PelsaZa.SGE.Entidade
 	public class Credor : TelosPersistentObject
 	{
 		public Credor(TelosPersistenceBroker pb) : base(pb) {}
+
 	}
 }

@@ -8,18 +8,29 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public LoteProducao(TelosPersistenceBroker pb) : base(pb) {}
 
-		public decimal SaldodoLote { get { return GetDecimal("SaldodoLote"); } set { SetProperty("SaldodoLote", value); } }
-		public decimal PesoExpedido { get { return GetDecimal("PesoExpedido"); } set { SetProperty("PesoExpedido", value); } }
+		public Empresa EmpresaLote { get { return (Empresa)GetReference("EmpresaLote", typeof(Empresa)); } set { SetProperty("EmpresaLote", value); } }
 		public Material MaterialLote { get { return (Material)GetReference("MaterialLote", typeof(Material)); } set { SetProperty("MaterialLote", value); } }
 		public Almoxarifado AlmoxarifadoLote { get { return (Almoxarifado)GetReference("AlmoxarifadoLote", typeof(Almoxarifado)); } set { SetProperty("AlmoxarifadoLote", value); } }
+		public bool StatusLote { get { return GetBool("StatusLote"); } set { SetProperty("StatusLote", value); } }
+		public bool LotePA { get { return GetBool("LotePA"); } set { SetProperty("LotePA", value); } }
+		public DateTime DataAbertura { get { return GetDateTime("DataAbertura"); } set { SetProperty("DataAbertura", value); } }
+		public Responsavel ResponsavelAbertura { get { return (Responsavel)GetReference("ResponsavelAbertura", typeof(Responsavel)); } set { SetProperty("ResponsavelAbertura", value); } }
+		public decimal PesoLote { get { return GetDecimal("PesoLote"); } set { SetProperty("PesoLote", value); } }
+		public decimal PesoMaximo { get { return GetDecimal("PesoMaximo"); } set { SetProperty("PesoMaximo", value); } }
+		public decimal SaldodoLote { get { return GetDecimal("SaldodoLote"); } set { SetProperty("SaldodoLote", value); } }
+		public decimal PesoExpedido { get { return GetDecimal("PesoExpedido"); } set { SetProperty("PesoExpedido", value); } }
+		public decimal PesoTransferidoLotes { get { return GetDecimal("PesoTransferidoLotes"); } set { SetProperty("PesoTransferidoLotes", value); } }
+		public decimal QuantidadeTransportada { get { return GetDecimal("QuantidadeTransportada"); } set { SetProperty("QuantidadeTransportada", value); } }
 	}
 
-	/// <summary>Coleção de lotes de produção.</summary>
+	/// <summary>Coleção: Lote de produção.</summary>
 	public class LotesProducao : TelosPersistentCollection<LoteProducao>
 	{
 		public LotesProducao(TelosPersistenceBroker pb) : base(pb) {}
 
 		public void FilterByMaterialLote(object valor) { TelosFilterBy("MaterialLote", "=", valor); }
 		public void FilterByAlmoxarifadoLote(object valor) { TelosFilterBy("AlmoxarifadoLote", "=", valor); }
+		public void FilterByEmpresaLote(object valor) { TelosFilterBy("EmpresaLote", "=", valor); }
+		public void FilterBySaldodoLote(string operador, object valor) { TelosFilterBy("SaldodoLote", operador, valor); }
 	}
 }

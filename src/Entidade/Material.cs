@@ -7,5 +7,7 @@ namespace PelsaZa.SGE.Entidade
 	public class Material : TelosPersistentObject
 	{
 		public Material(TelosPersistenceBroker pb) : base(pb) {}
+
+		public GrupoMateriais Grupo { get { return (GrupoMateriais)GetReference("Grupo", typeof(GrupoMateriais)); } set { SetProperty("Grupo", value); } }
 	}
 }

@@ -15,7 +15,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 		public Material Produto { get { return (Material)GetReference("Produto", typeof(Material)); } set { SetProperty("Produto", value); } }
 	}
 
-	/// <summary>Coleção de tabelas de frete.</summary>
+	/// <summary>Coleção: Tabela de frete de um produto e fornecedor.</summary>
 	public class TabelasFretes : TelosPersistentCollection<TabelaFrete>
 	{
 		public TabelasFretes(TelosPersistenceBroker pb) : base(pb) {}

@@ -159,7 +159,12 @@ namespace Telos.Server.Persistence
 					parameters.Add(v);
 				}
 			}
-			return LoadQuery(string.Join(" AND ", conditions), parameters);
+			List<Dictionary<string, object>> rows = pb.Query("SELECT * FROM \"" + TableName + "\" WHERE " + string.Join(" AND ", conditions) + " LIMIT 1", parameters);
+			// Nothing found: the assigned values stay, so that CreateNew can insert them.
+			if (rows.Count == 0)
+				return false;
+			Fill(rows[0]);
+			return true;
 		}
 
 		public void Load(int autoId) { LoadWhere(AutoId_Name, autoId); }

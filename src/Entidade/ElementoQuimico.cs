@@ -1,0 +1,13 @@
+using System;
+using Telos.Server.Persistence;
+
+namespace PelsaZa.SGE.Siderurgia.Laboratorio.Entidade
+{
+	/// <summary>Elemento químico.</summary>
+	public class ElementoQuimico : TelosPersistentObject
+	{
+		public ElementoQuimico(TelosPersistenceBroker pb) : base(pb) {}
+
+		public string Codigo { get { return GetString("Codigo"); } set { SetProperty("Codigo", value); } }
+	}
+}

@@ -1,0 +1,27 @@
+using System;
+using Telos.Server.Persistence;
+using PelsaZa.SGE.Entidade;
+
+namespace PelsaZa.SGE.Siderurgia.Entidade
+{
+	/// <summary>Pesagem de uma corrida.</summary>
+	public class PesagemCorrida : TelosPersistentObject
+	{
+		public PesagemCorrida(TelosPersistenceBroker pb) : base(pb) {}
+
+		public Corrida CorridaPesagem { get { return (Corrida)GetReference("CorridaPesagem", typeof(Corrida)); } set { SetProperty("CorridaPesagem", value); } }
+		public LoteProducao LoteDestino { get { return (LoteProducao)GetReference("LoteDestino", typeof(LoteProducao)); } set { SetProperty("LoteDestino", value); } }
+		public decimal PesoBruto { get { return GetDecimal("PesoBruto"); } set { SetProperty("PesoBruto", value); } }
+		public decimal PesoLiquido { get { return GetDecimal("PesoLiquido"); } set { SetProperty("PesoLiquido", value); } }
+		public decimal TaraPesagem { get { return GetDecimal("TaraPesagem"); } set { SetProperty("TaraPesagem", value); } }
+	}
+
+	/// <summary>Coleção: Pesagem de uma corrida.</summary>
+	public class PesagensCorridas : TelosPersistentCollection<PesagemCorrida>
+	{
+		public PesagensCorridas(TelosPersistenceBroker pb) : base(pb) {}
+
+		public void FilterByCorridaPesagem(object valor) { TelosFilterBy("CorridaPesagem", "=", valor); }
+		public void FilterByTaraPesagem(string operador, object valor) { TelosFilterBy("TaraPesagem", operador, valor); }
+	}
+}
