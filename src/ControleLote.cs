@@ -14,6 +14,7 @@ using Telos.Context;
 using PelsaZa.SGE;
 using PelsaZa.SGE.Entidade;
 using PelsaZa.SGE.Siderurgia.Entidade;
+using PelsaZa.SGE.Siderurgia.Producao.Entidade;
 using PelsaZa.SGE.Siderurgia.Laboratorio.Entidade;
 using PelsaZa.SGE.ControleSv;
 using PelsaZa.SGE.Siderurgia.ControleSv;

@@ -7,6 +7,7 @@ using Telos.Server.Persistence;
 using Telos.Server.Control;
 using PelsaZa.SGE.Entidade;
 using PelsaZa.SGE.Siderurgia.Producao.Entidade;
+using PelsaZa.SGE.Siderurgia.Entidade;
 
 namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 {
@@ -28,6 +29,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 		private DataRow row = null;
 		private DataSet dset = new DataSet();
 		private DataTable tabela = new DataTable("ProducaoPLC");
+		private DateTime dataProducao;
 			
 		public ControlePLC(TelosPersistenceBroker pb) : base(pb)
 		{
@@ -55,6 +57,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 			Config.EmpresaConfiguracao = ((Hashtable)Thread.Session.CustomValue)["EmpresaCorrente"].ToString();
 			Config.Load();
+			dataProducao = dataStart;
 
 			// The first seven lines of each export are skipped; the element name is checked
 			// against the seventh line and values start on the eighth.
@@ -181,6 +184,57 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 		public void GerarProducaoSistema(DataSet dset)
 		{
-		}    
+			//	Uma Carga na produção do dia importado, com a remessa de cada linha na folha indicada
+			ProducoesGusa producoes = new ProducoesGusa(telosPb);
+			producoes.FilterByEmpresaProducao(((Hashtable)Thread.Session.CustomValue)["EmpresaCorrente"]);
+			producoes.FilterByDataProducao(dataProducao.Date);
+			producoes.LoadSet();
+			if (!producoes.HasObjects)
+				throw new Exception("Não existe Produção cadastrada para o dia " + dataProducao.ToString("dd/MM/yyyy") + "!");
+
+			Carga carga = new Carga(telosPb);
+			carga.CreateNew();
+			carga.ProducaoCarga = producoes.CurrentObject;
+			carga.CargaInicial = 1;
+			carga.CargaFinal = 1;
+			carga.Update();
+
+			foreach (DataRow linha in dset.Tables[tabela.TableName].Rows)
+			{
+				LoteProducao lote = new LoteProducao(telosPb);
+				lote.NumeroLote = linha[Campo_Lote].ToString();
+				lote.Load();
+				decimal valor = Convert.ToDecimal(linha[Campo_Valor]);
+				switch (linha[Campo_Carga].ToString())
+				{
+					case "C":
+						CargaCarvao carvao = new CargaCarvao(telosPb);
+						carvao.CreateNew();
+						carvao.CargaCargaCarvao = carga;
+						carvao.LoteCargaCarvao = lote;
+						carvao.Quantidade = valor;
+						carvao.Update();
+						break;
+					case "M":
+						CargaMinerio minerio = new CargaMinerio(telosPb);
+						minerio.CreateNew();
+						minerio.CargaCargaMinerio = carga;
+						minerio.LoteCargaMinerio = lote;
+						minerio.MaterialCargaMinerio = lote.MaterialLote;
+						minerio.QuantidadeCargaMinerio = valor;
+						minerio.Update();
+						break;
+					case "F":
+						CargaMateriaPrimaFundente fundente = new CargaMateriaPrimaFundente(telosPb);
+						fundente.CreateNew();
+						fundente.CargaMatFund = carga;
+						fundente.LoteCargaMatPrimFund = lote;
+						fundente.MaterialCargaMatPrimFund = lote.MaterialLote;
+						fundente.Quantidade = valor;
+						fundente.Update();
+						break;
+				}
+			}
+		}
 	}
 }

@@ -71,6 +71,35 @@ namespace PelsaZa.SGE.Siderurgia.ControleSv
 			Lancar(documento, tipo, quantidade, data, null, null, null, null);
 		}
 
+		/// <summary>
+		/// Lança o consumo do lote e material da produção, com o tipo informado, na data da produção.
+		/// </summary>
+		public void AtualizarMovimento(ProducaoGusa producao, int idLote, int idMaterial, int idTipo, decimal quantidade)
+		{
+			LoteProducao lote = new LoteProducao(telosPb);
+			lote.Load(idLote);
+			Material material = new Material(telosPb);
+			material.Load(idMaterial);
+			TipoDocumentoEstoque tipo = new TipoDocumentoEstoque(telosPb);
+			tipo.Load(idTipo);
+
+			DocumentoEstoqueProducao documento = new DocumentoEstoqueProducao(telosPb);
+			documento.CreateNew();
+			documento.AlmoxarifadoDocumento = lote.AlmoxarifadoLote;
+			documento.MaterialMovimento = material;
+			documento.LoteDocumento = lote;
+			documento.ProducaoDocumento = producao;
+			Lancar(documento, tipo, quantidade, producao.DataProducao, null, null, null, null);
+		}
+
+		/// <summary>Exclui os movimentos lançados para a produção.</summary>
+		public void ExcluirMovimentos(ProducaoGusa producao)
+		{
+			DocumentosEstoqueProducao documentos = new DocumentosEstoqueProducao(telosPb);
+			documentos.FilterByProducaoDocumento(producao);
+			Excluir(documentos);
+		}
+
 		/// <summary>Exclui o movimento do atendimento do lote.</summary>
 		public void ExcluirMovimento(AtendimentoLote atendimento)
 		{

@@ -16,6 +16,11 @@ namespace PelsaZa.SGE.Entidade
 		public TipoDocumentoEstoque DocSaidaTransferencia { get { return (TipoDocumentoEstoque)GetReference("DocSaidaTransferencia", typeof(TipoDocumentoEstoque)); } set { SetProperty("DocSaidaTransferencia", value); } }
 		public TipoDocumentoEstoque DocEntradaProdutoAcabado { get { return (TipoDocumentoEstoque)GetReference("DocEntradaProdutoAcabado", typeof(TipoDocumentoEstoque)); } set { SetProperty("DocEntradaProdutoAcabado", value); } }
 		public TipoDocumentoEstoque DocSaidaProdutoAcabado { get { return (TipoDocumentoEstoque)GetReference("DocSaidaProdutoAcabado", typeof(TipoDocumentoEstoque)); } set { SetProperty("DocSaidaProdutoAcabado", value); } }
+		public TipoDocumentoEstoque DocSaidaMateriaPrima { get { return (TipoDocumentoEstoque)GetReference("DocSaidaMateriaPrima", typeof(TipoDocumentoEstoque)); } set { SetProperty("DocSaidaMateriaPrima", value); } }
+		public TipoDocumentoEstoque DocSaidaMateriaPrimaFino { get { return (TipoDocumentoEstoque)GetReference("DocSaidaMateriaPrimaFino", typeof(TipoDocumentoEstoque)); } set { SetProperty("DocSaidaMateriaPrimaFino", value); } }
+		public Material CodigoCarvaoKilograma { get { return (Material)GetReference("CodigoCarvaoKilograma", typeof(Material)); } set { SetProperty("CodigoCarvaoKilograma", value); } }
+		public Material CodigoCarvaoMetroCubico { get { return (Material)GetReference("CodigoCarvaoMetroCubico", typeof(Material)); } set { SetProperty("CodigoCarvaoMetroCubico", value); } }
+		public string CaminhoArquivoPLC { get { return GetString("CaminhoArquivoPLC"); } set { SetProperty("CaminhoArquivoPLC", value); } }
 	}
 
 	/// <summary>Coleção: Parâmetros de produção da empresa.</summary>

@@ -20,6 +20,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 		public AtendimentoLote AtendimentoLoteDocumento { get { return (AtendimentoLote)GetReference("AtendimentoLoteDocumento", typeof(AtendimentoLote)); } set { SetProperty("AtendimentoLoteDocumento", value); } }
 		public AtendimentoCorrida AtendimentoCorridaDocumento { get { return (AtendimentoCorrida)GetReference("AtendimentoCorridaDocumento", typeof(AtendimentoCorrida)); } set { SetProperty("AtendimentoCorridaDocumento", value); } }
 		public MovimentoEstoque Movimento { get { return (MovimentoEstoque)GetReference("Movimento", typeof(MovimentoEstoque)); } set { SetProperty("Movimento", value); } }
+		public ProducaoGusa ProducaoDocumento { get { return (ProducaoGusa)GetReference("ProducaoDocumento", typeof(ProducaoGusa)); } set { SetProperty("ProducaoDocumento", value); } }
 	}
 
 	/// <summary>Coleção: Documento (movimento) de estoque da produção.</summary>
@@ -27,6 +28,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public DocumentosEstoqueProducao(TelosPersistenceBroker pb) : base(pb) {}
 
+		public void FilterByProducaoDocumento(object valor) { TelosFilterBy("ProducaoDocumento", "=", valor); }
 		public void FilterByCorridaLoteDocumento(object valor) { TelosFilterBy("CorridaLoteDocumento", "=", valor); }
 		public void FilterByAtendimentoLoteDocumento(object valor) { TelosFilterBy("AtendimentoLoteDocumento", "=", valor); }
 		public void FilterByAtendimentoCorridaDocumento(object valor) { TelosFilterBy("AtendimentoCorridaDocumento", "=", valor); }

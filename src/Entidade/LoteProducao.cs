@@ -8,6 +8,7 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public LoteProducao(TelosPersistenceBroker pb) : base(pb) {}
 
+		public string NumeroLote { get { return GetString("NumeroLote"); } set { SetProperty("NumeroLote", value); } }
 		public Empresa EmpresaLote { get { return (Empresa)GetReference("EmpresaLote", typeof(Empresa)); } set { SetProperty("EmpresaLote", value); } }
 		public Material MaterialLote { get { return (Material)GetReference("MaterialLote", typeof(Material)); } set { SetProperty("MaterialLote", value); } }
 		public Almoxarifado AlmoxarifadoLote { get { return (Almoxarifado)GetReference("AlmoxarifadoLote", typeof(Almoxarifado)); } set { SetProperty("AlmoxarifadoLote", value); } }

@@ -88,6 +88,7 @@ namespace Telos.Server.Persistence
 
 		public void SortByAutoId() { TelosSortBy(TelosPersistentObject.AutoId_Name, false); }
 		public void SortByAutoId(bool descending) { TelosSortBy(TelosPersistentObject.AutoId_Name, descending); }
+		public void SortByAutoId(bool descending, int position) { TelosSortBy(TelosPersistentObject.AutoId_Name, descending, position); }
 
 		public void TelosSelect(string field) { selects.Add(field); }
 

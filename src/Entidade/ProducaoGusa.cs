@@ -1,0 +1,27 @@
+using System;
+using Telos.Server.Persistence;
+using PelsaZa.SGE.Entidade;
+
+namespace PelsaZa.SGE.Siderurgia.Entidade
+{
+	/// <summary>Produção de gusa de um dia.</summary>
+	public class ProducaoGusa : TelosPersistentObject
+	{
+		public ProducaoGusa(TelosPersistenceBroker pb) : base(pb) {}
+
+		public Empresa EmpresaProducao { get { return (Empresa)GetReference("EmpresaProducao", typeof(Empresa)); } set { SetProperty("EmpresaProducao", value); } }
+		public DateTime DataProducao { get { return GetDateTime("DataProducao"); } set { SetProperty("DataProducao", value); } }
+		public bool Processado { get { return GetBool("Processado"); } set { SetProperty("Processado", value); } }
+	}
+
+	/// <summary>Coleção: Produção de gusa de um dia.</summary>
+	public class ProducoesGusa : TelosPersistentCollection<ProducaoGusa>
+	{
+		public ProducoesGusa(TelosPersistenceBroker pb) : base(pb) {}
+
+		public void FilterByDataProducao(object valor) { TelosFilterBy("DataProducao", "=", valor); }
+		public void FilterByDataProducao(string operador, object valor) { TelosFilterBy("DataProducao", operador, valor); }
+		public void FilterByEmpresaProducao(object valor) { TelosFilterBy("EmpresaProducao", "=", valor); }
+		public void SortByDataProducao() { TelosSortBy("DataProducao", false); }
+	}
+}
