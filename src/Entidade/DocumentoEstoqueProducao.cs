@@ -21,6 +21,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 		public AtendimentoCorrida AtendimentoCorridaDocumento { get { return (AtendimentoCorrida)GetReference("AtendimentoCorridaDocumento", typeof(AtendimentoCorrida)); } set { SetProperty("AtendimentoCorridaDocumento", value); } }
 		public MovimentoEstoque Movimento { get { return (MovimentoEstoque)GetReference("Movimento", typeof(MovimentoEstoque)); } set { SetProperty("Movimento", value); } }
 		public ProducaoGusa ProducaoDocumento { get { return (ProducaoGusa)GetReference("ProducaoDocumento", typeof(ProducaoGusa)); } set { SetProperty("ProducaoDocumento", value); } }
+		public TicketMP TicketMPDocumento { get { return (TicketMP)GetReference("TicketMPDocumento", typeof(TicketMP)); } set { SetProperty("TicketMPDocumento", value); } }
 	}
 
 	/// <summary>Coleção: Documento (movimento) de estoque da produção.</summary>
@@ -29,6 +30,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 		public DocumentosEstoqueProducao(TelosPersistenceBroker pb) : base(pb) {}
 
 		public void FilterByProducaoDocumento(object valor) { TelosFilterBy("ProducaoDocumento", "=", valor); }
+		public void FilterByTicketMPDocumento(object valor) { TelosFilterBy("TicketMPDocumento", "=", valor); }
 		public void FilterByCorridaLoteDocumento(object valor) { TelosFilterBy("CorridaLoteDocumento", "=", valor); }
 		public void FilterByAtendimentoLoteDocumento(object valor) { TelosFilterBy("AtendimentoLoteDocumento", "=", valor); }
 		public void FilterByAtendimentoCorridaDocumento(object valor) { TelosFilterBy("AtendimentoCorridaDocumento", "=", valor); }
