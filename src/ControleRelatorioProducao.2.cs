@@ -2,13 +2,10 @@ using System;
 using System.Data;
 using Telos.Context;
 using Telos.Server;
-using Telos.Server.Args;
 using Telos.Server.Control;
 using Telos.Server.Persistence;
-using Telos.Server.Persistence.Req;
 using PelsaZa.SGE.Entidade;
 using PelsaZa.SGE.Siderurgia.Entidade;
-using Telos.Server.EventHandlers;
 using System.Collections;
 
 namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv

@@ -3,9 +3,6 @@ using System.Data;
 
 using Telos.Server;
 using Telos.Server.Control;
-using Telos.Server.Events;
-using Telos.Server.Exceptions;
-using Telos.Server.EventHandlers;
 using Telos.Server.Persistence;
 
 using PelsaZa.SGE.Entidade;

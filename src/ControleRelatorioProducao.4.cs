@@ -3,26 +3,17 @@ using System.Collections;
 using System.Data;
 using PelsaZa.SGE.ControleSv;
 using PelsaZa.SGE.Entidade;
-using PelsaZa.SGE.PreserverVersoes.GruposServidor;
 using PelsaZa.SGE.Siderurgia.Entidade;
 using Telos.Context;
 using Telos.Server.Control;
-using Telos.Server.EventHandlers;
-using Telos.Server.OQL;
 
 namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 {
-    public class ControleRelatorioProducao : TelosControlSv
+    public partial class ControleRelatorioProducao : TelosControlSv
 	{
 		#region Constantes
 
-		public const string TABELA_RESULT = "Result";
-		public const string COLUNA_CONSUMOREAL = "ConsumoReal";
-		public const string COLUNA_CONSUMOREALESPEC = "ConsumoRealEspec";
-        public const string COLUNA_TARA = "Tara";
 		
-		public const string COLUNA_PLACA = "Placa";
-        public const string COLUNA_MOTORISTA = "Motorista";
 
 
 		#endregion

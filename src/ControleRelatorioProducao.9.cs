@@ -4,12 +4,9 @@ using System.Collections;
 using Telos.Server;
 using PelsaZa.SGE.Siderurgia.Entidade;
 using PelsaZa.SGE.Entidade;
-using PelsaZa.SGE.Siderurgia.Relatorio;
 using PelsaZa.OfficeManager.ControleGn;
 using PelsaZa.SGE.Siderurgia.Producao.Entidade;
 using PelsaZa.OfficeManager.Entidade;
-using PelsaZa.SGE.Laboratorio.Entidade;
-using PelsaZa.Suprimentos.Entidade;
 
 namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 {

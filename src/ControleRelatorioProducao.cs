@@ -1,10 +1,6 @@
 using System;
 using Telos.Server;
 using Telos.Server.Control;
-using Telos.Server.EventHandlers;
-using Telos.Exceptions;
-using Telos.Utils;
-using Telos.Security;
 using Telos.Server.Persistence;
 using Telos.Context;
 
@@ -324,7 +320,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 {
                     // The rows already exist from an earlier production of this furnace, so this
                     // production's amounts are added to the stored values.
-                    linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = decimal.Round(Convert.ToDecimal(linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) + consumoRealKilograma, 4);
+                    linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = decimal.Round(Convert.ToDecimal(linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) + consumoRealMetroCubico, 4);
 					if (cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal != 0)
 					{
 						linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round(Convert.ToDecimal(linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC])

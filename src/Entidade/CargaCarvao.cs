@@ -10,6 +10,10 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 		public CargaCarvao(TelosPersistenceBroker pb) : base(pb) {}
 		public const string CargaCargaCarvao_Name = "CargaCargaCarvao";
 
+		public decimal UmidadeCarvao { get { return GetDecimal("UmidadeCarvao"); } set { SetProperty("UmidadeCarvao", value); } }
+		public decimal Volateis { get { return GetDecimal("Volateis"); } set { SetProperty("Volateis", value); } }
+		public decimal PercentualCinza { get { return GetDecimal("PercentualCinza"); } set { SetProperty("PercentualCinza", value); } }
+		public decimal CarbonoFixo { get { return GetDecimal("CarbonoFixo"); } set { SetProperty("CarbonoFixo", value); } }
 		public Carga CargaCargaCarvao { get { return (Carga)GetReference("CargaCargaCarvao", typeof(Carga)); } set { SetProperty("CargaCargaCarvao", value); } }
 		public LoteProducao LoteCargaCarvao { get { return (LoteProducao)GetReference("LoteCargaCarvao", typeof(LoteProducao)); } set { SetProperty("LoteCargaCarvao", value); } }
 		public decimal Quantidade { get { return GetDecimal("Quantidade"); } set { SetProperty("Quantidade", value); } }

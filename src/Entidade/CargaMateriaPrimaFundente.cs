@@ -22,6 +22,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public CargasMateriasPrimasFundentes(TelosPersistenceBroker pb) : base(pb) {}
 
+		public void FilterByMaterialCargaMatPrimFund(object valor) { TelosFilterBy("MaterialCargaMatPrimFund", "=", valor); }
 		public void FilterByCargaMatFund(object valor) { TelosFilterBy("CargaMatFund", "=", valor); }
 		public void SortByLoteCargaMatPrimFund(bool decrescente, int posicao) { TelosSortBy("LoteCargaMatPrimFund", decrescente, posicao); }
 		public void SortByMaterialCargaMatPrimFund(bool decrescente, int posicao) { TelosSortBy("MaterialCargaMatPrimFund", decrescente, posicao); }

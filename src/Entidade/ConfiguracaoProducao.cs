@@ -8,6 +8,8 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public ConfiguracaoProducao(TelosPersistenceBroker pb) : base(pb) {}
 
+		public bool PesagemFinos { get { return GetBool("PesagemFinos"); } set { SetProperty("PesagemFinos", value); } }
+		public decimal TeorCarbonoCarvao { get { return GetDecimal("TeorCarbonoCarvao"); } set { SetProperty("TeorCarbonoCarvao", value); } }
 		public string EmpresaConfiguracao { get { return GetString("EmpresaConfiguracao"); } set { SetProperty("EmpresaConfiguracao", value); } }
 		public string ControleSaldoLote { get { return GetString("ControleSaldoLote"); } set { SetProperty("ControleSaldoLote", value); } }
 		public bool AnaliseReferencia { get { return GetBool("AnaliseReferencia"); } set { SetProperty("AnaliseReferencia", value); } }
@@ -27,5 +29,7 @@ namespace PelsaZa.SGE.Entidade
 	public class ConfiguracoesProducao : TelosPersistentCollection<ConfiguracaoProducao>
 	{
 		public ConfiguracoesProducao(TelosPersistenceBroker pb) : base(pb) {}
+
+		public void FilterByEmpresaConfiguracao(object valor) { TelosFilterBy("EmpresaConfiguracao", "=", valor); }
 	}
 }

@@ -10,4 +10,12 @@ namespace PelsaZa.SGE.Siderurgia.Laboratorio.Entidade
 
 		public string Codigo { get { return GetString("Codigo"); } set { SetProperty("Codigo", value); } }
 	}
+
+	/// <summary>Coleção: Elemento químico.</summary>
+	public class ElementosQuimicos : TelosPersistentCollection<ElementoQuimico>
+	{
+		public ElementosQuimicos(TelosPersistenceBroker pb) : base(pb) {}
+
+		public void FilterByCodigo(object valor) { TelosFilterBy("Codigo", "=", valor); }
+	}
 }

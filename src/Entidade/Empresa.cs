@@ -1,5 +1,6 @@
 using System;
 using Telos.Server.Persistence;
+using PelsaZa.OfficeManager.Entidade;
 
 namespace PelsaZa.SGE.Entidade
 {
@@ -9,6 +10,8 @@ namespace PelsaZa.SGE.Entidade
 		public Empresa(TelosPersistenceBroker pb) : base(pb) {}
 		protected override string KeyName { get { return "Codigo"; } }
 
+		public Pessoa Pessoa { get { return (Pessoa)GetReference("Pessoa", typeof(Pessoa)); } set { SetProperty("Pessoa", value); } }
+		public Imagem Logotipo { get { return (Imagem)GetReference("Logotipo", typeof(Imagem)); } set { SetProperty("Logotipo", value); } }
 		public string Codigo { get { return GetString("Codigo"); } set { SetProperty("Codigo", value); } }
 	}
 }

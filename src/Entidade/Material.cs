@@ -20,6 +20,7 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public Materiais(TelosPersistenceBroker pb) : base(pb) {}
 
+		public void FilterByDescricao(object valor) { TelosFilterBy("Descricao", "=", valor); }
 		public void FilterByGrupo(object valor) { TelosFilterBy("Grupo", "=", valor); }
 	}
 }

@@ -9,6 +9,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public PesagemFinos(TelosPersistenceBroker pb) : base(pb) {}
 
+		public decimal QuantidadeM3 { get { return GetDecimal("QuantidadeM3"); } set { SetProperty("QuantidadeM3", value); } }
 		public ProducaoGusa ProducaoPesagem { get { return (ProducaoGusa)GetReference("ProducaoPesagem", typeof(ProducaoGusa)); } set { SetProperty("ProducaoPesagem", value); } }
 		public LoteProducao LotePesagem { get { return (LoteProducao)GetReference("LotePesagem", typeof(LoteProducao)); } set { SetProperty("LotePesagem", value); } }
 		public Material MaterialPesagem { get { return (Material)GetReference("MaterialPesagem", typeof(Material)); } set { SetProperty("MaterialPesagem", value); } }
@@ -21,6 +22,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public PesagensFinos(TelosPersistenceBroker pb) : base(pb) {}
 
+		public void FilterByMaterialPesagem(object valor) { TelosFilterBy("MaterialPesagem", "=", valor); }
 		public void FilterByProducaoPesagem(object valor) { TelosFilterBy("ProducaoPesagem", "=", valor); }
 	}
 }

@@ -9,6 +9,9 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public ProducaoGusa(TelosPersistenceBroker pb) : base(pb) {}
 
+		public Forno FornoProducao { get { return (Forno)GetReference("FornoProducao", typeof(Forno)); } set { SetProperty("FornoProducao", value); } }
+		public decimal ProducaoTotal { get { return GetDecimal("ProducaoTotal"); } set { SetProperty("ProducaoTotal", value); } }
+		public decimal SucataGerada { get { return GetDecimal("SucataGerada"); } set { SetProperty("SucataGerada", value); } }
 		public Empresa EmpresaProducao { get { return (Empresa)GetReference("EmpresaProducao", typeof(Empresa)); } set { SetProperty("EmpresaProducao", value); } }
 		public DateTime DataProducao { get { return GetDateTime("DataProducao"); } set { SetProperty("DataProducao", value); } }
 		public bool Processado { get { return GetBool("Processado"); } set { SetProperty("Processado", value); } }
@@ -19,9 +22,12 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public ProducoesGusa(TelosPersistenceBroker pb) : base(pb) {}
 
+		public void FilterByFornoProducao(object valor) { TelosFilterBy("FornoProducao", "=", valor); }
+		public void FilterByProcessado(object valor) { TelosFilterBy("Processado", "=", valor); }
 		public void FilterByDataProducao(object valor) { TelosFilterBy("DataProducao", "=", valor); }
 		public void FilterByDataProducao(string operador, object valor) { TelosFilterBy("DataProducao", operador, valor); }
 		public void FilterByEmpresaProducao(object valor) { TelosFilterBy("EmpresaProducao", "=", valor); }
+		public void SortByFornoProducao() { TelosSortBy("FornoProducao", false); }
 		public void SortByDataProducao() { TelosSortBy("DataProducao", false); }
 	}
 }

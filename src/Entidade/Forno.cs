@@ -1,0 +1,19 @@
+using System;
+using Telos.Server.Persistence;
+
+namespace PelsaZa.SGE.Entidade
+{
+	/// <summary>Alto-forno da empresa.</summary>
+	public class Forno : TelosPersistentObject
+	{
+		public Forno(TelosPersistenceBroker pb) : base(pb) {}
+
+		public string Descricao { get { return GetString("Descricao"); } set { SetProperty("Descricao", value); } }
+	}
+
+	/// <summary>Coleção: Alto-forno da empresa.</summary>
+	public class Fornos : TelosPersistentCollection<Forno>
+	{
+		public Fornos(TelosPersistenceBroker pb) : base(pb) {}
+	}
+}

@@ -1,0 +1,191 @@
+using System;
+using System.Data;
+using System.IO;
+using PelsaZa.OfficeManager.Entidade;
+using PelsaZa.SGE.Entidade;
+using PelsaZa.SGE.Siderurgia.Entidade;
+using PelsaZa.SGE.Siderurgia.Producao.ControleSv;
+using PelsaZa.SGE.Siderurgia.Producao.Entidade;
+using Telos.Context;
+using Xunit;
+
+namespace Producao.Tests
+{
+	public class RelatorioProducaoParte1Tests : IDisposable
+	{
+		private readonly Banco banco = new Banco();
+		private readonly ControleRelatorioProducao controle;
+		private readonly Forno af1, af2;
+		private readonly ConfiguracaoProducao config;
+		private readonly Material carvaoKg, minerio, calcario;
+		private readonly PesagemCorrida pesagem;
+
+		public RelatorioProducaoParte1Tests()
+		{
+			controle = new ControleRelatorioProducao(banco.Pb);
+			Pessoa pessoa = banco.Novo<Pessoa>(p => { p.Nome = "Siderúrgica Teste"; p.CNP = "12345678000195"; p.InscrEstadual = "001.234"; });
+			Empresa empresa = banco.Novo<Empresa>(e => { e.Codigo = Banco.Empresa; e.Pessoa = pessoa; e.Logotipo = banco.Novo<Imagem>(i => i.DadosImagem = "AQID"); });
+			banco.Novo<Telefone>(t => { t.PessoaTelefone = pessoa; t.DDD = 31; t.Numero = 32221111; });
+			af1 = banco.Novo<Forno>(f => f.Descricao = "AF-1");
+			af2 = banco.Novo<Forno>(f => f.Descricao = "AF-2");
+			Unidade kg = banco.Novo<Unidade>(u => u.Codigo = "KG"), t = banco.Novo<Unidade>(u => u.Codigo = "T");
+			carvaoKg = banco.Novo<Material>(m => { m.Descricao = "Carvão (kg)"; m.UnidadeEstoque = kg; });
+			Material carvaoM3 = banco.Novo<Material>(m => m.Descricao = "Carvão (m3)");
+			minerio = banco.Novo<Material>(m => { m.Descricao = "Minério Fino"; m.UnidadeEstoque = t; });
+			calcario = banco.Novo<Material>(m => { m.Descricao = "Calcário"; m.UnidadeEstoque = t; });
+			Material quartzo = banco.Novo<Material>(m => { m.Descricao = "Quartzo"; m.UnidadeEstoque = kg; });
+			config = banco.Novo<ConfiguracaoProducao>(c => { c.EmpresaConfiguracao = Banco.Empresa; c.CodigoCarvaoKilograma = carvaoKg; c.CodigoCarvaoMetroCubico = carvaoM3; });
+
+			ProducaoGusa p1 = Producao(af1, 1, 100m), p2 = Producao(af1, 2, 120m), p3 = Producao(af2, 1, 80m);
+			Carga c1 = Carga(p1, 1, 2), c2 = Carga(p2, 1, 1), c3 = Carga(p3, 1, 1);
+			Carvao(c1, 1000m, 1100m, 4m, 4.4m);
+			Carvao(c2, 1000m, 1050m, 4m, 4.2m);
+			Carvao(c3, 500m, 500m, 2m, 2m);
+			banco.Novo<CargaMinerio>(m => { m.CargaCargaMinerio = c1; m.MaterialCargaMinerio = minerio; m.QuantidadeCargaMinerio = 2000m; m.FinoMinerio = 2100m; });
+			banco.Novo<CargaMinerio>(m => { m.CargaCargaMinerio = c3; m.MaterialCargaMinerio = minerio; m.QuantidadeCargaMinerio = 1000m; m.FinoMinerio = 1000m; });
+			banco.Novo<CargaMateriaPrimaFundente>(f => { f.CargaMatFund = c1; f.MaterialCargaMatPrimFund = calcario; f.Quantidade = 100m; f.FinosMatPrim = 110m; });
+			banco.Novo<TratamentoCarga>(x => { x.CargaTratada = c1; x.MaterialTratamento = quartzo; x.QuantidadeTratamento = 10m; });
+			banco.Novo<PesagemFinos>(f => { f.ProducaoPesagem = p1; f.MaterialPesagem = carvaoKg; f.QuantidadeFinos = 300m; f.QuantidadeM3 = 1.2m; });
+
+			Reforma reforma = banco.Novo<Reforma>();
+			Corrida corrida1 = banco.Novo<Corrida>(c => { c.FornoCorrida = af1; c.NumeroControle = "101"; c.DataCorrida = new DateTime(2026, 12, 1); c.ReformaCorrida = reforma; c.TotalPesoLiquido = 38m; });
+			Corrida corrida2 = banco.Novo<Corrida>(c => { c.FornoCorrida = af2; c.NumeroControle = "201"; c.DataCorrida = new DateTime(2026, 12, 1); c.ReformaCorrida = reforma; c.TotalPesoLiquido = 15m; });
+			Veiculo veiculo = banco.Novo<Veiculo>(v => { v.Placa = "ABC1234"; v.Cidade = banco.Novo<Cidade>(c => c.Nome = "Sete Lagoas"); });
+			Motorista motorista = banco.Novo<Motorista>(m => m.PessoaMotorista = banco.Novo<Pessoa>(p => p.Nome = "João"));
+			Recipiente panela = banco.Novo<Recipiente>(r => r.DescricaoRecipiente = "Panela 1");
+			Balanceiro balanceiro = banco.Novo<Balanceiro>(b => b.Codigo = "BAL01");
+			Func<Corrida, int, decimal, PesagemCorrida> pesar = (c, n, liquido) => banco.Novo<PesagemCorrida>(p =>
+			{
+				p.CorridaPesagem = c; p.NumeroPesagem = n; p.DataPesagem = new DateTime(2026, 12, 1, 8, 10, 0); p.HoraPesagem = "08:10";
+				p.PesoBruto = 12000m + liquido; p.TaraPesagem = 12000m; p.PesoLiquido = liquido; p.PesagemAuto = true;
+				p.VeiculoPesagem = veiculo; p.MotoristaPesagem = motorista; p.RecipientePesagem = panela; p.BalanceiroPesagem = balanceiro;
+			});
+			pesagem = pesar(corrida1, 1, 20000m);
+			pesar(corrida1, 2, 18000m);
+			pesar(corrida2, 1, 15000m);
+		}
+
+		public void Dispose() { banco.Dispose(); }
+
+		private ProducaoGusa Producao(Forno forno, int dia, decimal total)
+		{
+			return banco.Novo<ProducaoGusa>(p => { p.EmpresaProducao = banco.Ler<Empresa>(1); p.FornoProducao = forno; p.DataProducao = new DateTime(2026, 12, dia); p.ProducaoTotal = total; });
+		}
+
+		private Carga Carga(ProducaoGusa producao, int inicial, int final)
+		{
+			return banco.Novo<Carga>(c => { c.ProducaoCarga = producao; c.CargaInicial = inicial; c.CargaFinal = final; });
+		}
+
+		private void Carvao(Carga carga, decimal kg, decimal kgBruto, decimal m3, decimal m3Bruto)
+		{
+			banco.Novo<CargaCarvao>(c => { c.CargaCargaCarvao = carga; c.Quantidade = kg; c.FinoCarvao = kgBruto; c.QuantidadeMetro = m3; c.FinoM3 = m3Bruto; });
+		}
+
+		private static DataRow Linha(DataSet ds, int forno, string descricao)
+		{
+			return ds.Tables["Result"].Rows.Find(new object[] { forno.ToString(), descricao });
+		}
+
+		private static decimal Valor(DataRow linha, string coluna) { return Convert.ToDecimal(linha[coluna]); }
+
+		[Fact]
+		public void RelatorioProducaoGusa_ConsumoPorFornoEItem()
+		{
+			DataSet ds = controle.RelatorioProducaoGusa(new DateTime(2026, 12, 1), DateTime.MinValue, 0);
+			// Furnace 1: 2 loads of 1000 kg (gross 1100) plus 1 load of 1000 kg (gross 1050).
+			DataRow kg = Linha(ds, af1.AutoId, "Carvão (kg)");
+			Assert.Equal(3000m, Valor(kg, "ConsumoReal"));
+			Assert.Equal(3250m, Valor(kg, "ConsumoBruto"));
+			Assert.Equal(12m, Valor(Linha(ds, af1.AutoId, "Carvão (m3)"), "ConsumoReal"));
+			Assert.Equal(4000m, Valor(Linha(ds, af1.AutoId, "Minério Fino"), "ConsumoReal"));
+			Assert.Equal(10m, Valor(Linha(ds, af1.AutoId, "(*)Quartzo"), "ConsumoReal"));
+			Assert.Equal(1000m, Valor(Linha(ds, af2.AutoId, "Minério Fino"), "ConsumoReal"));
+			Assert.Equal(220m, Valor(ds.Tables["Gusa"].Rows.Find(af1.AutoId.ToString()), "TotalPeriodo"));
+
+			// One furnace and a closed period.
+			DataSet so2 = controle.RelatorioProducaoGusa(new DateTime(2026, 12, 1), new DateTime(2026, 12, 1), af2.AutoId);
+			Assert.Equal(3, so2.Tables["Result"].Rows.Count);
+
+			// With weighed fines on, they enter the gross consumption only.
+			config.PesagemFinos = true;
+			config.Update();
+			DataRow comFinos = Linha(controle.RelatorioProducaoGusa(new DateTime(2026, 12, 1), new DateTime(2026, 12, 1), af1.AutoId), af1.AutoId, "Carvão (kg)");
+			Assert.Equal(2000m, Valor(comFinos, "ConsumoReal"));
+			Assert.Equal(2500m, Valor(comFinos, "ConsumoBruto"));
+		}
+
+		[Fact]
+		public void RelatorioProducaoGusa_SemFornoSomaComoForno1()
+		{
+			DataSet ds = controle.RelatorioProducaoGusa(new DateTime(2026, 12, 1), DateTime.MinValue);
+			Assert.Equal(300m, Valor(ds.Tables["Gusa"].Rows[0], "TotalPeriodo"));
+			Assert.Equal("1", ds.Tables["Gusa"].Rows[0]["Forno"]);
+			Assert.Equal(5000m, Valor(ds.Tables["Result"].Select("Descricao = 'Minério Fino'")[0], "ConsumoReal"));
+		}
+
+		[Fact]
+		public void RelatorioProducaoGusa_Sintetico_AgrupaMinerioEFundentes()
+		{
+			DataSet ds = controle.RelatorioProducaoGusa_Sintetico(new DateTime(2026, 12, 1), DateTime.MinValue, 0);
+			Assert.Equal(4000m, Valor(Linha(ds, af1.AutoId, "Minério"), "ConsumoReal"));
+			Assert.Equal(200m, Valor(Linha(ds, af1.AutoId, "Matéria Prima e Fundentes"), "ConsumoReal"));
+			Assert.Null(Linha(ds, af1.AutoId, "Calcário"));
+			Assert.Equal(2, ds.Tables["Gusa"].Rows.Count);
+		}
+
+		[Fact]
+		public void RelatorioProducaoGusa_SinteticoSemForno_UmaLinhaPorItem()
+		{
+			DataSet ds = controle.RelatorioProducaoGusa_Sintetico(new DateTime(2026, 12, 1), DateTime.MinValue);
+			Assert.Equal(5000m, Valor(ds.Tables["Result"].Select("Descricao = 'Minério'")[0], "ConsumoReal"));
+			Assert.Equal(300m, Valor(ds.Tables["Gusa"].Rows[0], "TotalPeriodo"));
+		}
+
+		[Fact]
+		public void RelatorioCorrida_UmaLinhaPorPesagem()
+		{
+			DataSet ds = controle.RelatorioCorrida(new DateTime(2026, 12, 1), DateTime.MinValue, 0);
+			Assert.Equal(3, ds.Tables["Result"].Rows.Count);
+			Assert.Equal(new byte[] { 1, 2, 3 }, ds.Tables["Logotipo"].Rows[0][0]);
+			DataTable so1 = controle.RelatorioCorrida(new DateTime(2026, 12, 1), new DateTime(2026, 12, 31), af1.AutoId).Tables["Result"];
+			Assert.Equal(2, so1.Rows.Count);
+			Assert.Equal("18000", so1.Rows[1]["PesoLiquido"].ToString());
+		}
+
+		[Fact]
+		public void GerarTicketPesagemCorrida_DadosDaPesagemEIdDesconhecido()
+		{
+			DataRow ticket = controle.GerarTicketPesagemCorrida(pesagem.AutoId).Tables["Result"].Rows[0];
+			Assert.Equal("12.345.678/0001-95", ticket["CNPJ"]);
+			Assert.Equal("(31) 32221111", ticket["Telefone"]);
+			Assert.Equal("AF-1 - Nro(Controle):101", ticket["Corrida"]);
+			Assert.Equal("Sete Lagoas", ticket["Cidade"]);
+			Assert.Equal("Automática", ticket["TipoPesagemENTRADA"]);
+			Assert.Equal("teste - Teste", ticket["ResponsavelImpressao"]);
+			DataTable vazio = controle.GerarTicketPesagemCorrida(99).Tables["Result"];
+			Assert.Equal(1, vazio.Rows.Count);
+			Assert.Equal(DBNull.Value, vazio.Rows[0]["CNPJ"]);
+		}
+
+		[Fact]
+		public void GerarTicketModoTexto_DuasViasComLinhaDeCorte()
+		{
+			string pasta = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+			Directory.CreateDirectory(pasta);
+			TelosThreadContext.Current.Session.Application.FullOnlineRptExpPath = pasta;
+			try
+			{
+				Assert.Equal("Tickettestes.html".Replace("testes", "teste"), controle.GerarTicketModoTexto(pesagem.AutoId, false));
+				string uma = File.ReadAllText(pasta + "Ticketteste.html");
+				Assert.Contains("AF-1 - Nro(Controle):101", uma);
+				Assert.DoesNotContain("CORTE AQUI", uma);
+				controle.GerarTicketModoTexto(pesagem.AutoId, true);
+				string duas = File.ReadAllText(pasta + "Ticketteste.html");
+				Assert.Contains("CORTE AQUI", duas);
+				Assert.Equal(2, duas.Split("TICKET DE CORRIDA").Length - 1);
+			}
+			finally { Directory.Delete(pasta, true); }
+		}
+	}
+}
