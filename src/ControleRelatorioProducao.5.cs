@@ -2,11 +2,9 @@ using System;
 using System.Data;
 using Telos.Server.Control;
 using Telos.Server.Persistence;
-using Telos.Utilities;
 using PelsaZa.SGE.Siderurgia.Producao.Entidade;
 using PelsaZa.SGE.Entidade;
 using System.Collections;
-using Telos.Server.Outputs;
 
 namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 {
@@ -17,13 +15,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
     /// <summary>
     /// Controla o acesso a partir do objeto Stub e delega a cada objeto que o controle é responsável.
     /// </summary>
-    public class ControleRelatorioProducao : TelosControlSv
+    public partial class ControleRelatorioProducao : TelosControlSv
     {
         #region Constantes
-        public const string TABELA_RESULT = "Result";
-        public const string COLUNA_DATA = "Data";
-        public const string COLUNA_HORA = "Hora";
-        private const string ID = "Id";
 
         #endregion
 

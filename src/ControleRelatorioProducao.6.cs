@@ -1,13 +1,8 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
 using System.Collections;
 
-using Telos.Framework;
-using Telos.Geral;
-using Telos.Geral.Seguranca;
 using Telos.Server.Control;
-using Telos.Server.EventHandlers;
 using Telos.Server.Persistence;
 using Telos.Server.Persistence.Sql;
 

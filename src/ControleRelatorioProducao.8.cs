@@ -2,16 +2,12 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Threading;
-using Telos.Security;
-using Telos.Security.Entidade;
 using Telos.Server.Control;
 using PelsaZa.SGE.Entidade;
 using PelsaZa.SGE.Siderurgia.Entidade;
 using PelsaZa.SGE.ControleSv;
 using PelsaZa.SGE.Siderurgia.Laboratorio.Entidade;
 using PelsaZa.SGE.Siderurgia.Producao.Entidade;
-using PelsaZa.SGE.Financ.Entidade;
-using Telos.CAD.Entidade;
 
 namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 {

@@ -19,5 +19,6 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 		public Cargas(TelosPersistenceBroker pb) : base(pb) {}
 
 		public void FilterByProducaoCarga(object valor) { TelosFilterBy("ProducaoCarga", "=", valor); }
+		public void SortByCargaFinal(bool decrescente) { TelosSortBy("CargaFinal", decrescente); }
 	}
 }

@@ -9,6 +9,7 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public Corrida(TelosPersistenceBroker pb) : base(pb) {}
 
+		public TratamentoGusa TratamentoCorrida { get { return (TratamentoGusa)GetReference("TratamentoCorrida", typeof(TratamentoGusa)); } set { SetProperty("TratamentoCorrida", value); } }
 		public Forno FornoCorrida { get { return (Forno)GetReference("FornoCorrida", typeof(Forno)); } set { SetProperty("FornoCorrida", value); } }
 		public decimal TemperaturaGusa { get { return GetDecimal("TemperaturaGusa"); } set { SetProperty("TemperaturaGusa", value); } }
 		public string NumeroControle { get { return GetString("NumeroControle"); } set { SetProperty("NumeroControle", value); } }
@@ -32,5 +33,6 @@ namespace PelsaZa.SGE.Entidade
 		public void FilterByDataCorrida(string operador, object valor) { TelosFilterBy("DataCorrida", operador, valor); }
 		public void FilterByEmpresaCorrida(object valor) { TelosFilterBy("EmpresaCorrida", "=", valor); }
 		public void FilterBySaldoALancar(string operador, object valor) { TelosFilterBy("SaldoALancar", operador, valor); }
+		public void SortByNumeroControle() { TelosSortBy("NumeroControle", false); }
 	}
 }

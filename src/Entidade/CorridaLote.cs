@@ -8,6 +8,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	public class CorridaLote : TelosPersistentObject
 	{
 		public CorridaLote(TelosPersistenceBroker pb) : base(pb) {}
+		public const string CorridaCorridaLote_Name = "CorridaCorridaLote";
 
 		public Corrida CorridaCorridaLote { get { return (Corrida)GetReference("CorridaCorridaLote", typeof(Corrida)); } set { SetProperty("CorridaCorridaLote", value); } }
 		public LoteProducao LoteCorridaLote { get { return (LoteProducao)GetReference("LoteCorridaLote", typeof(LoteProducao)); } set { SetProperty("LoteCorridaLote", value); } }

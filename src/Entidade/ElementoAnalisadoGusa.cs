@@ -10,6 +10,7 @@ namespace PelsaZa.SGE.Siderurgia.Laboratorio.Entidade
 		public const string Valor_Name = "Valor";
 		public const string Elemento_Name = "Elemento";
 
+		public MetodoAvaliacao Metodo { get { return (MetodoAvaliacao)GetReference("Metodo", typeof(MetodoAvaliacao)); } set { SetProperty("Metodo", value); } }
 		public AnaliseQuimica AnaliseElemento { get { return (AnaliseQuimica)GetReference("AnaliseElemento", typeof(AnaliseQuimica)); } set { SetProperty("AnaliseElemento", value); } }
 		public ElementoQuimico Elemento { get { return (ElementoQuimico)GetReference("Elemento", typeof(ElementoQuimico)); } set { SetProperty("Elemento", value); } }
 		public decimal Valor { get { return GetDecimal("Valor"); } set { SetProperty("Valor", value); } }

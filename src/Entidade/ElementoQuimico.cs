@@ -8,6 +8,7 @@ namespace PelsaZa.SGE.Siderurgia.Laboratorio.Entidade
 	{
 		public ElementoQuimico(TelosPersistenceBroker pb) : base(pb) {}
 
+		public string Descricao { get { return GetString("Descricao"); } set { SetProperty("Descricao", value); } }
 		public string Codigo { get { return GetString("Codigo"); } set { SetProperty("Codigo", value); } }
 	}
 

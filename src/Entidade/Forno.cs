@@ -8,6 +8,7 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public Forno(TelosPersistenceBroker pb) : base(pb) {}
 
+		public Empresa EmpresaForno { get { return (Empresa)GetReference("EmpresaForno", typeof(Empresa)); } set { SetProperty("EmpresaForno", value); } }
 		public string Descricao { get { return GetString("Descricao"); } set { SetProperty("Descricao", value); } }
 	}
 
@@ -15,5 +16,8 @@ namespace PelsaZa.SGE.Entidade
 	public class Fornos : TelosPersistentCollection<Forno>
 	{
 		public Fornos(TelosPersistenceBroker pb) : base(pb) {}
+
+		public void FilterByEmpresaForno(object valor) { TelosFilterBy("EmpresaForno", "=", valor); }
+		public void SortByDescricao() { TelosSortBy("Descricao", false); }
 	}
 }

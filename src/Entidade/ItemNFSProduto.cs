@@ -1,5 +1,6 @@
 using System;
 using Telos.Server.Persistence;
+using PelsaZa.SGE.Siderurgia.Entidade;
 
 namespace PelsaZa.SGE.Entidade
 {
@@ -9,6 +10,8 @@ namespace PelsaZa.SGE.Entidade
 		public ItemNFSProduto(TelosPersistenceBroker pb) : base(pb) {}
 
 		public NotaFiscalSaida NFSItem { get { return (NotaFiscalSaida)GetReference("NFSItem", typeof(NotaFiscalSaida)); } set { SetProperty("NFSItem", value); } }
+		public AtendimentosCorrida AtendimentoDoItemCorrida { get { return GetChildren<AtendimentosCorrida>("ItemNFSAtendido"); } }
+		public AtendimentosLote AtendimentosDoItemLote { get { return GetChildren<AtendimentosLote>("ItemNFSAtendido"); } }
 	}
 
 	/// <summary>Coleção: Item de produto de uma nota fiscal de saída.</summary>

@@ -1,5 +1,6 @@
 using System;
 using Telos.Server.Persistence;
+using PelsaZa.SGE.Siderurgia.Entidade;
 
 namespace PelsaZa.SGE.Entidade
 {
@@ -8,6 +9,8 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public LoteProducao(TelosPersistenceBroker pb) : base(pb) {}
 
+		public DateTime DataPrevisaoInicioTransporte { get { return GetDateTime("DataPrevisaoInicioTransporte"); } set { SetProperty("DataPrevisaoInicioTransporte", value); } }
+		public DateTime DataPrevisaoFimTransporte { get { return GetDateTime("DataPrevisaoFimTransporte"); } set { SetProperty("DataPrevisaoFimTransporte", value); } }
 		public string NumeroLote { get { return GetString("NumeroLote"); } set { SetProperty("NumeroLote", value); } }
 		public Empresa EmpresaLote { get { return (Empresa)GetReference("EmpresaLote", typeof(Empresa)); } set { SetProperty("EmpresaLote", value); } }
 		public Material MaterialLote { get { return (Material)GetReference("MaterialLote", typeof(Material)); } set { SetProperty("MaterialLote", value); } }
@@ -22,6 +25,7 @@ namespace PelsaZa.SGE.Entidade
 		public decimal PesoExpedido { get { return GetDecimal("PesoExpedido"); } set { SetProperty("PesoExpedido", value); } }
 		public decimal PesoTransferidoLotes { get { return GetDecimal("PesoTransferidoLotes"); } set { SetProperty("PesoTransferidoLotes", value); } }
 		public decimal QuantidadeTransportada { get { return GetDecimal("QuantidadeTransportada"); } set { SetProperty("QuantidadeTransportada", value); } }
+		public FaixasLote FaixaMediaLote { get { return GetChildren<FaixasLote>("LoteFaixa"); } }
 	}
 
 	/// <summary>Coleção: Lote de produção.</summary>

@@ -30,7 +30,10 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public PesagensCorridas(TelosPersistenceBroker pb) : base(pb) {}
 
+		public void FilterByDataPesagem(object valor) { TelosFilterBy("DataPesagem", "=", valor); }
 		public void FilterByCorridaPesagem(object valor) { TelosFilterBy("CorridaPesagem", "=", valor); }
 		public void FilterByTaraPesagem(string operador, object valor) { TelosFilterBy("TaraPesagem", operador, valor); }
+		public void SortByDataPesagem() { TelosSortBy("DataPesagem", false); }
+		public void SortByHoraPesagem() { TelosSortBy("HoraPesagem", false); }
 	}
 }

@@ -9,6 +9,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public ProducaoGusa(TelosPersistenceBroker pb) : base(pb) {}
 
+		public string HorasParadas { get { return GetString("HorasParadas"); } set { SetProperty("HorasParadas", value); } }
 		public Forno FornoProducao { get { return (Forno)GetReference("FornoProducao", typeof(Forno)); } set { SetProperty("FornoProducao", value); } }
 		public decimal ProducaoTotal { get { return GetDecimal("ProducaoTotal"); } set { SetProperty("ProducaoTotal", value); } }
 		public decimal SucataGerada { get { return GetDecimal("SucataGerada"); } set { SetProperty("SucataGerada", value); } }
@@ -22,6 +23,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public ProducoesGusa(TelosPersistenceBroker pb) : base(pb) {}
 
+		public void FilterByProducaoTotal(string operador, object valor) { TelosFilterBy("ProducaoTotal", operador, valor); }
 		public void FilterByFornoProducao(object valor) { TelosFilterBy("FornoProducao", "=", valor); }
 		public void FilterByProcessado(object valor) { TelosFilterBy("Processado", "=", valor); }
 		public void FilterByDataProducao(object valor) { TelosFilterBy("DataProducao", "=", valor); }

@@ -8,6 +8,7 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public Recipiente(TelosPersistenceBroker pb) : base(pb) {}
 
+		public string CodigoRecipiente { get { return GetString("CodigoRecipiente"); } set { SetProperty("CodigoRecipiente", value); } }
 		public string DescricaoRecipiente { get { return GetString("DescricaoRecipiente"); } set { SetProperty("DescricaoRecipiente", value); } }
 	}
 }

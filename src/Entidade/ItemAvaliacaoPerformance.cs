@@ -1,0 +1,19 @@
+using System;
+using Telos.Server.Persistence;
+
+namespace PelsaZa.SGE.Siderurgia.Producao.Entidade
+{
+	/// <summary>Item avaliado nas performances.</summary>
+	public class ItemAvaliacaoPerformance : TelosPersistentObject
+	{
+		public ItemAvaliacaoPerformance(TelosPersistenceBroker pb) : base(pb) {}
+
+		public string Descricao { get { return GetString("Descricao"); } set { SetProperty("Descricao", value); } }
+	}
+
+	/// <summary>Coleção: Item avaliado nas performances.</summary>
+	public class ItensAvaliacaoPerformance : TelosPersistentCollection<ItemAvaliacaoPerformance>
+	{
+		public ItensAvaliacaoPerformance(TelosPersistenceBroker pb) : base(pb) {}
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+using Telos.Server.Persistence;
+
+namespace PelsaZa.SGE.Siderurgia.Producao.Entidade
+{
+	/// <summary>Tipo de ocorrência.</summary>
+	public class TipoOcorrencia : TelosPersistentObject
+	{
+		public TipoOcorrencia(TelosPersistenceBroker pb) : base(pb) {}
+
+	}
+}
