@@ -100,6 +100,62 @@ namespace PelsaZa.SGE.Siderurgia.ControleSv
 			Excluir(documentos);
 		}
 
+		/// <summary>Saldo do lote no fim do dia.</summary>
+		public decimal RecuperarSaldo(LoteProducao lote, DateTime data)
+		{
+			DocumentosEstoqueProducao documentos = new DocumentosEstoqueProducao(telosPb);
+			documentos.FilterByLoteDocumento(lote);
+			return Somar(documentos, null, DateTime.MinValue, data);
+		}
+
+		/// <summary>Saldo do almoxarifado e material no fim do dia.</summary>
+		public decimal RecuperarSaldo(Almoxarifado almoxarifado, Material material, DateTime data)
+		{
+			DocumentosEstoqueProducao documentos = new DocumentosEstoqueProducao(telosPb);
+			documentos.FilterByAlmoxarifadoDocumento(almoxarifado);
+			documentos.FilterByMaterialMovimento(material);
+			return Somar(documentos, null, DateTime.MinValue, data);
+		}
+
+		/// <summary>Entradas ("E") ou saídas ("S") do lote no período, os dois dias inclusive.</summary>
+		public decimal RecuperarTotal(LoteProducao lote, string natureza, DateTime inicio, DateTime fim)
+		{
+			DocumentosEstoqueProducao documentos = new DocumentosEstoqueProducao(telosPb);
+			documentos.FilterByLoteDocumento(lote);
+			return Somar(documentos, natureza, inicio, fim);
+		}
+
+		/// <summary>Entradas ("E") ou saídas ("S") do almoxarifado e material no período, os dois dias inclusive.</summary>
+		public decimal RecuperarTotal(Almoxarifado almoxarifado, Material material, string natureza, DateTime inicio, DateTime fim)
+		{
+			DocumentosEstoqueProducao documentos = new DocumentosEstoqueProducao(telosPb);
+			documentos.FilterByAlmoxarifadoDocumento(almoxarifado);
+			documentos.FilterByMaterialMovimento(material);
+			return Somar(documentos, natureza, inicio, fim);
+		}
+
+		/// <summary>
+		/// Soma as quantidades dos documentos do período: só os da natureza informada, ou, sem
+		/// natureza, entradas menos saídas.
+		/// </summary>
+		private decimal Somar(DocumentosEstoqueProducao documentos, string natureza, DateTime inicio, DateTime fim)
+		{
+			if (inicio != DateTime.MinValue)
+				documentos.FilterByData(">=", inicio.Date);
+			documentos.FilterByData("<", fim.Date.AddDays(1));
+			documentos.LoadSet();
+			decimal total = 0;
+			foreach (DocumentoEstoqueProducao documento in documentos)
+			{
+				string naturezaDocumento = documento.Tipo == null ? "E" : documento.Tipo.Natureza;
+				if (natureza == null)
+					total += naturezaDocumento == "S" ? -documento.Quantidade : documento.Quantidade;
+				else if (naturezaDocumento == natureza)
+					total += documento.Quantidade;
+			}
+			return total;
+		}
+
 		/// <summary>Exclui o movimento do atendimento do lote.</summary>
 		public void ExcluirMovimento(AtendimentoLote atendimento)
 		{

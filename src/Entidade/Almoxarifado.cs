@@ -8,5 +8,12 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public Almoxarifado(TelosPersistenceBroker pb) : base(pb) {}
 
+		public string Codigo { get { return GetString("Codigo"); } set { SetProperty("Codigo", value); } }
+	}
+
+	/// <summary>Coleção: Almoxarifado da empresa.</summary>
+	public class Almoxarifados : TelosPersistentCollection<Almoxarifado>
+	{
+		public Almoxarifados(TelosPersistenceBroker pb) : base(pb) {}
 	}
 }

@@ -8,6 +8,7 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public ConfiguracaoProducao(TelosPersistenceBroker pb) : base(pb) {}
 
+		public GrupoMateriais GrupoMaterialPadrao { get { return (GrupoMateriais)GetReference("GrupoMaterialPadrao", typeof(GrupoMateriais)); } set { SetProperty("GrupoMaterialPadrao", value); } }
 		public bool PesagemFinos { get { return GetBool("PesagemFinos"); } set { SetProperty("PesagemFinos", value); } }
 		public decimal TeorCarbonoCarvao { get { return GetDecimal("TeorCarbonoCarvao"); } set { SetProperty("TeorCarbonoCarvao", value); } }
 		public string EmpresaConfiguracao { get { return GetString("EmpresaConfiguracao"); } set { SetProperty("EmpresaConfiguracao", value); } }

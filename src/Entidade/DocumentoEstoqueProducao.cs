@@ -29,6 +29,9 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public DocumentosEstoqueProducao(TelosPersistenceBroker pb) : base(pb) {}
 
+		public void FilterByFiltroEmpresa(object valor) { TelosFilterBy("FiltroEmpresa", "=", valor); }
+		public void FilterByLoteDocumento(object valor) { TelosFilterBy("LoteDocumento", "=", valor); }
+		public void FilterByData(string operador, object valor) { TelosFilterBy("Data", operador, valor); }
 		public void FilterByProducaoDocumento(object valor) { TelosFilterBy("ProducaoDocumento", "=", valor); }
 		public void FilterByTicketMPDocumento(object valor) { TelosFilterBy("TicketMPDocumento", "=", valor); }
 		public void FilterByCorridaLoteDocumento(object valor) { TelosFilterBy("CorridaLoteDocumento", "=", valor); }
@@ -38,5 +41,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 		public void FilterByAlmoxarifadoDocumento(object valor) { TelosFilterBy("AlmoxarifadoDocumento", "=", valor); }
 		public void FilterByMaterialMovimento(object valor) { TelosFilterBy("MaterialMovimento", "=", valor); }
 		public void SortByData() { TelosSortBy("Data", false); }
+		public void SelectAlmoxarifadoDocumento() { TelosSelect("AlmoxarifadoDocumento"); }
+		public void SelectMaterialMovimento() { TelosSelect("MaterialMovimento"); }
 	}
 }

@@ -8,6 +8,7 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public Forno(TelosPersistenceBroker pb) : base(pb) {}
 
+		public decimal ConsumoAr { get { return GetDecimal("ConsumoAr"); } set { SetProperty("ConsumoAr", value); } }
 		public Empresa EmpresaForno { get { return (Empresa)GetReference("EmpresaForno", typeof(Empresa)); } set { SetProperty("EmpresaForno", value); } }
 		public string Descricao { get { return GetString("Descricao"); } set { SetProperty("Descricao", value); } }
 	}

@@ -8,6 +8,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.Entidade
 	{
 		public ItemAvaliacaoPerformance(TelosPersistenceBroker pb) : base(pb) {}
 
+		public string CodigoItemAvaliacao { get { return GetString("CodigoItemAvaliacao"); } set { SetProperty("CodigoItemAvaliacao", value); } }
 		public string Descricao { get { return GetString("Descricao"); } set { SetProperty("Descricao", value); } }
 	}
 

@@ -8,6 +8,7 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public Material(TelosPersistenceBroker pb) : base(pb) {}
 
+		public string Abreviatura { get { return GetString("Abreviatura"); } set { SetProperty("Abreviatura", value); } }
 		public string Descricao { get { return GetString("Descricao"); } set { SetProperty("Descricao", value); } }
 		public GrupoMateriais Grupo { get { return (GrupoMateriais)GetReference("Grupo", typeof(GrupoMateriais)); } set { SetProperty("Grupo", value); } }
 		public Unidade UnidadeCompra { get { return (Unidade)GetReference("UnidadeCompra", typeof(Unidade)); } set { SetProperty("UnidadeCompra", value); } }

@@ -9,6 +9,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.Entidade
 	{
 		public MaterialRelevanteEstoqueProducao(TelosPersistenceBroker pb) : base(pb) {}
 
+		public Material MaterialRelevante { get { return (Material)GetReference("MaterialRelevante", typeof(Material)); } set { SetProperty("MaterialRelevante", value); } }
 		public Empresa EmpresaMaterialRelevante { get { return (Empresa)GetReference("EmpresaMaterialRelevante", typeof(Empresa)); } set { SetProperty("EmpresaMaterialRelevante", value); } }
 	}
 

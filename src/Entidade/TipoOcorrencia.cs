@@ -8,5 +8,6 @@ namespace PelsaZa.SGE.Siderurgia.Producao.Entidade
 	{
 		public TipoOcorrencia(TelosPersistenceBroker pb) : base(pb) {}
 
+		public string DescricaoTipoOcorrencia { get { return GetString("DescricaoTipoOcorrencia"); } set { SetProperty("DescricaoTipoOcorrencia", value); } }
 	}
 }

@@ -189,7 +189,9 @@ namespace Telos.Server.Persistence
 			else
 				list.AddRange(selects.Select(s => SelectText(alias, s)));
 			list.AddRange(q.Selects);
-			string sql = "SELECT " + string.Join(", ", list) + " FROM \"" + Table + "\" " + alias + " " + string.Join(" ", q.Joins);
+			// Selected columns with no aggregate or grouping list each combination once.
+			bool distinct = selects.Count > 0 && groupBy == null && selects.All(s => s.IndexOf('(') < 0);
+			string sql = "SELECT " + (distinct ? "DISTINCT " : "") + string.Join(", ", list) + " FROM \"" + Table + "\" " + alias + " " + string.Join(" ", q.Joins);
 			if (where != "")
 				sql += " WHERE " + where;
 			if (groupBy != null)
