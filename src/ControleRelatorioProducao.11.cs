@@ -3,7 +3,6 @@ using Telos.Server.Control;
 using Telos.Server.Persistence;
 using System.Data;
 using Telos.Server;
-using Telos.Server.EventHandlers;
 using PelsaZa.SGE.Entidade;
 using PelsaZa.SGE.ControleSv;
 using PelsaZa.SGE.Siderurgia.Entidade;

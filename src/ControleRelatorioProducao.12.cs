@@ -1,18 +1,13 @@
 using System;
 using System.Data;
 
-using PelsaZa.ControleCSharp.Lib;
 using PelsaZa.SGE.ControleSv;
 using PelsaZa.SGE.Entidade;
 using PelsaZa.SGE.Siderurgia.ControleSv;
 using PelsaZa.SGE.Siderurgia.Entidade;
-using PelsaZa.SGE.Siderurgia.Producao.ControleSg;
 using PelsaZa.SGE.Siderurgia.Producao.Entidade;
 using Telos.Server.Control;
 using Telos.Server.Persistence;
-using Telos.SGBD;
-using Telos.Server.EventHandlers;
-using Telos.Server.User;
 using DateTime = System.DateTime;
 
 namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
@@ -20,7 +15,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
     /// <summary>
     /// Server-side control that builds production report DataSets for the current company.
     /// </summary>
-    public class ControleRelatorioProducao : TelosControlSv
+    public partial class ControleRelatorioProducao : TelosControlSv
     {
 
         #region [ Tabelas de Resultado ]
@@ -29,9 +24,6 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
         /// Both reports name their result table "Result", so each DataSet holds one table under
         /// that name.
         /// </summary>
-        public const string TABELA_RESULT = "Result";
-        public const string COLUNA_DATA = "Data";
-        public const string COLUNA_CORRIDA = "Corrida";
       
 
         #endregion

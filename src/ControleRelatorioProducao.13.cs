@@ -1,54 +1,29 @@
 using System;
 using System.Data;
-using System.Windows.Forms;
 
-using Telos.Logging;
-using Telos.Server.Logging;
-using Telos.Server.Context;
 using Telos.Server.Control;
 using Telos.Server.Persistence;
-using Telos.Database;
 
-using PelsaZa.SGE.Control;
-using PelsaZa.SGE.Control.Orcamento;
-using PelsaZa.SGE.Siderurgia.Control;
-using PelsaZa.SGE.Laboratorio.Control;
 
 using PelsaZa.SGE.Entidade;
 using PelsaZa.SGE.Siderurgia.Entidade;
-using PelsaZa.SGE.Laboratorio.Entidade;
-using PelsaZa.SGE.Control.Orcamento.Entidade;
 
 using PelsaZa.SGE.ControleSv;
 
 using PelsaZa.SGE.Siderurgia.Producao.Entidade;
-using Database.Database.Command;
-using Database.Database.PersistenceCommand;
-using PelsaZa.SGE.Siderurgia.Entidade.Gerenciadores;
-using PelsaZa.SGE.Entidade.Gerenciadores;
-using PelsaZa.SGE.OfficeManagerGn.Control;
-using Database.Database;
-using PelsaZa.SGE.SuprimentosSv;
 
 namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 {
     /// <summary>
     /// Classe com as regras que implementam o caso de uso Relatórios-Produção
     /// </summary>
-    public class ControleRelatorioProducao : TelosControlSv
+    public partial class ControleRelatorioProducao : TelosControlSv
     {
         /// <summary>
         /// Nome da Tabela de Resultados
         /// </summary>
-        public const string TABELA_RESULT = "Result";
 
-        private const string IDALMOXARIFADOORIGEM = "IdAlmoxarifadoOrigem";
-        private const string ALMOXARIFADOORIGEM = "AlmoxarifadoOrigem";
 
-        private const string ALMOXARIFADO = "Almoxarifado";
-        private const string IDALMOXARIFADO = "IdAlmoxarifado";
-        private const string IDPRODUTO = "IdProduto";
-        private const string QUANTIDADE = "Quantidade";
 
         /// <summary>
         /// Método que gera o Boletim Mensal da Produção

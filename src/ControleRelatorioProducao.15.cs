@@ -161,7 +161,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             return mreep;
         }
 
-        private DataTable ObterLogotipo(PelsaZa.SGE.Entidade.Empresa empresa)
+        private static DataTable ObterLogotipo(PelsaZa.SGE.Entidade.Empresa empresa)
         {
             // The column is typed as a byte array. When the company has no logo the cell stays
             // DBNull, but a row is always present.

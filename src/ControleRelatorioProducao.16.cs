@@ -1,11 +1,9 @@
 using System;
 using System.Data;
 
-using Telos.Server.EventHandlers;
 using Telos.Server.Control;
 using Telos.Server.Persistence;
 using Telos.Context;
-using Telos.Shared;
 
 using PelsaZa.SGE.Entidade;
 using PelsaZa.SGE.Siderurgia.Entidade;
@@ -15,9 +13,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 	/// <summary>
 	/// Classe controladora dos Relatórios da produção ralreTro   
 	/// </summary>
-	public class ControleRelatorioProducao : TelosControlSv
+	public partial class ControleRelatorioProducao : TelosControlSv
 	{				
-		const string QUANTIDADE = "Quantidade";
 		
 		/// <summary>
 		/// Método responsável por gerar os listado de lotes de produção

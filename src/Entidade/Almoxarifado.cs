@@ -8,6 +8,7 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public Almoxarifado(TelosPersistenceBroker pb) : base(pb) {}
 
+		public string Descricao { get { return GetString("Descricao"); } set { SetProperty("Descricao", value); } }
 		public string Codigo { get { return GetString("Codigo"); } set { SetProperty("Codigo", value); } }
 	}
 
@@ -15,5 +16,8 @@ namespace PelsaZa.SGE.Entidade
 	public class Almoxarifados : TelosPersistentCollection<Almoxarifado>
 	{
 		public Almoxarifados(TelosPersistenceBroker pb) : base(pb) {}
+
+		public void SortByCodigo() { TelosSortBy("Codigo", false); }
+		public void SortByDescricao() { TelosSortBy("Descricao", false); }
 	}
 }

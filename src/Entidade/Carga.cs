@@ -8,6 +8,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public Carga(TelosPersistenceBroker pb) : base(pb) {}
 
+		public decimal QuantidadeMinerio { get { return GetDecimal("QuantidadeMinerio"); } set { SetProperty("QuantidadeMinerio", value); } }
 		public ProducaoGusa ProducaoCarga { get { return (ProducaoGusa)GetReference("ProducaoCarga", typeof(ProducaoGusa)); } set { SetProperty("ProducaoCarga", value); } }
 		public int CargaInicial { get { return GetInt("CargaInicial"); } set { SetProperty("CargaInicial", value); } }
 		public int CargaFinal { get { return GetInt("CargaFinal"); } set { SetProperty("CargaFinal", value); } }

@@ -8,6 +8,7 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public ConfiguracaoProducao(TelosPersistenceBroker pb) : base(pb) {}
 
+		public Almoxarifado AlmoxarifadoPadrao { get { return (Almoxarifado)GetReference("AlmoxarifadoPadrao", typeof(Almoxarifado)); } set { SetProperty("AlmoxarifadoPadrao", value); } }
 		public GrupoMateriais GrupoMaterialPadrao { get { return (GrupoMateriais)GetReference("GrupoMaterialPadrao", typeof(GrupoMateriais)); } set { SetProperty("GrupoMaterialPadrao", value); } }
 		public bool PesagemFinos { get { return GetBool("PesagemFinos"); } set { SetProperty("PesagemFinos", value); } }
 		public decimal TeorCarbonoCarvao { get { return GetDecimal("TeorCarbonoCarvao"); } set { SetProperty("TeorCarbonoCarvao", value); } }

@@ -41,6 +41,8 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 		public void FilterByAlmoxarifadoDocumento(object valor) { TelosFilterBy("AlmoxarifadoDocumento", "=", valor); }
 		public void FilterByMaterialMovimento(object valor) { TelosFilterBy("MaterialMovimento", "=", valor); }
 		public void SortByData() { TelosSortBy("Data", false); }
+		public void SortByData(bool decrescente) { TelosSortBy("Data", decrescente); }
+		public void SortByTelosUpDt(bool decrescente) { TelosSortBy("TelosUpDt", decrescente); }
 		public void SelectAlmoxarifadoDocumento() { TelosSelect("AlmoxarifadoDocumento"); }
 		public void SelectMaterialMovimento() { TelosSelect("MaterialMovimento"); }
 	}

@@ -18,5 +18,6 @@ namespace PelsaZa.SGE.Siderurgia.Laboratorio.Entidade
 		public ElementosQuimicos(TelosPersistenceBroker pb) : base(pb) {}
 
 		public void FilterByCodigo(object valor) { TelosFilterBy("Codigo", "=", valor); }
+		public void FilterByCodigo(string operador, object valor) { TelosFilterBy("Codigo", operador, valor); }
 	}
 }

@@ -16,5 +16,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.Entidade
 	public class ItensAvaliacaoPerformance : TelosPersistentCollection<ItemAvaliacaoPerformance>
 	{
 		public ItensAvaliacaoPerformance(TelosPersistenceBroker pb) : base(pb) {}
+
+		public void FilterByCodigoItemAvaliacao(string operador, object valor) { TelosFilterBy("CodigoItemAvaliacao", operador, valor); }
 	}
 }

@@ -9,6 +9,8 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public LoteProducao(TelosPersistenceBroker pb) : base(pb) {}
 
+		public DateTime DataFechamento { get { return GetDateTime("DataFechamento"); } set { SetProperty("DataFechamento", value); } }
+		public Responsavel ResponsavelFechamento { get { return (Responsavel)GetReference("ResponsavelFechamento", typeof(Responsavel)); } set { SetProperty("ResponsavelFechamento", value); } }
 		public DateTime DataPrevisaoInicioTransporte { get { return GetDateTime("DataPrevisaoInicioTransporte"); } set { SetProperty("DataPrevisaoInicioTransporte", value); } }
 		public DateTime DataPrevisaoFimTransporte { get { return GetDateTime("DataPrevisaoFimTransporte"); } set { SetProperty("DataPrevisaoFimTransporte", value); } }
 		public string NumeroLote { get { return GetString("NumeroLote"); } set { SetProperty("NumeroLote", value); } }
@@ -33,9 +35,23 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public LotesProducao(TelosPersistenceBroker pb) : base(pb) {}
 
+		public class LotesProducaoEnumerator : Enumerator
+		{
+			public LotesProducaoEnumerator(LotesProducao c) : base(c) {}
+		}
+
+		public new LotesProducaoEnumerator GetEnumerator() { return new LotesProducaoEnumerator(this); }
+
+		public void FilterByLotePA(object valor) { TelosFilterBy("LotePA", "=", valor); }
+		public void FilterByLotePA(string operador, object valor) { TelosFilterBy("LotePA", operador, valor); }
+		public void FilterByDataFechamento(short conector, string textoConector, short abre, string operador, object valor, short fecha) { TelosFilterBy(conector, textoConector, abre, "DataFechamento", operador, valor, fecha); }
+		public void FilterByResponsavelFechamento(string operador, object valor) { TelosFilterBy("ResponsavelFechamento", operador, valor); }
+		public void FilterByNumeroLote(object valor) { TelosFilterBy("NumeroLote", "=", valor); }
 		public void FilterByMaterialLote(object valor) { TelosFilterBy("MaterialLote", "=", valor); }
 		public void FilterByAlmoxarifadoLote(object valor) { TelosFilterBy("AlmoxarifadoLote", "=", valor); }
 		public void FilterByEmpresaLote(object valor) { TelosFilterBy("EmpresaLote", "=", valor); }
 		public void FilterBySaldodoLote(string operador, object valor) { TelosFilterBy("SaldodoLote", operador, valor); }
+		public void SortByNumeroLote() { TelosSortBy("NumeroLote", false); }
+		public void SortByDataPrevisaoInicioTransporte() { TelosSortBy("DataPrevisaoInicioTransporte", false); }
 	}
 }

@@ -9,6 +9,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.Entidade
 	{
 		public ObservacaoForno(TelosPersistenceBroker pb) : base(pb) {}
 
+		public Usuario UsuarioObs { get { return (Usuario)GetReference("UsuarioObs", typeof(Usuario)); } set { SetProperty("UsuarioObs", value); } }
 		public Forno FornoObs { get { return (Forno)GetReference("FornoObs", typeof(Forno)); } set { SetProperty("FornoObs", value); } }
 		public DateTime DataLancamento { get { return GetDateTime("DataLancamento"); } set { SetProperty("DataLancamento", value); } }
 		public string Observacao { get { return GetString("Observacao"); } set { SetProperty("Observacao", value); } }
@@ -21,5 +22,6 @@ namespace PelsaZa.SGE.Siderurgia.Producao.Entidade
 
 		public void FilterByFornoObs(object valor) { TelosFilterBy("FornoObs", "=", valor); }
 		public void FilterByDataLancamento(object valor) { TelosFilterBy("DataLancamento", "=", valor); }
+		public void FilterByDataLancamento(string operador, object valor) { TelosFilterBy("DataLancamento", operador, valor); }
 	}
 }

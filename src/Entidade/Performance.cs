@@ -22,6 +22,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.Entidade
 
 		public void FilterByEmpresaPerformance(object valor) { TelosFilterBy("EmpresaPerformance", "=", valor); }
 		public void FilterByFornoPerformance(object valor) { TelosFilterBy("FornoPerformance", "=", valor); }
+		public void FilterByDataLancamento(object valor) { TelosFilterBy("DataLancamento", "=", valor); }
 		public void FilterByDataLancamento(string operador, object valor) { TelosFilterBy("DataLancamento", operador, valor); }
 	}
 }

@@ -9,6 +9,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public PesagemCorrida(TelosPersistenceBroker pb) : base(pb) {}
 
+		public Empresa EmpresaPesagemCorrida { get { return (Empresa)GetReference("EmpresaPesagemCorrida", typeof(Empresa)); } set { SetProperty("EmpresaPesagemCorrida", value); } }
 		public int NumeroPesagem { get { return GetInt("NumeroPesagem"); } set { SetProperty("NumeroPesagem", value); } }
 		public DateTime DataPesagem { get { return GetDateTime("DataPesagem"); } set { SetProperty("DataPesagem", value); } }
 		public string HoraPesagem { get { return GetString("HoraPesagem"); } set { SetProperty("HoraPesagem", value); } }
@@ -30,6 +31,7 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public PesagensCorridas(TelosPersistenceBroker pb) : base(pb) {}
 
+		public void FilterByEmpresaPesagemCorrida(object valor) { TelosFilterBy("EmpresaPesagemCorrida", "=", valor); }
 		public void FilterByDataPesagem(object valor) { TelosFilterBy("DataPesagem", "=", valor); }
 		public void FilterByCorridaPesagem(object valor) { TelosFilterBy("CorridaPesagem", "=", valor); }
 		public void FilterByTaraPesagem(string operador, object valor) { TelosFilterBy("TaraPesagem", operador, valor); }

@@ -9,6 +9,9 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public ProducaoGusa(TelosPersistenceBroker pb) : base(pb) {}
 
+		public decimal RitmoForno { get { return GetDecimal("RitmoForno"); } set { SetProperty("RitmoForno", value); } }
+		public decimal PesoVale { get { return GetDecimal("PesoVale"); } set { SetProperty("PesoVale", value); } }
+		public decimal EntradaCarvao { get { return GetDecimal("EntradaCarvao"); } set { SetProperty("EntradaCarvao", value); } }
 		public string HorasParadas { get { return GetString("HorasParadas"); } set { SetProperty("HorasParadas", value); } }
 		public Forno FornoProducao { get { return (Forno)GetReference("FornoProducao", typeof(Forno)); } set { SetProperty("FornoProducao", value); } }
 		public decimal ProducaoTotal { get { return GetDecimal("ProducaoTotal"); } set { SetProperty("ProducaoTotal", value); } }
@@ -23,6 +26,13 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 	{
 		public ProducoesGusa(TelosPersistenceBroker pb) : base(pb) {}
 
+		public class ProducoesGusaEnumerator : Enumerator
+		{
+			public ProducoesGusaEnumerator(ProducoesGusa c) : base(c) {}
+		}
+
+		public new ProducoesGusaEnumerator GetEnumerator() { return new ProducoesGusaEnumerator(this); }
+
 		public void FilterByProducaoTotal(string operador, object valor) { TelosFilterBy("ProducaoTotal", operador, valor); }
 		public void FilterByFornoProducao(object valor) { TelosFilterBy("FornoProducao", "=", valor); }
 		public void FilterByProcessado(object valor) { TelosFilterBy("Processado", "=", valor); }
@@ -31,5 +41,6 @@ namespace PelsaZa.SGE.Siderurgia.Entidade
 		public void FilterByEmpresaProducao(object valor) { TelosFilterBy("EmpresaProducao", "=", valor); }
 		public void SortByFornoProducao() { TelosSortBy("FornoProducao", false); }
 		public void SortByDataProducao() { TelosSortBy("DataProducao", false); }
+		public void SortByDataProducao(bool decrescente) { TelosSortBy("DataProducao", decrescente); }
 	}
 }

@@ -8,6 +8,7 @@ namespace PelsaZa.SGE.Entidade
 	{
 		public TipoDocumentoEstoque(TelosPersistenceBroker pb) : base(pb) {}
 
+		public string Codigo { get { return GetString("Codigo"); } set { SetProperty("Codigo", value); } }
 		public string Natureza { get { return GetString("Natureza"); } set { SetProperty("Natureza", value); } }
 	}
 }

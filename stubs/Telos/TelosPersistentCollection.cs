@@ -27,6 +27,7 @@ namespace Telos.Server.Persistence
 			public List<object> Parameters = new List<object>();
 			public List<string> Joins = new List<string>();
 			public List<string> Selects = new List<string>();
+			public List<string> Sorts = new List<string>();
 						public int Aliases;
 		}
 
@@ -128,7 +129,9 @@ namespace Telos.Server.Persistence
 			string op = f.Operator.Trim();
 			object value = f.Value;
 			TelosPersistentCollection other = value as TelosPersistentCollection;
-			if (other != null && (f.Join || other.selects.Count > 0))
+			// A collection with selected columns, or with a sort (whose order the outer query then
+			// follows), is joined on its key instead of being read through IN.
+			if (other != null && (f.Join || other.selects.Count > 0 || (other.sorts.Count > 0 && op == "=")))
 			{
 				string otherAlias;
 				int at = q.Joins.Count;
@@ -137,6 +140,7 @@ namespace Telos.Server.Persistence
 				q.Joins.Insert(at, "INNER JOIN \"" + other.Table + "\" " + otherAlias + " ON " + column + " " + op + " " + otherAlias + ".\"" + otherField + "\"");
 				foreach (string s in other.selects)
 					q.Selects.Add(other.SelectText(otherAlias, s));
+				q.Sorts.AddRange(other.OrderTerms(q, otherAlias));
 				return otherWhere == "" ? "1 = 1" : "(" + otherWhere + ")";
 			}
 			if (other != null)
@@ -169,6 +173,14 @@ namespace Telos.Server.Persistence
 			return "@p" + (q.Parameters.Count - 1);
 		}
 
+		/// <summary>ORDER BY terms: by position where given, else in call order.</summary>
+		private List<string> OrderTerms(Query q, string alias)
+		{
+			return sorts.Select((s, i) => new { s, i })
+				.OrderBy(x => x.s.Position > 0 ? x.s.Position : int.MaxValue).ThenBy(x => x.i)
+				.Select(x => Column(q, alias, x.s.Field) + (x.s.Descending ? " DESC" : "")).ToList();
+		}
+
 		private string SelectText(string alias, string select)
 		{
 			int open = select.IndexOf('(');
@@ -196,10 +208,10 @@ namespace Telos.Server.Persistence
 				sql += " WHERE " + where;
 			if (groupBy != null)
 				sql += " GROUP BY " + string.Join(", ", groupBy.Split(',').Select(g => Column(q, alias, g.Trim())));
-			if (sorts.Count > 0)
-				sql += " ORDER BY " + string.Join(", ", sorts.Select((s, i) => new { s, i })
-					.OrderBy(x => x.s.Position > 0 ? x.s.Position : int.MaxValue).ThenBy(x => x.i)
-					.Select(x => Column(q, alias, x.s.Field) + (x.s.Descending ? " DESC" : "")));
+			List<string> order = OrderTerms(q, alias);
+			order.AddRange(q.Sorts);
+			if (order.Count > 0)
+				sql += " ORDER BY " + string.Join(", ", order);
 			if (max > 0)
 				sql += " LIMIT " + max;
 			return sql;
