@@ -15,19 +15,19 @@ namespace Telos.Server.Persistence
 		private class Filter
 		{
 			public string Connector = "and", Field, Operator = "=", OtherField;
-			public int Open, Close;
+			public int Open, Close, Seq;
 			public object Value;
 			public bool Join;
 		}
 
-		private class Sort { public string Field; public bool Descending; public int Position; }
+		private class Sort { public string Field; public bool Descending; public int Position, Seq; }
 
 		private class Query
 		{
 			public List<object> Parameters = new List<object>();
 			public List<string> Joins = new List<string>();
 			public List<string> Selects = new List<string>();
-			public List<string> Sorts = new List<string>();
+			public Dictionary<Filter, List<string>> JoinOrder = new Dictionary<Filter, List<string>>();
 						public int Aliases;
 		}
 
@@ -37,6 +37,7 @@ namespace Telos.Server.Persistence
 		private readonly List<Sort> sorts = new List<Sort>();
 		private readonly List<string> selects = new List<string>();
 		private string groupBy;
+		private int seq;
 		private List<TelosPersistentObject> rows = new List<TelosPersistentObject>();
 		private int cursor;
 
@@ -56,19 +57,19 @@ namespace Telos.Server.Persistence
 
 		public void TelosFilterBy(string field, string op, object value)
 		{
-			filters.Add(new Filter { Field = field, Operator = op, Value = value });
+			filters.Add(new Filter { Field = field, Operator = op, Value = value, Seq = seq++ });
 		}
 
 		public void TelosFilterBy(short connector, string connectorText, short open, string field, string op, object value, short close)
 		{
-			filters.Add(new Filter { Connector = connectorText, Open = open, Field = field, Operator = op, Value = value, Close = close });
+			filters.Add(new Filter { Connector = connectorText, Open = open, Field = field, Operator = op, Value = value, Close = close, Seq = seq++ });
 		}
 
 		/// <summary>An inner join with the other collection's query on field = otherField.</summary>
 		public void TelosFilterBy(short connector, string connectorText, short open, string field, string op,
 			Sql.Sql.TELOS_JOIN_TYPE join, TelosPersistentCollection other, string otherField, short close)
 		{
-			filters.Add(new Filter { Connector = connectorText, Open = open, Field = field, Operator = op, Value = other, OtherField = otherField, Join = true, Close = close });
+			filters.Add(new Filter { Connector = connectorText, Open = open, Field = field, Operator = op, Value = other, OtherField = otherField, Join = true, Close = close, Seq = seq++ });
 		}
 
 		public void FilterByAutoId(object value) { TelosFilterBy(TelosPersistentObject.AutoId_Name, "=", value); }
@@ -84,7 +85,7 @@ namespace Telos.Server.Persistence
 
 		public void TelosSortBy(string field, bool descending, int position)
 		{
-			sorts.Add(new Sort { Field = field, Descending = descending, Position = position });
+			sorts.Add(new Sort { Field = field, Descending = descending, Position = position, Seq = seq++ });
 		}
 
 		public void SortByAutoId() { TelosSortBy(TelosPersistentObject.AutoId_Name, false); }
@@ -117,7 +118,8 @@ namespace Telos.Server.Persistence
 			foreach (Filter f in filters)
 			{
 				string cond = Condition(q, alias, f);
-				where += (where == "" ? "" : " " + f.Connector.ToUpperInvariant() + " ")
+				string connector = string.IsNullOrEmpty(f.Connector) ? "AND" : f.Connector.ToUpperInvariant();
+				where += (where == "" ? "" : " " + connector + " ")
 					+ new string('(', f.Open) + cond + new string(')', f.Close);
 			}
 			return where;
@@ -130,8 +132,9 @@ namespace Telos.Server.Persistence
 			object value = f.Value;
 			TelosPersistentCollection other = value as TelosPersistentCollection;
 			// A collection with selected columns, or with a sort (whose order the outer query then
-			// follows), is joined on its key instead of being read through IN.
-			if (other != null && (f.Join || other.selects.Count > 0 || (other.sorts.Count > 0 && op == "=")))
+			// follows at the place of the filter), is joined on its key instead of being read
+			// through IN.
+			if (other != null && (f.Join || other.selects.Count > 0 || (other.HasOrder && op == "=")))
 			{
 				string otherAlias;
 				int at = q.Joins.Count;
@@ -140,7 +143,7 @@ namespace Telos.Server.Persistence
 				q.Joins.Insert(at, "INNER JOIN \"" + other.Table + "\" " + otherAlias + " ON " + column + " " + op + " " + otherAlias + ".\"" + otherField + "\"");
 				foreach (string s in other.selects)
 					q.Selects.Add(other.SelectText(otherAlias, s));
-				q.Sorts.AddRange(other.OrderTerms(q, otherAlias));
+				q.JoinOrder[f] = other.OrderTerms(q, otherAlias);
 				return otherWhere == "" ? "1 = 1" : "(" + otherWhere + ")";
 			}
 			if (other != null)
@@ -173,12 +176,21 @@ namespace Telos.Server.Persistence
 			return "@p" + (q.Parameters.Count - 1);
 		}
 
-		/// <summary>ORDER BY terms: by position where given, else in call order.</summary>
+		private bool HasOrder
+		{
+			get { return sorts.Count > 0 || filters.Any(f => f.Value is TelosPersistentCollection && ((TelosPersistentCollection)f.Value).HasOrder); }
+		}
+
+		/// <summary>
+		/// ORDER BY terms: by position where given, else in call order, a joined collection's
+		/// order standing at the place of its filter.
+		/// </summary>
 		private List<string> OrderTerms(Query q, string alias)
 		{
-			return sorts.Select((s, i) => new { s, i })
-				.OrderBy(x => x.s.Position > 0 ? x.s.Position : int.MaxValue).ThenBy(x => x.i)
-				.Select(x => Column(q, alias, x.s.Field) + (x.s.Descending ? " DESC" : "")).ToList();
+			var terms = sorts.Select(s => new { Key = s.Position > 0 ? s.Position : 1000 + s.Seq,
+				Terms = new List<string> { Column(q, alias, s.Field) + (s.Descending ? " DESC" : "") } }).ToList();
+			terms.AddRange(filters.Where(f => q.JoinOrder.ContainsKey(f)).Select(f => new { Key = 1000 + f.Seq, Terms = q.JoinOrder[f] }));
+			return terms.OrderBy(t => t.Key).SelectMany(t => t.Terms).ToList();
 		}
 
 		private string SelectText(string alias, string select)
@@ -209,7 +221,6 @@ namespace Telos.Server.Persistence
 			if (groupBy != null)
 				sql += " GROUP BY " + string.Join(", ", groupBy.Split(',').Select(g => Column(q, alias, g.Trim())));
 			List<string> order = OrderTerms(q, alias);
-			order.AddRange(q.Sorts);
 			if (order.Count > 0)
 				sql += " ORDER BY " + string.Join(", ", order);
 			if (max > 0)
