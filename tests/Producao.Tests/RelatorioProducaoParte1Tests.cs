@@ -186,7 +186,7 @@ namespace Producao.Tests
 			TelosThreadContext.Current.Session.Application.FullOnlineRptExpPath = pasta;
 			try
 			{
-				Assert.Equal("Tickettestes.html".Replace("testes", "teste"), controle.GerarTicketModoTexto(pesagem.AutoId, false));
+				Assert.Equal("Ticketteste.html", controle.GerarTicketModoTexto(pesagem.AutoId, false));
 				string uma = File.ReadAllText(pasta + "Ticketteste.html");
 				Assert.Contains("AF-1 - Nro(Controle):101", uma);
 				Assert.DoesNotContain("CORTE AQUI", uma);
