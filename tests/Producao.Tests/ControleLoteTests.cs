@@ -129,9 +129,16 @@ namespace Producao.Tests
 		}
 
 		[Fact]
-		public void RecuperarFaixas_DoMaterialDoLoteEDaVariante()
+		public void RecuperarFaixasLote_DoMaterialDoLote()
 		{
-			Assert.Equal(2, controle.RecuperarFaixasLote(lote.AutoId).ObjectsCount);
+			FaixasMaterial faixas = controle.RecuperarFaixasLote(lote.AutoId);
+			Assert.Equal(2, faixas.ObjectsCount);
+			Assert.Equal(material.AutoId, faixas[1].MaterialFaixaLote.AutoId);
+		}
+
+		[Fact]
+		public void RecuperarFaixasVariante_SoDaVariante()
+		{
 			Variante variante = banco.Novo<Variante>();
 			banco.Novo<FaixaVariante>(f => { f.VarianteFaixa = variante; f.ElementoFaixaVariante = si; });
 			banco.Novo<FaixaVariante>(f => f.VarianteFaixa = banco.Novo<Variante>());
@@ -157,18 +164,33 @@ namespace Producao.Tests
 			Assert.Equal("", controle.RecuperarCorridasTransferencia(outro.AutoId, outro.AutoId, DateTime.MinValue, DateTime.MinValue));
 		}
 
-		[Fact]
-		public void RecuperarCorridasELotesVariante_FiltramPelasFaixasDaVariante()
+		private Variante VarianteSilicio()
 		{
 			Variante variante = banco.Novo<Variante>();
 			banco.Novo<FaixaVariante>(f => { f.VarianteFaixa = variante; f.ElementoFaixaVariante = si; f.Minimo = 0.55m; f.Maximo = 0.95m; });
+			return variante;
+		}
+
+		[Fact]
+		public void RecuperarCorridasVariante_FiltraPelasFaixasDaVariante()
+		{
+			Variante variante = VarianteSilicio();
 			Assert.Equal(corridas[1].EKey + " " + corridas[2].EKey, Xml("CorridaOrigem", controle.RecuperarCorridasVariante(variante, DateTime.MinValue, DateTime.MinValue)));
 			Assert.Equal(corridas[2].EKey, Xml("CorridaOrigem", controle.RecuperarCorridasVariante(variante, new DateTime(2026, 12, 3), DateTime.MinValue)));
+			Assert.Equal(3, Xml("CorridaOrigem", controle.RecuperarCorridasVariante(null, DateTime.MinValue, DateTime.MinValue)).Split(' ').Length);
+		}
 
+		[Fact]
+		public void RecuperarLotesVariante_FiltraPelasMediasDoLote()
+		{
+			Variante variante = VarianteSilicio();
 			Assert.Equal(padrao.EKey, Xml("LoteOrigem", controle.RecuperarLotesVariante(null)));
-			banco.Novo<FaixaLote>(f => { f.LoteFaixa = padrao; f.ElementoQuimicoFaixaLote = si; f.MediaElemento = 0.95m; });
+			FaixaLote faixa = banco.Novo<FaixaLote>(f => { f.LoteFaixa = padrao; f.ElementoQuimicoFaixaLote = si; f.MediaElemento = 0.95m; });
 			// Lots are compared with strict limits: an average equal to the maximum is out.
 			Assert.Equal("", controle.RecuperarLotesVariante(variante));
+			faixa.MediaElemento = 0.6m;
+			faixa.Update();
+			Assert.Equal(padrao.EKey, Xml("LoteOrigem", controle.RecuperarLotesVariante(variante)));
 			Assert.Throws<Exception>(() => controle.RecuperarLotesVariante(banco.Novo<Variante>()));
 		}
 
@@ -256,17 +278,27 @@ namespace Producao.Tests
 		}
 
 		[Fact]
-		public void ConsultasDoLote_StatusProdutoAlmoxarifadoEIdDesconhecido()
+		public void LoteFechado_PeloStatusEIdDesconhecido()
 		{
 			LoteProducao fechado = NovoLote(materialOutroGrupo, patio, 0m, 1m);
 			fechado.StatusLote = false;
 			fechado.Update();
 			Assert.True(controle.LoteFechado(fechado.AutoId));
 			Assert.False(controle.LoteFechado(lote.AutoId));
-			Assert.Equal(materialOutroGrupo.AutoId, controle.LeProdutoLote(fechado.AutoId));
-			Assert.Equal(expedicao.EKey, controle.LeAlmoxarifadoLote(lote.AutoId));
 			Assert.Contains("ControleLote 3", Assert.Throws<Exception>(() => controle.LoteFechado(99)).Message);
+		}
+
+		[Fact]
+		public void LeProdutoLote_MaterialDoLote()
+		{
+			Assert.Equal(material.AutoId, controle.LeProdutoLote(lote.AutoId));
 			Assert.Throws<Exception>(() => controle.LeProdutoLote(99));
+		}
+
+		[Fact]
+		public void LeAlmoxarifadoLote_ChaveDoAlmoxarifado()
+		{
+			Assert.Equal(expedicao.EKey, controle.LeAlmoxarifadoLote(lote.AutoId));
 			Assert.Throws<Exception>(() => controle.LeAlmoxarifadoLote(99));
 		}
 
@@ -338,8 +370,7 @@ namespace Producao.Tests
 			controle.RetirarSaldoLote(banco.Novo<TicketPA>(t => { t.Lote = padrao; t.PesoLiquido = 60000; }));
 		}
 
-		[Fact]
-		public void RetirarERecolocarSaldoLote_Nota_LancaEExcluiAsSaidas()
+		private NotaFiscalSaida NotaAtendida()
 		{
 			NotaFiscalSaida nota = banco.Novo<NotaFiscalSaida>();
 			ItemNFSProduto item1 = banco.Novo<ItemNFSProduto>(i => i.NFSItem = nota), item2 = banco.Novo<ItemNFSProduto>(i => i.NFSItem = nota);
@@ -347,12 +378,29 @@ namespace Producao.Tests
 			banco.Novo<AtendimentoLote>(a => { a.ItemNFSAtendido = item1; a.LoteAtendimento = padrao; a.QuantidadeAtendida = 4m; });
 			banco.Novo<AtendimentoLote>(a => { a.ItemNFSAtendido = deOutraNota; a.LoteAtendimento = padrao; a.QuantidadeAtendida = 9m; });
 			banco.Novo<AtendimentoCorrida>(a => { a.ItemNFSAtendido = item2; a.CorridaAtendimento = corridas[1]; a.QuantidadeAtendida = 3m; });
+			return nota;
+		}
 
+		[Fact]
+		public void RetirarSaldoLote_Nota_LancaAsSaidasDosAtendimentos()
+		{
+			NotaFiscalSaida nota = NotaAtendida();
 			controle.RetirarSaldoLote(nota);
 			DocumentosEstoqueProducao saidas = Documentos(saidaPA);
 			Assert.Equal(2, saidas.ObjectsCount);
 			Assert.Equal(-7m, saidas[1].Movimento.Saldo);
 
+			// Under another balance control nothing is posted.
+			banco.Pb.Execute("UPDATE ConfiguracaoProducao SET ControleSaldoLote = 'TPA'");
+			controle.RetirarSaldoLote(banco.Novo<NotaFiscalSaida>());
+			Assert.Equal(2, Documentos(saidaPA).ObjectsCount);
+		}
+
+		[Fact]
+		public void RecolocarSaldoLote_ExcluiAsSaidasDaNota()
+		{
+			NotaFiscalSaida nota = NotaAtendida();
+			controle.RetirarSaldoLote(nota);
 			controle.RecolocarSaldoLote(nota);
 			Assert.False(Documentos(saidaPA).HasObjects);
 		}
@@ -388,23 +436,40 @@ namespace Producao.Tests
 			Assert.Equal(60m, banco.Ler<LoteProducao>(padrao.AutoId).SaldodoLote);
 		}
 
-		[Fact]
-		public void SaldosETransporte_SoDeLotePA()
+		private LoteProducao NaoPA()
 		{
 			LoteProducao naoPA = NovoLote(material, patio, 5m, 10m);
 			naoPA.LotePA = false;
 			naoPA.Update();
-			padrao.PesoExpedido = 8m;
-			padrao.Update();
-			Assert.Equal(60000m, controle.ObterSaldoLote(padrao.AutoId));
-			Assert.Equal(9999999m, controle.ObterSaldoLote(naoPA.AutoId));
-			Assert.Equal(9999999m, controle.ObterSaldoLote(0));
+			return naoPA;
+		}
 
+		[Fact]
+		public void ObterSaldoLote_EmUnidadesDePesagemSoDeLotePA()
+		{
+			Assert.Equal(60000m, controle.ObterSaldoLote(padrao.AutoId));
+			Assert.Equal(9999999m, controle.ObterSaldoLote(NaoPA().AutoId));
+			Assert.Equal(9999999m, controle.ObterSaldoLote(0));
+		}
+
+		[Fact]
+		public void ObterSaldoATransportardoLote_ExpedidoMenosTransportado()
+		{
+			padrao.PesoExpedido = 8m;
+			padrao.QuantidadeTransportada = 2m;
+			padrao.Update();
+			Assert.Equal(6m, controle.ObterSaldoATransportardoLote(padrao.AutoId));
+			Assert.Equal(9999999m, controle.ObterSaldoATransportardoLote(NaoPA().AutoId));
+		}
+
+		[Fact]
+		public void AtualizarTransporte_SomaOuSubtraiSoEmLotePA()
+		{
+			LoteProducao naoPA = NaoPA();
 			controle.AtualizarTransporte(padrao.AutoId, 3m, true);
 			controle.AtualizarTransporte(padrao.AutoId, 1m, false);
 			controle.AtualizarTransporte(naoPA.AutoId, 3m, true);
-			Assert.Equal(6m, controle.ObterSaldoATransportardoLote(padrao.AutoId));
-			Assert.Equal(9999999m, controle.ObterSaldoATransportardoLote(naoPA.AutoId));
+			Assert.Equal(2m, banco.Ler<LoteProducao>(padrao.AutoId).QuantidadeTransportada);
 			Assert.Equal(0m, banco.Ler<LoteProducao>(naoPA.AutoId).QuantidadeTransportada);
 		}
 
