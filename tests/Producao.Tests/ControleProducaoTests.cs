@@ -92,6 +92,26 @@ namespace Producao.Tests
 		}
 
 		[Fact]
+		public void ProcessarProducao_FalhaDesfazSoOQueSeguiuOUltimoCommit()
+		{
+			Configurar();
+			ProducaoGusa boa = Producao(new DateTime(2026, 12, 1)), ruim = Producao(new DateTime(2026, 12, 2));
+			Carvao(banco.Novo<Carga>(c => { c.ProducaoCarga = boa; c.CargaInicial = 1; c.CargaFinal = 1; }), loteCarvao);
+			Carvao(banco.Novo<Carga>(c => { c.ProducaoCarga = ruim; c.CargaInicial = 1; c.CargaFinal = 1; }), null);
+
+			Exception e = Assert.Throws<Exception>(() => new ControleProducao(banco.Pb).ProcessarProducao(0));
+			Assert.StartsWith("ControleProducao 2", e.Message);
+			Assert.True(banco.Ler<ProducaoGusa>(boa.AutoId).Processado);
+			Assert.Equal(100m, Movimento(loteCarvao, carvaoKg, saida));
+			Assert.False(banco.Ler<ProducaoGusa>(ruim.AutoId).Processado);
+		}
+
+		private void Carvao(Carga carga, LoteProducao lote)
+		{
+			banco.Novo<CargaCarvao>(c => { c.CargaCargaCarvao = carga; c.LoteCargaCarvao = lote; c.Quantidade = 100m; c.FinoCarvao = 100m; });
+		}
+
+		[Fact]
 		public void ProcessarProducao_SemParametrosRecusa()
 		{
 			Producao(new DateTime(2026, 12, 1));
