@@ -9,6 +9,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Telos.Context;
 using Telos.Server.Control;
 using Telos.Server.Persistence;
@@ -114,12 +115,8 @@ namespace Producao.Host
 			ParameterInfo[] parameters = method.GetParameters().Where(p => !p.IsOut).ToArray();
 			for (int i = 0; i < values.Length; i++)
 			{
-				int colon = values[i].IndexOf(':');
-				if (colon > 0 && typeof(TelosPersistentObject).IsAssignableFrom(parameters[i].ParameterType)
-					&& parameters[i].ParameterType.Name != values[i].Substring(0, colon))
-					return false;
-				if (colon > 0 && !typeof(TelosPersistentObject).IsAssignableFrom(parameters[i].ParameterType)
-					&& char.IsLetter(values[i][0]) && !values[i].Contains('-'))
+				Match tipado = Regex.Match(values[i], @"^([A-Za-z]\w*):\d+$");
+				if (tipado.Success && parameters[i].ParameterType.Name != tipado.Groups[1].Value)
 					return false;
 			}
 			return true;

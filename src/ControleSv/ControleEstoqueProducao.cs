@@ -26,7 +26,7 @@ namespace PelsaZa.SGE.Siderurgia.ControleSv
 			documentos.FilterByCorridaLoteDocumento(corridaLote);
 			documentos.FilterByTipo(tipo);
 			documentos.LoadSet();
-			DocumentoEstoqueProducao documento = documentos.HasObjects ? documentos.CurrentObject : null;
+			DocumentoEstoqueProducao documento = documentos.CurrentObject;
 			Lancar(documento, tipo, corridaLote.QuantidadeSolicitada, DateTime.Now.Date, corridaLote.LoteCorridaLote, corridaLote, null, null);
 		}
 
@@ -42,7 +42,7 @@ namespace PelsaZa.SGE.Siderurgia.ControleSv
 			DocumentosEstoqueProducao documentos = new DocumentosEstoqueProducao(telosPb);
 			documentos.FilterByAtendimentoLoteDocumento(atendimento);
 			documentos.LoadSet();
-			DocumentoEstoqueProducao documento = documentos.HasObjects ? documentos.CurrentObject : null;
+			DocumentoEstoqueProducao documento = documentos.CurrentObject;
 			Lancar(documento, tipo, atendimento.QuantidadeAtendida, DateTime.Now.Date, atendimento.LoteAtendimento, null, atendimento, null);
 		}
 
@@ -57,7 +57,7 @@ namespace PelsaZa.SGE.Siderurgia.ControleSv
 			DocumentosEstoqueProducao documentos = new DocumentosEstoqueProducao(telosPb);
 			documentos.FilterByAtendimentoCorridaDocumento(atendimento);
 			documentos.LoadSet();
-			DocumentoEstoqueProducao documento = documentos.HasObjects ? documentos.CurrentObject : null;
+			DocumentoEstoqueProducao documento = documentos.CurrentObject;
 			Lancar(documento, tipo, atendimento.QuantidadeAtendida, DateTime.Now.Date, ligacao == null ? null : ligacao.LoteCorridaLote, ligacao, null, atendimento);
 		}
 
@@ -147,13 +147,24 @@ namespace PelsaZa.SGE.Siderurgia.ControleSv
 			decimal total = 0;
 			foreach (DocumentoEstoqueProducao documento in documentos)
 			{
-				string naturezaDocumento = documento.Tipo == null ? "E" : documento.Tipo.Natureza;
 				if (natureza == null)
-					total += naturezaDocumento == "S" ? -documento.Quantidade : documento.Quantidade;
-				else if (naturezaDocumento == natureza)
+					total += QuantidadeComSinal(documento);
+				else if (Natureza(documento) == natureza)
 					total += documento.Quantidade;
 			}
 			return total;
+		}
+
+		/// <summary>A natureza do documento; sem tipo conta como entrada.</summary>
+		private static string Natureza(DocumentoEstoqueProducao documento)
+		{
+			return documento.Tipo == null ? "E" : documento.Tipo.Natureza;
+		}
+
+		/// <summary>A quantidade do documento, negativa para saída.</summary>
+		private static decimal QuantidadeComSinal(DocumentoEstoqueProducao documento)
+		{
+			return Natureza(documento) == "S" ? -documento.Quantidade : documento.Quantidade;
 		}
 
 		/// <summary>Exclui o movimento do atendimento do lote.</summary>
@@ -226,7 +237,7 @@ namespace PelsaZa.SGE.Siderurgia.ControleSv
 			decimal saldo = 0;
 			foreach (DocumentoEstoqueProducao documento in documentos)
 			{
-				saldo += documento.Tipo != null && documento.Tipo.Natureza == "S" ? -documento.Quantidade : documento.Quantidade;
+				saldo += QuantidadeComSinal(documento);
 				MovimentoEstoque movimento = documento.Movimento;
 				if (movimento == null)
 				{

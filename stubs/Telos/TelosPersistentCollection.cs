@@ -28,7 +28,7 @@ namespace Telos.Server.Persistence
 			public List<string> Joins = new List<string>();
 			public List<string> Selects = new List<string>();
 			public Dictionary<Filter, List<string>> JoinOrder = new Dictionary<Filter, List<string>>();
-						public int Aliases;
+			public int Aliases;
 		}
 
 		protected TelosPersistenceBroker pb;
@@ -103,7 +103,7 @@ namespace Telos.Server.Persistence
 
 		// ---- SQL ----
 
-		private string Column(Query q, string alias, string field)
+		private string Column(string alias, string field)
 		{
 			if (pb.Columns(Table).Contains(field))
 				return alias + ".\"" + field + "\"";
@@ -127,7 +127,7 @@ namespace Telos.Server.Persistence
 
 		private string Condition(Query q, string alias, Filter f)
 		{
-			string column = Column(q, alias, f.Field);
+			string column = Column(alias, f.Field);
 			string op = f.Operator.Trim();
 			object value = f.Value;
 			TelosPersistentCollection other = value as TelosPersistentCollection;
@@ -188,7 +188,7 @@ namespace Telos.Server.Persistence
 		private List<string> OrderTerms(Query q, string alias)
 		{
 			var terms = sorts.Select(s => new { Key = s.Position > 0 ? s.Position : 1000 + s.Seq,
-				Terms = new List<string> { Column(q, alias, s.Field) + (s.Descending ? " DESC" : "") } }).ToList();
+				Terms = new List<string> { Column(alias, s.Field) + (s.Descending ? " DESC" : "") } }).ToList();
 			terms.AddRange(filters.Where(f => q.JoinOrder.ContainsKey(f)).Select(f => new { Key = 1000 + f.Seq, Terms = q.JoinOrder[f] }));
 			return terms.OrderBy(t => t.Key).SelectMany(t => t.Terms).ToList();
 		}
@@ -219,7 +219,7 @@ namespace Telos.Server.Persistence
 			if (where != "")
 				sql += " WHERE " + where;
 			if (groupBy != null)
-				sql += " GROUP BY " + string.Join(", ", groupBy.Split(',').Select(g => Column(q, alias, g.Trim())));
+				sql += " GROUP BY " + string.Join(", ", groupBy.Split(',').Select(g => Column(alias, g.Trim())));
 			List<string> order = OrderTerms(q, alias);
 			if (order.Count > 0)
 				sql += " ORDER BY " + string.Join(", ", order);

@@ -126,17 +126,17 @@ namespace Telos.Server.Persistence
 		private bool LoadWhere(string column, object value)
 		{
 			List<object> parameters = new List<object> { TelosPersistenceBroker.ToDb(value) };
-			return LoadQuery("\"" + column + "\" = @p0", parameters);
+			if (LoadQuery("\"" + column + "\" = @p0", parameters))
+				return true;
+			Clear();
+			return false;
 		}
 
 		private bool LoadQuery(string where, List<object> parameters)
 		{
 			List<Dictionary<string, object>> rows = pb.Query("SELECT * FROM \"" + TableName + "\" WHERE " + where + " LIMIT 1", parameters);
 			if (rows.Count == 0)
-			{
-				Clear();
 				return false;
-			}
 			Fill(rows[0]);
 			return true;
 		}
@@ -159,12 +159,8 @@ namespace Telos.Server.Persistence
 					parameters.Add(v);
 				}
 			}
-			List<Dictionary<string, object>> rows = pb.Query("SELECT * FROM \"" + TableName + "\" WHERE " + string.Join(" AND ", conditions) + " LIMIT 1", parameters);
 			// Nothing found: the assigned values stay, so that CreateNew can insert them.
-			if (rows.Count == 0)
-				return false;
-			Fill(rows[0]);
-			return true;
+			return LoadQuery(string.Join(" AND ", conditions), parameters);
 		}
 
 		public void Load(int autoId) { LoadWhere(AutoId_Name, autoId); }
