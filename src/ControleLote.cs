@@ -496,7 +496,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 }
             }
             LotesDataSet.Tables.Add(Tabela);
-            if (!Adiciona)
+            if (Tabela.Rows.Count == 0)
             {
                 return "";
             }

@@ -74,7 +74,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 			// This replaces the collection built above; it is null unless both flags are true.
 			ArquivosTXT = PegarArquivos(geraperf,geraprod);
 
-			if (!Config.CaminhoArquivoPLC.Equals(null))
+			if (!Config.CaminhoArquivoPLC.Equals(""))
 			{
 				foreach(ArquivoTXT arquivo in ArquivosTXT)
 				{
@@ -213,6 +213,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						carvao.CargaCargaCarvao = carga;
 						carvao.LoteCargaCarvao = lote;
 						carvao.Quantidade = valor;
+						carvao.FinoCarvao = valor;
 						carvao.Update();
 						break;
 					case "M":
@@ -222,6 +223,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						minerio.LoteCargaMinerio = lote;
 						minerio.MaterialCargaMinerio = lote.MaterialLote;
 						minerio.QuantidadeCargaMinerio = valor;
+						minerio.FinoMinerio = valor;
 						minerio.Update();
 						break;
 					case "F":
@@ -231,6 +233,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						fundente.LoteCargaMatPrimFund = lote;
 						fundente.MaterialCargaMatPrimFund = lote.MaterialLote;
 						fundente.Quantidade = valor;
+						fundente.FinosMatPrim = valor;
 						fundente.Update();
 						break;
 				}

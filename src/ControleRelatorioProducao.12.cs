@@ -107,11 +107,6 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 tickets.FilterByEmpresaTicket(new ControleEmpresa(this.telosPb).EmpresaCorrente);
                 tickets.FilterBySituacao("<>", "C");
             }
-            TicketsMPS ticketsMPs = new TicketsMPS(this.telosPb);
-            {
-                ticketsMPs.FilterByEmpresaTicket(new ControleEmpresa(this.telosPb).EmpresaCorrente);
-                ticketsMPs.FilterByCancelado("=", null);
-            }
             Fornos fornos = new Fornos(this.telosPb);
             {
                 fornos.FilterByEmpresaForno(new ControleEmpresa(this.telosPb).EmpresaCorrente);
@@ -155,7 +150,14 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 mineio.FilterByAutoId(5);
                 mineio.LoadSet();
 
-                // Minério AF 1, 2 e 3
+                // Minério AF 1, 2 e 3: os tickets do dia
+                TicketsMPS ticketsMPs = new TicketsMPS(this.telosPb);
+                {
+                    ticketsMPs.FilterByEmpresaTicket(new ControleEmpresa(this.telosPb).EmpresaCorrente);
+                    ticketsMPs.FilterByCancelado("=", null);
+                }
+                ticketsMPs.FilterByDataSaida(">=", data);
+                ticketsMPs.FilterByDataSaida("<", data.AddDays(1));
                 ticketsMPs.FilterByProduto(mineio);
                 ticketsMPs.LoadSet();
                 foreach (TicketMP ticket in ticketsMPs)

@@ -238,6 +238,14 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             // or written.
             string[] nomeFundentes = new string[20];
             decimal[] totalFundentes = new decimal[20];
+            materiasPrincipaisFundentes.LoadSet();
+            // Only the slots used by the current list of main materials are cleared, once, so
+            // that section 6 sums every furnace.
+            for (int i = 0, count = materiasPrincipaisFundentes.ObjectsCount; i < count; i++)
+            {
+                nomeFundentes[i] = "";
+                totalFundentes[i] = 0;
+            }
             foreach (Forno forno in fornos)
             {
                 // These totals are reset per furnace, so each furnace's 4a and 4b rows hold only
@@ -245,15 +253,6 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 // the ore of every furnace.
                 totalCarvao = 0;
                 totalKg = 0;
-
-                materiasPrincipaisFundentes.LoadSet();
-                // Only the slots used by the current list of main materials are cleared for each
-                // furnace.
-                for (int i = 0, count = materiasPrincipaisFundentes.ObjectsCount; i < count; i++)
-                {
-                    nomeFundentes[i] = "";
-                    totalFundentes[i] = 0;
-                }
 
                 producoes.Clear();
                 producoes.FilterByDataProducao(">=", dtaInicialMes);

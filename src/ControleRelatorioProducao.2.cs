@@ -208,9 +208,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						objMateriaisFinos.FilterByDescricao(objConfigProducoes.CurrentObject.CodigoCarvaoKilograma.Descricao);
 						objMateriaisFinos.LoadSet();
 
-						// This lookup has no Clear, which is unlike the ore and flux lookups, so
-						// these filters are added to whatever objPF already holds from earlier
-						// calls.
+						// Cleared first, as the ore and flux lookups do, so no earlier filter
+						// carries into this one.
+						objPF.Clear();
 						objPF.FilterByProducaoPesagem(objItemProdutividade);
 						objPF.FilterByMaterialPesagem(objMateriaisFinos.CurrentObject);
 
@@ -309,6 +309,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						objMateriaisFinos.FilterByDescricao(objConfigProducoes.CurrentObject.CodigoCarvaoKilograma.Descricao);
 						objMateriaisFinos.LoadSet();
 
+						objPF.Clear();
 						objPF.FilterByProducaoPesagem(objItemProdutividade);
 						objPF.FilterByMaterialPesagem(objMateriaisFinos.CurrentObject);
 

@@ -260,12 +260,12 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         tabSaldoMateriais.Rows.Add(dr);
                     }
                 }
-                // In stock-only mode the data set is returned here with just the stock and logo
-                // tables filled. The furnace tables stay empty and the empty-report check at line
-                // 489 is not reached.
-                if (soMostrarProducaoDiaDia)
-                    return dset;
             }
+            // In stock-only mode the data set is returned here with just the stock and logo
+            // tables filled. The furnace tables stay empty and the empty-report check at line
+            // 489 is not reached.
+            if (soMostrarProducaoDiaDia)
+                return dset;
 
             Fornos fornos = new Fornos(telosPb);
             fornos.FilterByEmpresaForno(cEmpr.EmpresaCorrente);
@@ -421,7 +421,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     if (itemPerfoVazao.Exists())
                     {
                         decimal consumoAr = forno.ConsumoAr;
-                        if (!consumoAr.Equals(System.DBNull.Value))
+                        if (consumoAr != 0)
                         {
                             // Daily average of the VZ item times 24 hours, divided by the furnace
                             // air consumption. Example: an average of 50 with ConsumoAr 200 gives

@@ -240,9 +240,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         materialCarvao.FilterByDescricao(configuracoes.CurrentObject.CodigoCarvaoKilograma.Descricao);
                         materialCarvao.LoadSet();
 
-                        // The filters stack on the shared pesagensFinos collection. They are
-                        // cleared after the charcoal block so they do not carry into the ore and
-                        // flux lookups.
+                        // The shared pesagensFinos collection is cleared first, as the ore and
+                        // flux lookups do, so no earlier filter carries into this one.
+                        pesagensFinos.Clear();
                         pesagensFinos.FilterByProducaoPesagem(producao);
                         pesagensFinos.FilterByMaterialPesagem(materialCarvao.CurrentObject);
                         pesagensFinos.LoadSet();
@@ -339,6 +339,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         materialCarvao.FilterByDescricao(configuracoes.CurrentObject.CodigoCarvaoKilograma.Descricao);
                         materialCarvao.LoadSet();
 
+                        pesagensFinos.Clear();
                         pesagensFinos.FilterByProducaoPesagem(producao);
                         pesagensFinos.FilterByMaterialPesagem(materialCarvao.CurrentObject);
                         pesagensFinos.LoadSet();
@@ -376,7 +377,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         materialCarvao.FilterByDescricao(configuracoes.CurrentObject.CodigoCarvaoMetroCubico.Descricao);
                         materialCarvao.LoadSet();
 
-                        linhaMetroCubico["ConsumoBruto"] = finoMetroCubico + decimal.Round(fundentesMetroCubicoGusa, 4);
+                        linhaMetroCubico["ConsumoBruto"] = Convert.ToDecimal(linhaMetroCubico["ConsumoBruto"]) + finoMetroCubico + decimal.Round(fundentesMetroCubicoGusa, 4);
                     }
 
 					if (cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal != 0)
@@ -514,7 +515,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
                         consumoRealEspec = decimal.Round(carga.FinosMatPrim * diferencaPeriodoCarregamento, 4) + Convert.ToDecimal(linhaEquipamento["ConsumoBruto"])
                             ;
-                        linhaEquipamento["ConsumoBruto"] = consumoRealEspec * diferencaPeriodoCarregamento;
+                        linhaEquipamento["ConsumoBruto"] = consumoRealEspec;
 
                         if (carga.CargaMatFund.ProducaoCarga.ProducaoTotal != 0)
                         {

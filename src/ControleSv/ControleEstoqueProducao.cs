@@ -140,6 +140,7 @@ namespace PelsaZa.SGE.Siderurgia.ControleSv
 		/// </summary>
 		private decimal Somar(DocumentosEstoqueProducao documentos, string natureza, DateTime inicio, DateTime fim)
 		{
+			documentos.FilterByFiltroEmpresa(EmpresaCorrente);
 			if (inicio != DateTime.MinValue)
 				documentos.FilterByData(">=", inicio.Date);
 			documentos.FilterByData("<", fim.Date.AddDays(1));
@@ -198,7 +199,7 @@ namespace PelsaZa.SGE.Siderurgia.ControleSv
 				RecalcularSaldos((Almoxarifado)par[0], (Material)par[1]);
 		}
 
-		/// <summary>Grava o documento (novo quando null) e recalcula os saldos.</summary>
+		/// <summary>Grava o documento (novo quando null; um documento já gravado guarda a sua data) e recalcula os saldos.</summary>
 		private void Lancar(DocumentoEstoqueProducao documento, TipoDocumentoEstoque tipo, decimal quantidade, DateTime data,
 			LoteProducao lote, CorridaLote corridaLote, AtendimentoLote atendimentoLote, AtendimentoCorrida atendimentoCorrida)
 		{
@@ -218,17 +219,22 @@ namespace PelsaZa.SGE.Siderurgia.ControleSv
 			documento.AtendimentoLoteDocumento = atendimentoLote;
 			documento.AtendimentoCorridaDocumento = atendimentoCorrida;
 			documento.Tipo = tipo;
-			documento.Data = data;
+			if (documento.AutoId == 0)
+				documento.Data = data;
 			documento.Quantidade = quantidade;
-			documento.FiltroEmpresa = Thread.Session.CustomValue["EmpresaCorrente"].ToString();
+			documento.FiltroEmpresa = EmpresaCorrente;
 			documento.Update();
 			RecalcularSaldos(documento.AlmoxarifadoDocumento, documento.MaterialMovimento);
 		}
 
-		/// <summary>Refaz o saldo corrente de cada documento do almoxarifado e material, em ordem de data.</summary>
+		/// <summary>A empresa da sessão, que filtra os documentos.</summary>
+		private string EmpresaCorrente { get { return Thread.Session.CustomValue["EmpresaCorrente"].ToString(); } }
+
+		/// <summary>Refaz o saldo corrente de cada documento da empresa, do almoxarifado e material, em ordem de data.</summary>
 		private void RecalcularSaldos(Almoxarifado almoxarifado, Material material)
 		{
 			DocumentosEstoqueProducao documentos = new DocumentosEstoqueProducao(telosPb);
+			documentos.FilterByFiltroEmpresa(EmpresaCorrente);
 			documentos.FilterByAlmoxarifadoDocumento(almoxarifado);
 			documentos.FilterByMaterialMovimento(material);
 			documentos.SortByData();

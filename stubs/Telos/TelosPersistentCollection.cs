@@ -133,8 +133,9 @@ namespace Telos.Server.Persistence
 			TelosPersistentCollection other = value as TelosPersistentCollection;
 			// A collection with selected columns, or with a sort (whose order the outer query then
 			// follows at the place of the filter), is joined on its key instead of being read
-			// through IN.
-			if (other != null && (f.Join || other.selects.Count > 0 || (other.HasOrder && op == "=")))
+			// through IN; any other, an explicit join too, is read through IN, so that no outer
+			// row comes twice.
+			if (other != null && (other.selects.Count > 0 || (other.HasOrder && (op == "=" || f.Join))))
 			{
 				string otherAlias;
 				int at = q.Joins.Count;
@@ -152,7 +153,7 @@ namespace Telos.Server.Persistence
 				string innerAlias;
 				string innerWhere = other.Build(inner, out innerAlias);
 				q.Aliases = inner.Aliases;
-				return column + (op == "<>" || op == "!=" ? " NOT IN " : " IN ") + "(SELECT " + innerAlias + ".\"" + other.Key + "\" FROM \""
+				return column + (op == "<>" || op == "!=" ? " NOT IN " : " IN ") + "(SELECT " + innerAlias + ".\"" + (f.OtherField ?? other.Key) + "\" FROM \""
 					+ other.Table + "\" " + innerAlias + " " + string.Join(" ", inner.Joins)
 					+ (innerWhere == "" ? "" : " WHERE " + innerWhere) + ")";
 			}

@@ -17,6 +17,7 @@ namespace Telos.Server.Persistence
 		private readonly List<string> assigned = new List<string>();
 		private readonly Dictionary<string, TelosPersistentObject> references = new Dictionary<string, TelosPersistentObject>(StringComparer.OrdinalIgnoreCase);
 		private bool isNew = true;
+		private bool missing;
 
 		protected TelosPersistentObject(TelosPersistenceBroker pb) { this.pb = pb; }
 
@@ -117,6 +118,7 @@ namespace Telos.Server.Persistence
 
 		internal void Fill(Dictionary<string, object> row)
 		{
+			missing = false;
 			values = row;
 			references.Clear();
 			assigned.Clear();
@@ -129,6 +131,7 @@ namespace Telos.Server.Persistence
 			if (LoadQuery("\"" + column + "\" = @p0", parameters))
 				return true;
 			Clear();
+			missing = true;
 			return false;
 		}
 
@@ -160,7 +163,8 @@ namespace Telos.Server.Persistence
 				}
 			}
 			// Nothing found: the assigned values stay, so that CreateNew can insert them.
-			return LoadQuery(string.Join(" AND ", conditions), parameters);
+			missing = !LoadQuery(string.Join(" AND ", conditions), parameters);
+			return !missing;
 		}
 
 		public void Load(int autoId) { LoadWhere(AutoId_Name, autoId); }
@@ -174,6 +178,7 @@ namespace Telos.Server.Persistence
 		public void CreateNew()
 		{
 			isNew = true;
+			missing = false;
 			values.Remove(AutoId_Name);
 		}
 
@@ -181,8 +186,11 @@ namespace Telos.Server.Persistence
 
 		public void Update() { Update(false); }
 
+		/// <summary>Inserts a new object or updates a loaded one; a load that found no row can't be updated.</summary>
 		public void Update(bool flag)
 		{
+			if (missing)
+				throw new InvalidOperationException(TableName + " não encontrado(a): nada foi gravado");
 			values["TelosUpDt"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 			List<string> names = values.Keys.Where(k => !k.Equals(AutoId_Name, StringComparison.OrdinalIgnoreCase)
 				&& pb.Columns(TableName).Contains(k)).ToList();
@@ -220,6 +228,7 @@ namespace Telos.Server.Persistence
 			references.Clear();
 			assigned.Clear();
 			isNew = true;
+			missing = false;
 		}
 	}
 }

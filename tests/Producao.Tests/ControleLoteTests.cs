@@ -126,6 +126,9 @@ namespace Producao.Tests
 			Assert.True(lido.StatusLote);
 			Assert.Equal(DateTime.Now.Date, lido.DataAbertura);
 			Assert.Equal(resp.AutoId, lido.ResponsavelAbertura.AutoId);
+			// An unknown lot fails and adds none.
+			Assert.Contains("LoteProducao", Assert.Throws<InvalidOperationException>(() => controle.AutorizarLote(99)).Message);
+			Assert.False(new LoteProducao(banco.Pb).Exists(3));
 		}
 
 		[Fact]
@@ -190,6 +193,9 @@ namespace Producao.Tests
 			Assert.Equal("", controle.RecuperarLotesVariante(variante));
 			faixa.MediaElemento = 0.6m;
 			faixa.Update();
+			Assert.Equal(padrao.EKey, Xml("LoteOrigem", controle.RecuperarLotesVariante(variante)));
+			// A lot checked last that fails the variant leaves the earlier ones in.
+			banco.Novo<FaixaLote>(f => { f.LoteFaixa = NovoLote(material, patio, 5m, 10m); f.ElementoQuimicoFaixaLote = si; f.MediaElemento = 0.99m; });
 			Assert.Equal(padrao.EKey, Xml("LoteOrigem", controle.RecuperarLotesVariante(variante)));
 			Assert.Throws<Exception>(() => controle.RecuperarLotesVariante(banco.Novo<Variante>()));
 		}
@@ -256,12 +262,14 @@ namespace Producao.Tests
 		{
 			CorridaLote cl = Ligar(corridas[0], lote, 10m);
 			controle.GerarEstoqueProducao(cl);
+			banco.Pb.Execute("UPDATE DocumentoEstoqueProducao SET Data = '2026-02-20 00:00:00'");
 			cl.QuantidadeSolicitada = 12m;
 			cl.Update();
 			controle.GerarEstoqueProducao(cl);
 			DocumentosEstoqueProducao docs = Documentos(entradaTransf);
 			Assert.Equal(1, docs.ObjectsCount);
 			Assert.Equal(12m, docs.CurrentObject.Quantidade);
+			Assert.Equal(new DateTime(2026, 2, 20), docs.CurrentObject.Data);
 			Assert.Equal(12m, docs.CurrentObject.Movimento.Saldo);
 			Assert.Equal(lote.AutoId, docs.CurrentObject.LoteDocumento.AutoId);
 		}
@@ -270,6 +278,8 @@ namespace Producao.Tests
 		public void GerarSaidaPASC_LancaCadaQuantidade()
 		{
 			CorridaLote cl = Ligar(corridas[0], padrao, 10m);
+			// Another company's entry in the same warehouse stays out of the running balance.
+			banco.Novo<DocumentoEstoqueProducao>(d => { d.FiltroEmpresa = "2"; d.Data = new DateTime(2026, 1, 1); d.Quantidade = 100m; d.AlmoxarifadoDocumento = patio; d.MaterialMovimento = material; });
 			controle.GerarSaidaPASC(cl, 2.5m);
 			controle.GerarSaidaPASC(cl, 1m);
 			DocumentosEstoqueProducao docs = Documentos(saidaTransf);

@@ -127,6 +127,8 @@ namespace Producao.Tests
 		[Fact]
 		public void GeraProducaoPLC_GravaAsCargasDoDiaComOsValoresSomados()
 		{
+			// No export folder set.
+			Assert.Contains("Diretório", Assert.Throws<Exception>(() => new ControlePLC(banco.Pb).GeraProducaoPLC(new DateTime(2026, 12, 1), true, true)).Message);
 			Configurar();
 			Directory.CreateDirectory(pasta);
 			Exportar(pasta + "FORNO1_1_12_26.txt", "CARV MINE", "0100 0200", "0150 0250");
@@ -152,14 +154,17 @@ namespace Producao.Tests
 			carvao.FilterByCargaCargaCarvao(cargas);
 			carvao.LoadSet();
 			Assert.Equal(265m, carvao.CurrentObject.Quantidade);
+			Assert.Equal(265m, carvao.CurrentObject.FinoCarvao);
 			Assert.Equal(loteCarvao.AutoId, carvao.CurrentObject.LoteCargaCarvao.AutoId);
 			CargaMinerio min = new CargaMinerio(banco.Pb);
 			min.Load(1);
 			Assert.Equal(450m, min.QuantidadeCargaMinerio);
+			Assert.Equal(450m, min.FinoMinerio);
 			Assert.Equal(minerio.AutoId, min.MaterialCargaMinerio.AutoId);
 			CargaMateriaPrimaFundente fund = new CargaMateriaPrimaFundente(banco.Pb);
 			fund.Load(1);
 			Assert.Equal(50m, fund.Quantidade);
+			Assert.Equal(50m, fund.FinosMatPrim);
 		}
 	}
 }

@@ -39,6 +39,8 @@ namespace Producao.Tests
 			doc(entrada, new DateTime(2026, 11, 30), 5000m, exp, minerio, null);
 			doc(saida, Dia2, 2000m, exp, minerio, null);
 			doc(entrada, Dia2, 10m, exp, po, null);
+			// Another company's document counts in none of these balances.
+			banco.Novo<DocumentoEstoqueProducao>(d => { d.FiltroEmpresa = "2"; d.Tipo = entrada; d.Data = Dia1; d.Quantidade = 1000m; d.AlmoxarifadoDocumento = exp; d.MaterialMovimento = minerio; });
 			foreach (Material m in new[] { gusa, minerio, po })
 				banco.Novo<MaterialRelevanteEstoqueProducao>(r => { r.EmpresaMaterialRelevante = empresa; r.MaterialRelevante = m; });
 
@@ -136,11 +138,18 @@ namespace Producao.Tests
 		{
 			DataSet so = controle.GerarDadosRelGerencialProducao(af1.AutoId, Dia2, false, true, DateTime.MinValue, DateTime.MinValue);
 			Assert.Equal(0, so.Tables["Result"].Rows.Count);
-			Assert.Equal(2, so.Tables["SaldoMateriais"].Rows.Count);
+			Assert.Equal(4, so.Tables["SaldoMateriais"].Rows.Count);
+			Assert.Single(so.Tables["SaldoMateriais"].Select("Material = 'PO'"));
 			Assert.Single(so.Tables["Logotipo"].Select());
 
 			Exception e = Assert.Throws<Exception>(() => controle.GerarDadosRelGerencialProducao(0, new DateTime(2026, 12, 3), false, false, DateTime.MinValue, DateTime.MinValue));
 			Assert.StartsWith("ControleProducao", e.Message);
+
+			// A furnace without air consumption.
+			af1.ConsumoAr = 0m;
+			af1.Update();
+			e = Assert.Throws<Exception>(() => controle.GerarDadosRelGerencialProducao(0, Dia2, false, false, DateTime.MinValue, DateTime.MinValue));
+			Assert.Equal("Cadastre a Expectativa de Vazão no Forno!!", e.Message);
 		}
 	}
 }

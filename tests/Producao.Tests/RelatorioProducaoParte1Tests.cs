@@ -102,6 +102,8 @@ namespace Producao.Tests
 		[Fact]
 		public void RelatorioProducaoGusa_ConsumoPorFornoEItem()
 		{
+			// Furnace 1's second production adds 3 loads of 50 kg (gross 60) of Calcário.
+			banco.Novo<CargaMateriaPrimaFundente>(f => { f.CargaMatFund = Carga(banco.Ler<ProducaoGusa>(2), 2, 4); f.MaterialCargaMatPrimFund = calcario; f.Quantidade = 50m; f.FinosMatPrim = 60m; });
 			DataSet ds = controle.RelatorioProducaoGusa(new DateTime(2026, 12, 1), DateTime.MinValue, 0);
 			// Furnace 1: 2 loads of 1000 kg (gross 1100) plus 1 load of 1000 kg (gross 1050).
 			DataRow kg = Linha(ds, af1.AutoId, "Carvão (kg)");
@@ -110,6 +112,8 @@ namespace Producao.Tests
 			Assert.Equal(12m, Valor(Linha(ds, af1.AutoId, "Carvão (m3)"), "ConsumoReal"));
 			Assert.Equal(4000m, Valor(Linha(ds, af1.AutoId, "Minério Fino"), "ConsumoReal"));
 			Assert.Equal(10m, Valor(Linha(ds, af1.AutoId, "(*)Quartzo"), "ConsumoReal"));
+			DataRow calc = Linha(ds, af1.AutoId, "Calcário");
+			Assert.Equal(new[] { 350m, 400m }, new[] { Valor(calc, "ConsumoReal"), Valor(calc, "ConsumoBruto") });
 			Assert.Equal(1000m, Valor(Linha(ds, af2.AutoId, "Minério Fino"), "ConsumoReal"));
 			Assert.Equal(220m, Valor(ds.Tables["Gusa"].Rows.Find(af1.AutoId.ToString()), "TotalPeriodo"));
 
@@ -123,6 +127,22 @@ namespace Producao.Tests
 			DataRow comFinos = Linha(controle.RelatorioProducaoGusa(new DateTime(2026, 12, 1), new DateTime(2026, 12, 1), af1.AutoId), af1.AutoId, "Carvão (kg)");
 			Assert.Equal(2000m, Valor(comFinos, "ConsumoReal"));
 			Assert.Equal(2500m, Valor(comFinos, "ConsumoBruto"));
+			// Over both days the second production's weighing adds to the rows already there.
+			PesarFinos(2, 150m, 0.6m);
+			DataSet dois = controle.RelatorioProducaoGusa(new DateTime(2026, 12, 1), new DateTime(2026, 12, 2), af1.AutoId);
+			Assert.Equal(3700m, Valor(Linha(dois, af1.AutoId, "Carvão (kg)"), "ConsumoBruto"));
+			Assert.Equal(14.8m, Valor(Linha(dois, af1.AutoId, "Carvão (m3)"), "ConsumoBruto"));
+			// Furnace 2's first production, read after a new flux row of furnace 1, finds its own weighing.
+			banco.Novo<CargaMateriaPrimaFundente>(f => { f.CargaMatFund = banco.Ler<Carga>(2); f.MaterialCargaMatPrimFund = banco.Ler<Material>(5); f.Quantidade = 5m; });
+			PesarFinos(3, 70m, 0.3m);
+			Assert.Equal(570m, Valor(Linha(controle.RelatorioProducaoGusa(new DateTime(2026, 12, 1), DateTime.MinValue, 0), af2.AutoId, "Carvão (kg)"), "ConsumoBruto"));
+		}
+
+		private void PesarFinos(int producao, decimal kg, decimal m3)
+		{
+			config.PesagemFinos = true;
+			config.Update();
+			banco.Novo<PesagemFinos>(f => { f.ProducaoPesagem = banco.Ler<ProducaoGusa>(producao); f.MaterialPesagem = carvaoKg; f.QuantidadeFinos = kg; f.QuantidadeM3 = m3; });
 		}
 
 		[Fact]
@@ -142,6 +162,12 @@ namespace Producao.Tests
 			Assert.Equal(200m, Valor(Linha(ds, af1.AutoId, "Matéria Prima e Fundentes"), "ConsumoReal"));
 			Assert.Null(Linha(ds, af1.AutoId, "Calcário"));
 			Assert.Equal(2, ds.Tables["Gusa"].Rows.Count);
+			// Weighed fines of each production: 300 + 1100 and 150 + 1050 on furnace 1, 70 + 500 on furnace 2.
+			PesarFinos(2, 150m, 0.6m);
+			PesarFinos(3, 70m, 0.3m);
+			ds = controle.RelatorioProducaoGusa_Sintetico(new DateTime(2026, 12, 1), DateTime.MinValue, 0);
+			Assert.Equal(2600m, Valor(Linha(ds, af1.AutoId, "Carvão (kg)"), "ConsumoBruto"));
+			Assert.Equal(570m, Valor(Linha(ds, af2.AutoId, "Carvão (kg)"), "ConsumoBruto"));
 		}
 
 		[Fact]

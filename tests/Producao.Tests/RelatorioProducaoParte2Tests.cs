@@ -131,6 +131,8 @@ namespace Producao.Tests
 			// A lot (or its product) keeps only the heats linked to it.
 			DataTable doLote = controle.GerarDadosRelProducaoDiaria(0, 0, lote2.AutoId, DateTime.MinValue, DateTime.MinValue, out elementos).Tables["Result"];
 			Assert.Equal("201", Assert.Single(doLote.Select())["Corrida"]);
+			// A heat in two lots of the product comes once.
+			banco.Novo<CorridaLote>(c => { c.CorridaCorridaLote = corrida1; c.LoteCorridaLote = banco.Novo<LoteProducao>(l => { l.EmpresaLote = empresa; l.MaterialLote = carvaoKg; }); });
 			Assert.Equal(2, controle.GerarDadosRelProducaoDiaria(0, carvaoKg.AutoId, 0, DateTime.MinValue, DateTime.MinValue, out elementos).Tables["Result"].Rows.Count);
 		}
 

@@ -117,9 +117,11 @@ namespace Producao.Tests
 		[Fact]
 		public void RelatorioSinterizacao_UmaLinhaPorDia()
 		{
-			DataTable result = controle.RelatorioSinterizacao(Dia1, new DateTime(2026, 12, 2), 0).Tables["Result"];
-			Assert.Equal(2, result.Rows.Count);
-			Assert.Equal("5000", result.Rows[0]["AFMinerio"].ToString());
+			banco.Novo<TicketMP>(t => { t.EmpresaTicket = empresa; t.DataSaida = new DateTime(2026, 12, 2, 14, 0, 0); t.Produto = banco.Ler<Material>(5); t.PesoLiquido = 3000; });
+			DataTable result = controle.RelatorioSinterizacao(Dia1, new DateTime(2026, 12, 3), 0).Tables["Result"];
+			Assert.Equal(3, result.Rows.Count);
+			// Each day counts that day's tickets.
+			Assert.Equal(new[] { "5000", "3000", "0" }, result.Select().Select(r => r["AFMinerio"].ToString()).ToArray());
 		}
 
 		[Fact]
@@ -135,11 +137,14 @@ namespace Producao.Tests
 		[Fact]
 		public void GerarBoletimMensal_SecoesDoMes()
 		{
+			banco.Novo<CargaMateriaPrimaFundente>(f => { f.CargaMatFund = banco.Ler<Carga>(3); f.MaterialCargaMatPrimFund = calcario; f.Quantidade = 30m; });
 			DataTable result = controle.GerarBoletimMensal(new DateTime(2026, 12, 2)).Tables["Result"];
 			DataRow gusaRow = Linha(result, "Ordem = '1 - Produção de Gusa'");
 			Assert.Equal(new object[] { "300", "500", "620" }, new[] { gusaRow["Quantidade"].ToString(), gusaRow["EstoqueAnterior"].ToString(), gusaRow["EstoqueAtual"].ToString() });
 			Assert.Equal("50", Linha(result, "Ordem = '3 - Entrada de Carvão (m3)' and Almoxarifado = 'Depósito'")["Entrada"].ToString());
 			Assert.Equal("2000", Linha(result, "Ordem = '4b - Consumo de Carvão kg' and Almoxarifado = 'AF-1'")["Saida"].ToString());
+			// Section 6 sums the main materials of every furnace.
+			Assert.Equal("130", Linha(result, "Ordem = '6 - Consumo de Matéria Prima' and Almoxarifado = 'Calcário'")["Saida"].ToString());
 			Assert.Equal(new object[] { "101", "102" }, result.Select("Ordem = '7 - Lotes de Gusa'").Select(r => r["Almoxarifado"].ToString()).ToArray());
 		}
 
