@@ -132,9 +132,9 @@ namespace Telos.Server.Persistence
 			object value = f.Value;
 			TelosPersistentCollection other = value as TelosPersistentCollection;
 			// A collection with selected columns, or with a sort (whose order the outer query then
-			// follows at the place of the filter), is joined on its key instead of being read
-			// through IN; any other, an explicit join too, is read through IN, so that no outer
-			// row comes twice.
+			// follows at the place of the filter), is joined (on its key, or on the field that an
+			// explicit join names); any other, an explicit join too, is read through IN, so that
+			// no outer row comes twice.
 			if (other != null && (other.selects.Count > 0 || (other.HasOrder && (op == "=" || f.Join))))
 			{
 				string otherAlias;
