@@ -290,6 +290,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
             Corridas corridas = new Corridas(this.telosPb);
             corridas.FilterByFornoCorrida(forno);
+            corridas.SortByFornoCorrida();
 
             PesagensCorridas pesagens = new PesagensCorridas(this.telosPb);
             pesagens.FilterByCorridaPesagem(corridas);
@@ -314,10 +315,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             int contador = 0, totAprovados = 0, fornoAtual = 0;
             foreach (PesagemCorrida pesagem in pesagens)
             {
-                // Counters reset only when the furnace changes between consecutive weighings, so
-                // the rate is per furnace only if weighings arrive grouped by furnace; no sort is
-                // applied to pesagens here, and interleaved furnaces would restart the count each
-                // switch.
+                // Counters reset when the furnace changes between consecutive weighings; the heats
+                // are sorted by furnace, so the weighings arrive grouped by furnace and the rate is
+                // per furnace.
                 if (fornoAtual != (int)pesagem.CorridaPesagem.FornoCorrida.AutoId)
                 {
                     contador = 0;

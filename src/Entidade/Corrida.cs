@@ -34,5 +34,6 @@ namespace PelsaZa.SGE.Entidade
 		public void FilterByEmpresaCorrida(object valor) { TelosFilterBy("EmpresaCorrida", "=", valor); }
 		public void FilterBySaldoALancar(string operador, object valor) { TelosFilterBy("SaldoALancar", operador, valor); }
 		public void SortByNumeroControle() { TelosSortBy("NumeroControle", false); }
+		public void SortByFornoCorrida() { TelosSortBy("FornoCorrida", false); }
 	}
 }

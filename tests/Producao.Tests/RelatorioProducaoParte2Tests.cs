@@ -139,6 +139,11 @@ namespace Producao.Tests
 		[Fact]
 		public void GerarDadosRelAnaliseProducao_AprovadoReprovadoSemAnalise()
 		{
+			// AF-1's third weighing, approved, comes after AF-2's.
+			PesagemCorrida depois = banco.Novo<PesagemCorrida>(x => { x.CorridaPesagem = corrida1; x.NumeroPesagem = 3; x.DataPesagem = new DateTime(2026, 12, 1); x.RecipientePesagem = pesagem.RecipientePesagem; });
+			AnaliseQuimica analise = banco.Novo<AnaliseQuimica>(a => { a.PesagemAnalise = depois; a.Data = new DateTime(2026, 12, 1); });
+			Analisar(analise, si, 0.6m, banco.Ler<MetodoAvaliacao>(1));
+			Analisar(analise, mn, 0.2m, banco.Ler<MetodoAvaliacao>(1));
 			Hashtable elementos;
 			DataSet ds = controle.GerarDadosRelAnaliseProducao(0, new DateTime(2026, 12, 1), out elementos);
 			DataTable result = ds.Tables["Result"];
@@ -147,8 +152,8 @@ namespace Producao.Tests
 			Assert.Equal("Reprovado", result.Select("Corrida = '201'")[0]["Resultado"]);
 			DataRow fornoAf1 = ds.Tables["Forno"].Rows.Find(af1.AutoId);
 			Assert.Equal("Si: (0.4 a 0.7) Mn: (0.1 a 0.5) ", fornoAf1["Programacao"]);
-			// AF-1's two weighings come first: one approved of two.
-			Assert.Equal("50", fornoAf1["PercentualAcerto"].ToString());
+			// Two approved of AF-1's three weighings, though AF-2's came between them.
+			Assert.Equal("66", fornoAf1["PercentualAcerto"].ToString());
 			Assert.Equal("0", ds.Tables["Forno"].Rows.Find(af2.AutoId)["PercentualAcerto"].ToString());
 		}
 
