@@ -109,10 +109,15 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					// order item more than once.
 					ordensProcessadas.Add(itemOC.AutoId, itemOC.AutoId);
 
-					Decimal precoUnitario = itemOC.PrecoUnitario;
+					// Tickets are in the stock unit: the order's quantity and price are converted
+					// to it by the material's factor when the purchase unit differs.
+					Decimal fator = 1.0M;
+					if (itemOC.ItemPedido.Material.UnidadeCompra.AutoID != itemOC.ItemPedido.Material.UnidadeEstoque.AutoID)
+						fator = itemOC.ItemPedido.Material.FatorConversao;
+					Decimal precoUnitario = itemOC.PrecoUnitario / fator;
 					// Quantity balance starts at ordered minus cancelled, e.g. 100 ordered and 10
 					// cancelled gives 90, and each weighing ticket then takes its quantity off it.
-					Decimal saldoQuantidade = itemOC.QuantidadeOrdenada - itemOC.QuantidadeCancelada;
+					Decimal saldoQuantidade = (itemOC.QuantidadeOrdenada - itemOC.QuantidadeCancelada) * fator;
 					// The money balance starts from the item's ValorTotal, while tickets and
 					// invoice lines are later priced at precoUnitario, so the money balance only
 					// reaches zero when ValorTotal equals price times quantity.
@@ -184,8 +189,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					foreach (ItemNFEProduto itemNFE in itensNF)
 					{
 						// Diminui o saldo da conta corrente de insumos em Quantidade e Financeiro
-						saldoQuantidadeTicket -= itemNFE.Quantidade;
-						saldoFinanceiroTicket -= precoUnitario * itemNFE.Quantidade;
+						saldoQuantidadeTicket -= itemNFE.Quantidade * fator;
+						saldoFinanceiroTicket -= precoUnitario * itemNFE.Quantidade * fator;
 
 						// Popular dados do item de NF no DataTable de detalhes
 						PopularTabelaContaCorrenteInsumos(tabDetalhe, itemNFE, saldoQuantidade, saldoFinanceiro, saldoQuantidadeTicket, saldoFinanceiroTicket, precoUnitario, link);
@@ -266,7 +271,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 		/// <summary>
 		/// Adds the opening OC row for an item. Quantity here is converted by the material's
-		/// factor, while the starting balance passed in is not converted.
+		/// factor, as the starting balance passed in is.
 		/// </summary>
 		private void PopularTabelaContaCorrenteInsumos(DataTable tab, ItemOrdemCompra itemOC, Decimal saldoQuantidade, Decimal saldoFinanceiro, Decimal precoUnitario, Int32 link)
 		{
@@ -333,8 +338,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 		}
 
 		/// <summary>
-		/// Adds one invoice line row. The displayed quantity is converted by the factor, but the
-		/// ticket balance was reduced by the unconverted quantity.
+		/// Adds one invoice line row. The displayed quantity is converted by the factor, as the
+		/// quantity that reduced the ticket balance was.
 		/// </summary>
 		private void PopularTabelaContaCorrenteInsumos(DataTable tab, ItemNFEProduto itemNFE, Decimal saldoQuantidade, Decimal saldoFinanceiro, Decimal saldoQuantidadeTicket, Decimal saldoFinanceiroTicket, Decimal precoUnitario, Int32 link)
 		{
@@ -354,8 +359,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 			row[CCI_SALDO_QUANTIDADE] = saldoQuantidade > 0 ? saldoQuantidade : 0;
 			row[CCI_SALDO_QUANTIDADE_TICKET] = saldoQuantidadeTicket > 0 ? saldoQuantidadeTicket : 0;
 			row[CCI_PRECO_UNITARIO] = precoUnitario;
-			row[CCI_VALOR_TOTAL] = itemNFE.Quantidade * precoUnitario;
-			row[CCI_CUSTO_TOTAL] = itemNFE.Quantidade * precoUnitario;
+			row[CCI_VALOR_TOTAL] = itemNFE.Quantidade * fator * precoUnitario;
+			row[CCI_CUSTO_TOTAL] = itemNFE.Quantidade * fator * precoUnitario;
 			row[CCI_SALDO_FINANCEIRO] = saldoFinanceiro > 0 ? saldoFinanceiro : 0;
 			row[CCI_SALDO_FINANCEIRO_TICKET] = saldoFinanceiroTicket > 0 ? saldoFinanceiroTicket : 0;
 			row[CCI_FRETE] = itemNFE.NFEItem.ValorFrete;

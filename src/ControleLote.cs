@@ -38,15 +38,23 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
         public void AutorizarLote(int idLoteProducao)
         {
             telosPb.BeginTransaction();
-            LoteProducao loteProducao = new LoteProducao(telosPb);
-            ControleResponsavel controleResponsavel = new ControleResponsavel(telosPb);
-            loteProducao.Load(idLoteProducao);
-            loteProducao.Edit();
-            loteProducao.ResponsavelAbertura = (Responsavel)controleResponsavel.ResponsavelCorrente;
-            loteProducao.DataAbertura = DateTime.Now.Date;
-            loteProducao.StatusLote = true;
-            loteProducao.Update();
-            telosPb.Transaction.Commit();
+            try
+            {
+                LoteProducao loteProducao = new LoteProducao(telosPb);
+                ControleResponsavel controleResponsavel = new ControleResponsavel(telosPb);
+                loteProducao.Load(idLoteProducao);
+                loteProducao.Edit();
+                loteProducao.ResponsavelAbertura = (Responsavel)controleResponsavel.ResponsavelCorrente;
+                loteProducao.DataAbertura = DateTime.Now.Date;
+                loteProducao.StatusLote = true;
+                loteProducao.Update();
+                telosPb.Transaction.Commit();
+            }
+            catch
+            {
+                telosPb.Transaction.RollBack();
+                throw;
+            }
         }
         #endregion
 
@@ -165,6 +173,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             // Para cada Corrida do Lote pesquisado busca a Analise Referência e valida as faixas
             foreach (CorridaLote cl in CorridasLote)
             {
+                // Each heat starts unchecked, so it never inherits the previous heat's result.
+                Valida = false;
                 // With reference analysis off, every link is listed without any check of ranges.
                 if (confProducao.AnaliseReferencia)
                 {
@@ -202,10 +212,10 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                                                 break;
                                             }
                                         }
-                                        if (!Valida)
-                                        {
-                                            break;
-                                        }
+                                    }
+                                    if (!Valida)
+                                    {
+                                        break;
                                     }
                                 }
                                 else
@@ -225,10 +235,10 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                                                 break;
                                             }
                                         }
-                                        if (!Valida)
-                                        {
-                                            break;
-                                        }
+                                    }
+                                    if (!Valida)
+                                    {
+                                        break;
                                     }
                                 }
                             }

@@ -71,7 +71,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 			// March 2024 gives "_5_3_24".
 			string Extensao =  "_" + dataStart.Day.ToString() + "_" + dataStart.Month.ToString() + "_" + dataStart.Year.ToString().Substring(2,2);
 
-			// This replaces the collection built above; it is null unless both flags are true.
+			// This replaces the collection built above; it is empty unless both flags are true.
 			ArquivosTXT = PegarArquivos(geraperf,geraprod);
 
 			if (!Config.CaminhoArquivoPLC.Equals(""))
@@ -92,7 +92,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 							}
                         
 							//	Testa se o primeiro elemnto do arquivo PLC é o mesmo que está cadastrado desta forma pode não pode ser o mesmo elemento
-							elemento = line.Substring((int)elem.ColunaInicial,(int)elem.ColunaFinal);
+							elemento = line.Substring((int)elem.ColunaInicial,(int)(elem.ColunaFinal - elem.ColunaInicial));
 							// A file whose header at that position does not match the registered
 							// name adds nothing for this element.
 							if (elemento==elem.NomeElemento)
@@ -105,7 +105,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 									if (line == null) break;
 									// Convert.ToInt32 throws on blank or non-numeric text, so one
 									// bad data line stops the whole run.
-									ValorElemento = (Convert.ToInt32(line.Substring((int)elem.ColunaInicial , (int)elem.ColunaFinal )));
+									ValorElemento = (Convert.ToInt32(line.Substring((int)elem.ColunaInicial , (int)(elem.ColunaFinal - elem.ColunaInicial) )));
 
 									//	Adiciona uma nova Linha na tabela
 									row = tabela.Rows.Find(new object[] {elem.NomeElemento,elem.LoteElemento});
@@ -127,7 +127,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                               
 										if (elem.AbaCarvao) {TipoCarga="C";}
 										else if (elem.AbaMinerio) {TipoCarga="M";}									
-										else if (elem.AbaFundente) {TipoCarga="F";};
+										else if (elem.AbaFundente) {TipoCarga="F";}
+										else {TipoCarga="";}
 										row[Campo_Carga]=TipoCarga;
 										// Rows are added only after their fields are set, because
 										// Add needs a non-null key.
@@ -160,8 +161,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 			list.FilterByArquivoElemento(arquivo);
 			list.LoadSet();
 			
-			// Returns null when nothing is linked, not an empty collection.
-			return list.HasObjects ? list : null;
+			// An empty collection when nothing is linked.
+			return list;
 		}
 
 
@@ -178,13 +179,15 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				}
 			}	
 			
-			// Returns null when nothing was loaded, including when either flag is false.
-			return list.HasObjects ? list : null;
+			// An empty collection when nothing was loaded, including when either flag is false.
+			return list;
 		}
 
 		public void GerarProducaoSistema(DataSet dset)
 		{
 			//	Uma Carga na produção do dia importado, com a remessa de cada linha na folha indicada
+			if (!dset.Tables.Contains(tabela.TableName))
+				return;
 			ProducoesGusa producoes = new ProducoesGusa(telosPb);
 			producoes.FilterByEmpresaProducao(((Hashtable)Thread.Session.CustomValue)["EmpresaCorrente"]);
 			producoes.FilterByDataProducao(dataProducao.Date);

@@ -35,6 +35,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             // The literal date is parsed with the current culture; day and month are both 1 here,
             // so the order does not matter.
             producoes.FilterByDataProducao(">=", Convert.ToDateTime("01/01/2006"));
+            // A given id processes only that run; 0 processes every run.
+            if (idProducao > 0)
+                producoes.FilterByAutoId(idProducao);
             producoes.SortByDataProducao();
             producoes.LoadSet();
             try
@@ -73,6 +76,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         // replaces them instead of adding to them.
                         controleEP.ExcluirMovimentos(producao);
                         tbGeral.Clear();
+                        kilocarvao = 0M;
+                        metrocarvao = 0M;
                         carg.Clear();
                         carg.FilterByProducaoCarga(producao);
                         carg.SortByAutoId(false, 1);
@@ -100,6 +105,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                                 // boxed type the lookup yields null and Convert.ToInt32 gives 0,
                                 // which zeroes this record.
                                 qtdCargas = Convert.ToInt32(cargas[idCarga]);
+                                kilocarvao += cCarv.Quantidade * qtdCargas;
+                                metrocarvao += cCarv.QuantidadeMetro * qtdCargas;
 
                                 //kg do carvao utilizado
                                 linha = tbGeral.Rows.Find(new object[] { cCarv.LoteCargaCarvao.AutoId, Config.CodigoCarvaoKilograma.AutoId, Config.DocSaidaMateriaPrima.AutoId });
@@ -328,13 +335,11 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                                 //m3 do carvao finos
                                 if (pF.LotePesagem.MaterialLote.AutoId == Config.CodigoCarvaoKilograma.AutoId)
                                 {
-                                    // Equals(null) on a value type is always false, so the stored
-                                    // density is always used.
-                                    if (pF.DensidadeFino.Equals(null))
+                                    // A weighing with no density takes the density of the run's
+                                    // charcoal loads: their kg over their m3.
+                                    if (pF.DensidadeFino == 0)
                                     {
-                                        // Both operands stay at zero, so this division would throw
-                                        // DivideByZeroException.
-                                        densidadeFino = densidadequeimador / kilocarvao;
+                                        densidadeFino = kilocarvao / metrocarvao;
                                     }
                                     else
                                     {

@@ -57,7 +57,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 			}
 			else
 			{
-				Thread.Exception.Raise("ControlesGerais", (int)eException.MensagemFormato);
+				Thread.Exception.Raise("ControlesGerais", (int)eException.QtdSolicitadaMaior);
 				throw new System.Exception(Thread.Exception.FullDescription);	
 			}							
 		}

@@ -27,7 +27,7 @@ namespace Producao.Tests
 			ItemOrdemCompra item1 = Item(Banco.Empresa, new DateTime(2026, 11, 10), fornecedorA, minerio, 10m, 100m, 10m, 900m);
 			ItemOrdemCompra item2 = Item(Banco.Empresa, new DateTime(2026, 11, 20), fornecedorB, calcario, 5m, 20m, 0m, 100m);
 			Item("2", new DateTime(2026, 11, 20), fornecedorA, minerio, 1m, 1m, 0m, 1m);
-			Pesar(item1, false, 30m, minerio);
+			Pesar(item1, false, 30000m, minerio);
 			Pesar(item1, true, 99m, minerio);
 			Pesar(item2, null, 20m, calcario);
 			NotaFiscalEntrada nota = banco.Novo<NotaFiscalEntrada>(n => { n.Numero = 777; n.DataEmissao = new DateTime(2026, 11, 15); });
@@ -66,8 +66,8 @@ namespace Producao.Tests
 			Assert.Equal(2, result.Rows.Count);
 			DataRow a = result.Rows[0];
 			Assert.Equal("Fornecedor A", a["Fornecedor"]);
-			// 90 ordered less the 30 weighed (the cancelled ticket does not count); 25 of the 30 invoiced.
-			Assert.Equal(new object[] { 60m, 5m, 600m, 50m }, new[] { a["SaldoQuantidade"], a["SaldoQuantidadeTicket"], a["SaldoFinanceiro"], a["SaldoFinanceiroTicket"] });
+			// 90 t ordered less the 30000 kg weighed (the cancelled ticket does not count); 25 t of the 30 invoiced.
+			Assert.Equal(new object[] { 60000m, 5000m, 600m, 50m }, new[] { a["SaldoQuantidade"], a["SaldoQuantidadeTicket"], a["SaldoFinanceiro"], a["SaldoFinanceiroTicket"] });
 			Assert.Equal("OC Ticket NF OC Ticket", string.Join(" ", Array.ConvertAll(detalhes.Select(), r => r["Tipo"].ToString())));
 			Assert.Equal(90000m, detalhes.Rows[0]["Quantidade"]);
 			Assert.Equal(25000m, detalhes.Rows[2]["Quantidade"]);

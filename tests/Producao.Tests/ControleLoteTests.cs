@@ -153,11 +153,15 @@ namespace Producao.Tests
 		[Fact]
 		public void RecuperarCorridasTransferencia_AnaliseDentroDasFaixas()
 		{
-			// Material ranges: SI 0.4-0.7; heat 2 (SI 0.9) is out.
+			// Material ranges: SI 0.4-0.7; heat 2 (SI 0.9) is out. A heat whose elements have no range is not listed.
+			Corrida quarta = banco.Novo<Corrida>(c => { c.SaldoALancar = 5m; c.DataCorrida = new DateTime(2026, 12, 4); c.EmpresaCorrida = banco.Ler<Empresa>(1); });
+			Ligar(quarta, padrao, 5m);
+			banco.Novo<ElementoAnalisadoGusa>(e => { e.AnaliseElemento = banco.Novo<AnaliseQuimica>(a => a.CorridaAnalise = quarta); e.Elemento = banco.Novo<ElementoQuimico>(q => q.Codigo = "P"); e.Valor = 0.1m; e.Valida = true; });
 			Assert.Equal(corridas[0].EKey + " " + corridas[2].EKey, Xml("Corrida", controle.RecuperarCorridasTransferencia(lote.AutoId, 0, DateTime.MinValue, DateTime.MinValue)));
 			// Date bounds keep only the heats of those days.
 			Assert.Equal(corridas[2].EKey, Xml("Corrida", controle.RecuperarCorridasTransferencia(lote.AutoId, 0, new DateTime(2026, 12, 2), DateTime.MinValue)));
-			// The lot's fixed ranges take precedence over the material's.
+			// The lot's fixed ranges take precedence over the material's; a first range of another element is passed over.
+			banco.Novo<FaixaFixaLote>(f => { f.LoteFaixaFixa = lote; f.ElementoQuimico = mn; f.Minima = 0m; f.Maximo = 1m; });
 			banco.Novo<FaixaFixaLote>(f => { f.LoteFaixaFixa = lote; f.ElementoQuimico = si; f.Minima = 0.8m; f.Maximo = 1m; });
 			Assert.Equal(corridas[1].EKey, Xml("Corrida", controle.RecuperarCorridasTransferencia(lote.AutoId, 0, DateTime.MinValue, DateTime.MinValue)));
 			// A lot of another product is refused; a lot without heats gives "".

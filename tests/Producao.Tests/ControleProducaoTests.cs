@@ -75,15 +75,17 @@ namespace Producao.Tests
 			banco.Novo<CargaMateriaPrimaFundente>(c => { c.CargaMatFund = duas; c.LoteCargaMatPrimFund = loteFundente; c.MaterialCargaMatPrimFund = fundente; c.Quantidade = 30m; c.FinosMatPrim = 30m; });
 			banco.Novo<TratamentoCarga>(c => { c.CargaTratada = cinco; c.LoteTratamento = loteMinerio; c.MaterialTratamento = minerio; c.QuantidadeTratamento = 7m; });
 			banco.Novo<PesagemFinos>(p => { p.ProducaoPesagem = producao; p.LotePesagem = loteCarvao; p.MaterialPesagem = carvaoKg; p.QuantidadeFinos = 300m; p.DensidadeFino = 250m; });
+			// No density: the loads' 700 kg over 2.8 m3 gives 250.
+			banco.Novo<PesagemFinos>(p => { p.ProducaoPesagem = producao; p.LotePesagem = loteCarvao; p.MaterialPesagem = carvaoKg; p.QuantidadeFinos = 200m; });
 
 			ControleProducao controle = new ControleProducao(banco.Pb);
 			controle.ProcessarProducao(0);
 			controle.ProcessarProducao(0);
 
 			Assert.Equal(700m, Movimento(loteCarvao, carvaoKg, saida));
-			Assert.Equal(350m, Movimento(loteCarvao, carvaoKg, saidaFino));
+			Assert.Equal(550m, Movimento(loteCarvao, carvaoKg, saidaFino));
 			Assert.Equal(2.8m, Movimento(loteCarvao, carvaoM3, saida));
-			Assert.Equal(1.4m, Movimento(loteCarvao, carvaoM3, saidaFino));
+			Assert.Equal(2.2m, Movimento(loteCarvao, carvaoM3, saidaFino));
 			Assert.Equal(1007m, Movimento(loteMinerio, minerio, saida));
 			Assert.Equal(50m, Movimento(loteMinerio, minerio, saidaFino));
 			Assert.Equal(60m, Movimento(loteFundente, fundente, saida));
@@ -99,6 +101,8 @@ namespace Producao.Tests
 			Carvao(banco.Novo<Carga>(c => { c.ProducaoCarga = boa; c.CargaInicial = 1; c.CargaFinal = 1; }), loteCarvao);
 			Carvao(banco.Novo<Carga>(c => { c.ProducaoCarga = ruim; c.CargaInicial = 1; c.CargaFinal = 1; }), null);
 
+			// An id processes that run alone.
+			new ControleProducao(banco.Pb).ProcessarProducao(boa.AutoId);
 			Exception e = Assert.Throws<Exception>(() => new ControleProducao(banco.Pb).ProcessarProducao(0));
 			Assert.StartsWith("ControleProducao 2", e.Message);
 			Assert.True(banco.Ler<ProducaoGusa>(boa.AutoId).Processado);
@@ -135,12 +139,14 @@ namespace Producao.Tests
 			Exportar(pasta + "FORNO2_1_12_26.txt", "FUND CARV", "0030 0010", "0020 0005");
 			ArquivoTXT f1 = banco.Novo<ArquivoTXT>(a => a.TituloArquivo = "FORNO1"), f2 = banco.Novo<ArquivoTXT>(a => a.TituloArquivo = "FORNO2");
 			banco.Novo<ElementoPLC>(e => { e.ArquivoElemento = f1; e.NomeElemento = "CARV"; e.LoteElemento = "C-1"; e.ColunaInicial = 0; e.ColunaFinal = 4; e.AbaCarvao = true; });
-			banco.Novo<ElementoPLC>(e => { e.ArquivoElemento = f1; e.NomeElemento = "MINE"; e.LoteElemento = "M-1"; e.ColunaInicial = 5; e.ColunaFinal = 4; e.AbaMinerio = true; });
+			banco.Novo<ElementoPLC>(e => { e.ArquivoElemento = f1; e.NomeElemento = "MINE"; e.LoteElemento = "M-1"; e.ColunaInicial = 5; e.ColunaFinal = 9; e.AbaMinerio = true; });
 			banco.Novo<ElementoPLC>(e => { e.ArquivoElemento = f2; e.NomeElemento = "FUND"; e.LoteElemento = "F-1"; e.ColunaInicial = 0; e.ColunaFinal = 4; e.AbaFundente = true; });
-			banco.Novo<ElementoPLC>(e => { e.ArquivoElemento = f2; e.NomeElemento = "CARV"; e.LoteElemento = "C-1"; e.ColunaInicial = 5; e.ColunaFinal = 4; e.AbaCarvao = true; });
+			banco.Novo<ElementoPLC>(e => { e.ArquivoElemento = f2; e.NomeElemento = "CARV"; e.LoteElemento = "C-1"; e.ColunaInicial = 5; e.ColunaFinal = 9; e.AbaCarvao = true; });
 
-			// A flag false leaves the file collection null.
-			Assert.Throws<NullReferenceException>(() => new ControlePLC(banco.Pb).GeraProducaoPLC(new DateTime(2026, 12, 1), true, false));
+			// A flag false reads no file and writes nothing; a file with no elements is passed over.
+			new ControlePLC(banco.Pb).GeraProducaoPLC(new DateTime(2026, 12, 1), true, false);
+			Assert.False(new Carga(banco.Pb).Exists(1));
+			banco.Novo<ArquivoTXT>(a => a.TituloArquivo = "FORNO3");
 			// No production on the day.
 			Assert.Contains("Não existe Produção", Assert.Throws<Exception>(() => new ControlePLC(banco.Pb).GeraProducaoPLC(new DateTime(2026, 12, 1), true, true)).Message);
 

@@ -45,7 +45,7 @@ namespace Producao.Tests
 			Assert.Equal(0m, banco.Ler<Corrida>(corrida.AutoId).SaldoALancar);
 
 			Exception e = Assert.Throws<Exception>(() => controle.BaixadePedido(corrida, 1m));
-			Assert.StartsWith("ControlesGerais " + (int)eException.MensagemFormato, e.Message);
+			Assert.StartsWith("ControlesGerais " + (int)eException.QtdSolicitadaMaior, e.Message);
 		}
 
 		[Fact]
