@@ -163,6 +163,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 			// Pesagem de Corridas
 
 			Fornos fornos = new Fornos(telosPb);
+			fornos.FilterByEmpresaForno(new ControleEmpresa(telosPb).EmpresaCorrente);
 			fornos.SortByCodigoForno();
 
 			Corridas corridas = new Corridas(telosPb);
@@ -258,14 +259,14 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				{
                     // The row being filled is only added when it carries weight; a zero or
                     // negative subtotal is dropped, and the same row object is reused for the next
-                    // group.
+                    // group, whose subtotal starts at zero.
                     if (subTotal > 0)
                     {
 						row[QUANTIDADE] = subTotal;
 						dtResult.Rows.Add(row);
 						row = dtResult.NewRow();
-                        subTotal = 0;
                     }
+                    subTotal = 0;
 
                     idLoteDestino = ticket.LoteDestino.NumeroLote;
 					trRow = dtProduto.NewRow();

@@ -671,7 +671,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					rowMedia["MMinerio"] = AFMineraoTotalMedia;
 					rowMedia["MCvM3"] = CvMetroTotalMedia;
 					rowMedia["MProducao"] = AF1TonelagemMedia + AF2TonelagemMedia + AF3TonelagemMedia;
-					rowMedia["MCvKg"] = CvMetroTotalMedia;
+					rowMedia["MCvKg"] = AF1CargaKgTotalMedia + AF2CargaKgTotalMedia + AF3CargaKgTotalMedia;
 					rowMedia["MAF1Producao"] = AF1TonelagemMedia;
 					rowMedia["MAF1SI"] = AF1SiTotalMedia;
 					rowMedia["MAF1CvM3"] = AF1CargaMetroTotalMedia;
@@ -721,7 +721,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					rowMedia["MMinerio"] = AFMineraoTotalMedia;
 					rowMedia["MCvM3"] = CvMetroTotalMedia;
 					rowMedia["MProducao"] = AF1TonelagemMedia + AF2TonelagemMedia + AF3TonelagemMedia;
-					rowMedia["MCvKg"] = CvMetroTotalMedia;
+					rowMedia["MCvKg"] = AF1CargaKgTotalMedia + AF2CargaKgTotalMedia + AF3CargaKgTotalMedia;
 					rowMedia["MAF1Producao"] = AF1TonelagemMedia;
 					rowMedia["MAF1SI"] = AF1SiTotalMedia;
 					rowMedia["MAF1CvM3"] = AF1CargaMetroTotalMedia;

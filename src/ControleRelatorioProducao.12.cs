@@ -147,7 +147,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 decimal afmineiro = 0;
                 
                 Materiais mineio = new Materiais(this.telosPb);
-                mineio.FilterByAutoId(5);
+                mineio.FilterByAutoId(CodigoMinerio);
                 mineio.LoadSet();
 
                 // Minério AF 1, 2 e 3: os tickets do dia

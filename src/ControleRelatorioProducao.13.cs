@@ -284,7 +284,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     carvaoMineriosCarga.LoadSet();
                     foreach (CargaMinerio minerio in carvaoMineriosCarga)
                     {
-                        totalMinerio += minerio.CargaCargaMinerio.QuantidadeMinerio;
+                        totalMinerio += minerio.QuantidadeCargaMinerio;
                     }
 
                     int nIndice = 0;

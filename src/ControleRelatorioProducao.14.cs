@@ -62,6 +62,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 			decimal value2 = value;
 			decimal value3 = value;
 			string text2 = "";
+			string text3 = "";
 			decimal value4 = 0m;
 			// Indexed by month number 1 to 12; slot 0 is never used. array holds days in the
 			// month, array2 the planned total summed over all furnaces, and array3 the planned
@@ -100,6 +101,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					dataRow["ProgMes03"] = 0;
 					text2 = text2 + " " + current.Descricao + " = ";
 					decimal num4 = 0m;
+					num = 0m;
+					num2 = 0m;
+					num3 = 0m;
 					// j = 0..2 covers the current month and the next two. Each month filter runs
 					// from day 1 to the last day, e.g. February 2024 gives 01/02 to 29/02.
 					for (int j = 0; j < 3; j++)
@@ -130,9 +134,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 							case 0:
 								dataRow["Mes01"] = dateTime2.Month.ToString("00") + "/" + dateTime2.Year.ToString("0000");
 								dataRow["ProgMes01"] = programacoesProducoes.CurrentObject.QuantidadeGerar;
-								// num, num2 and num3 are not reset per furnace. Each furnace row's
-								// MediaMes values therefore include all furnaces read before it,
-								// e.g. 3000 then 1500 gives 100 and then 150.
+								// num, num2 and num3 are reset per furnace, so each furnace row's
+								// MediaMes values hold that furnace only, e.g. 3000 gives 100.
 								num += programacoesProducoes.CurrentObject.QuantidadeGerar;
 								break;
 							case 1:
@@ -150,6 +153,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						text2 = text2 + num5.ToString() + "  ";
 					}
 					dataRow["ProgramacaoForno"] = text2;
+					text3 += text2;
 					dataRow["Total"] = num4;
 					// Uses fixed 90 and 30 day divisors, not the real month lengths, e.g. 2700
 					// planned over the three months gives 30.
@@ -158,8 +162,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					dataRow["MediaMes02"] = num2 / 30m;
 					dataRow["MediaMes03"] = num3 / 30m;
 					dataTable2.Rows.Add(dataRow);
-					// Cleared so the next furnace's description starts a new string. This also
-					// leaves it empty when it is copied into every lot row later.
+					// Cleared so the next furnace's description starts a new string; text3 keeps
+					// every furnace's for the lot rows.
 					text2 = "";
 				}
 			}
@@ -280,7 +284,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						dataRow2["LoteLSC"] = text;
 						dataRow2["PesoLSC"] = value;
 						dataRow2["TamboradoLSC"] = 0;
-						dataRow2["ProgramacaoProducao"] = text2;
+						dataRow2["ProgramacaoProducao"] = text3;
 						dataTable.Rows.Add(dataRow2);
 					}
 				}

@@ -195,10 +195,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 }
                 else
                 {
-                    // A material counts as residue when its AutoId text appears anywhere in the
-                    // CaminhoArquivoPLC setting. This is a substring test, so an id such as 12
-                    // also matches inside 123.
-                    if (configuracoes.CurrentObject.CaminhoArquivoPLC.IndexOf(mateRelEstoProd.MaterialRelevante.AutoId.ToString()) > -1)
+                    // A material counts as residue when its AutoId stands as a whole number in the
+                    // CaminhoArquivoPLC setting, so an id such as 12 does not match inside 123.
+                    if (System.Text.RegularExpressions.Regex.IsMatch(configuracoes.CurrentObject.CaminhoArquivoPLC, @"(?<!\d)" + mateRelEstoProd.MaterialRelevante.AutoId + @"(?!\d)"))
                     {
                         grupo = "RESÍDUOS";
                     }

@@ -342,10 +342,11 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             Reformas filtroReforma = new Reformas(telosPb);
             filtroReforma.FilterByFornoReforma(forno);
             filtroReforma.FilterByDataReforma("<=", data);
-            filtroReforma.SortByDataReforma();
-            // Sorted oldest first and capped to two rows, so this is the earliest reline up to the
-            // date, not necessarily the one before the latest.
+            filtroReforma.SortByDataReforma(true);
+            // Sorted newest first and capped to two rows; the second is the reline before the
+            // latest, or none if the furnace has only one.
             filtroReforma.LoadSet(false, 2);
+            filtroReforma.MoveNext();
             return filtroReforma.CurrentObject;
         }
         private int RecuperarNumeroOcorencias(Forno forno, TipoOcorrencia tipo, DateTime dataInicial, DateTime dataFinal)
@@ -406,9 +407,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 if(!producao.HorasParadas.Equals(""))
                     resultado += TimeSpan.Parse(producao.HorasParadas);
             }
-            // The total is formatted through a DateTime, so anything at or past 24 h wraps, for
-            // example 26:30 shows as 02:30.
-            return new DateTime(resultado.Ticks).ToShortTimeString();
+            // Whole hours are kept past 24 h, for example 26:30.
+            return ((int)resultado.TotalHours).ToString("00") + ":" + resultado.Minutes.ToString("00");
         }
         private decimal RecuperarMediaPerformance(Forno forno, ItemAvaliacaoPerformance item, DateTime dataInicio, DateTime dataFim)
         {

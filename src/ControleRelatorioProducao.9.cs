@@ -222,9 +222,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             decimal totalCinza = new decimal(0);
             decimal totalCarbono = new decimal(0);
             decimal totalCarbonoSemSucata = new decimal(0);
-            // Taken from the current object before the HasObjects check, so this line runs even
-            // when no charcoal charges exist.
-            decimal frequenciaTotal = cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal;
+            // Taken from the current object, when there are charcoal charges.
+            decimal frequenciaTotal = cargasCarvao.HasObjects ? cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal : 0;
             int frequenciaCarvao = 0;
             foreach (CargaCarvao cargaCarvao in cargasCarvao)
             {
@@ -237,7 +236,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 totalCarvao = totalCarvao + quantidade;
                 totalCarvaoMetroCubico = totalCarvaoMetroCubico + (cargaCarvao.QuantidadeMetro * frequencia);
                 totalUmidade = totalUmidade + (quantidade * (cargaCarvao.UmidadeCarvao / 100));
-                totalVolateis = totalVolateis + (quantidade * cargaCarvao.Volateis);
+                totalVolateis = totalVolateis + (quantidade * (cargaCarvao.Volateis / 100));
                 totalCinza = totalCinza + (quantidade * (cargaCarvao.PercentualCinza / 100));
                 // Dry mass times CarbonoFixo. This sum is later divided by frequenciaTotal, not by
                 // mass.

@@ -93,6 +93,13 @@ namespace Producao.Tests
 		[Fact]
 		public void GerarDadosRelGerencialProducao_TodasAsTabelasDoDia()
 		{
+			// Relines of 2025-06, 2026-01 and 2026-06: the previous campaign starts at the second newest.
+			banco.Novo<Reforma>(r => { r.FornoReforma = af1; r.DataReforma = new DateTime(2025, 6, 1); });
+			banco.Novo<Reforma>(r => { r.FornoReforma = af1; r.DataReforma = new DateTime(2026, 1, 1); });
+			foreach (DateTime dia in new[] { new DateTime(2025, 9, 1), new DateTime(2026, 3, 1) })
+				banco.Novo<ProducaoGusa>(p => { p.FornoProducao = af1; p.DataProducao = dia; p.ProducaoTotal = 40m; p.Processado = true; });
+			// The month's stops pass 24 hours.
+			banco.Pb.Execute("UPDATE ProducaoGusa SET HorasParadas = '23:30' WHERE AutoId = 1");
 			DataSet ds = controle.GerarDadosRelGerencialProducao(0, Dia2, true, false, Dia1, Dia2);
 
 			DataRow f1 = Linha(ds.Tables["Result"], "IdForno = " + af1.AutoId);
@@ -103,11 +110,12 @@ namespace Producao.Tests
 			Assert.Equal(2, ds.Tables["Result"].Rows.Count);
 
 			DataRow dia2 = Linha(ds.Tables["ProducaoDiaDiaPeriodo"], "IdForno = " + af1.AutoId + " and Data = #12/02/2026#");
-			Assert.Equal(new object[] { 120m, 220m, 220m }, new[] { dia2["QuantidadeGusaDia"], dia2["QuantidadeGusaMes"], dia2["QuantidadeGusaCampanha"] });
+			Assert.Equal(new object[] { 120m, 220m, 220m, 40m }, new[] { dia2["QuantidadeGusaDia"], dia2["QuantidadeGusaMes"], dia2["QuantidadeGusaCampanha"], dia2["QuantidadeGusaCampanhaAnterior"] });
 			Assert.Equal(4, ds.Tables["ProducaoDiaDiaPeriodo"].Rows.Count);
 
 			DataTable perf = ds.Tables["Performance"];
-			Assert.Equal("00:45", Linha(perf, "IdForno = " + af1.AutoId + " and DescricaoItemPerformance = 'Horas Paradas'")["ValorDia"]);
+			DataRow paradas = Linha(perf, "IdForno = " + af1.AutoId + " and DescricaoItemPerformance = 'Horas Paradas'");
+			Assert.Equal(new object[] { "00:45", "24:15" }, new[] { paradas["ValorDia"], paradas["ValorMes"] });
 			Assert.Equal("0.375", Linha(perf, "IdForno = " + af1.AutoId + " and DescricaoItemPerformance = 'Si (mp)'")["ValorDia"]);
 			DataRow queda = Linha(perf, "DescricaoItemPerformance = 'Queda de carga'");
 			Assert.Equal(new object[] { "2", "3" }, new[] { queda["ValorDia"], queda["ValorMes"] });
@@ -118,6 +126,7 @@ namespace Producao.Tests
 			DataRow kg = Linha(ds.Tables["OutrasInformacoes"], "IdForno = " + af1.AutoId + " and Descricao = 'Carvão (kg)'");
 			Assert.Equal(new object[] { 1000m, 3000m, 1050m }, new[] { kg["Dia"], kg["Mes"], kg["BrutoDia"] });
 			Assert.Equal(2.5m, Linha(ds.Tables["OutrasInformacoes"], "IdForno = " + af1.AutoId + " and Descricao = 'Sucata Gerada(%)'")["Dia"]);
+			Assert.Equal(25m, Linha(ds.Tables["OutrasInformacoes"], "IdForno = " + af1.AutoId + " and Descricao = 'Voláteis(mp)(%)'")["Dia"]);
 
 			DataTable saldos = ds.Tables["SaldoMateriais"];
 			DataRow g1 = Linha(saldos, "Lote = 'G1'");
@@ -144,6 +153,10 @@ namespace Producao.Tests
 
 			Exception e = Assert.Throws<Exception>(() => controle.GerarDadosRelGerencialProducao(0, new DateTime(2026, 12, 3), false, false, DateTime.MinValue, DateTime.MinValue));
 			Assert.StartsWith("ControleProducao", e.Message);
+
+			// A furnace without charcoal charges on the day still gets its row.
+			banco.Pb.Execute("DELETE FROM CargaCarvao WHERE QuantidadeMetro = 3");
+			Assert.Equal(2, controle.GerarDadosRelGerencialProducao(0, Dia2, false, false, DateTime.MinValue, DateTime.MinValue).Tables["Result"].Rows.Count);
 
 			// A furnace without air consumption.
 			af1.ConsumoAr = 0m;

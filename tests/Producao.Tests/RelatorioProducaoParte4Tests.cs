@@ -85,6 +85,9 @@ namespace Producao.Tests
 		[Fact]
 		public void GerarMovimentoDiarioBalanca_TicketsPesagensEProducaoDoDia()
 		{
+			// Another company's furnace weighs on the same day.
+			Forno outro = banco.Novo<Forno>(f => { f.CodigoForno = "9"; f.EmpresaForno = banco.Novo<Empresa>(e => e.Codigo = "2"); });
+			banco.Novo<PesagemCorrida>(p => { p.CorridaPesagem = banco.Novo<Corrida>(c => c.FornoCorrida = outro); p.DataPesagem = Dia1; p.PesoLiquido = 5000m; });
 			DataSet ds = controle.GerarMovimentoDiarioBalanca(Dia1);
 			DataTable result = ds.Tables["Result"];
 			// Charcoal per warehouse in code order (the cancelled ticket is left out).
@@ -92,6 +95,7 @@ namespace Producao.Tests
 			Assert.Equal("30000", Linha(result, "IdProduto = ' ' and IdAlmoxarifado = 'D02'")["Quantidade"].ToString());
 			Assert.Equal("50", Linha(result, "IdProduto = ' M3' and IdAlmoxarifado = 'D02'")["Quantidade"].ToString());
 			Assert.Equal("38000", Linha(result, "IdProduto = 'Total Pesagem de Gusa' and IdAlmoxarifado = '1'")["Quantidade"].ToString());
+			Assert.Empty(result.Select("IdAlmoxarifado = '9'"));
 			Assert.Equal("30000", Linha(result, "IdProduto = 'E / " + minerio.AutoId + "'")["Quantidade"].ToString());
 			Assert.Equal("C1", Linha(result, "IdProduto = 'T / " + minerio.AutoId + "'")["IdAlmoxarifadoOrigem"]);
 			Assert.Equal("30000", Linha(result, "IdProduto = 'S / " + gusa.AutoId + "'")["Quantidade"].ToString());
@@ -111,6 +115,8 @@ namespace Producao.Tests
 			Assert.Equal("Ana", Linha(ds.Tables["ResultObservacao"], "Observacao = 'Troca de ventaneira'")["Responsavel"]);
 			DataRow quinzena = ds.Tables["ResultMedia"].Rows[0];
 			Assert.Equal(new object[] { "300", "220", "80" }, new[] { quinzena["MProducao"].ToString(), quinzena["MAF1Producao"].ToString(), quinzena["MAF2Producao"].ToString() });
+			// The kg column sums the furnaces' charcoal kg.
+			Assert.Equal((decimal)quinzena["MAF1CvKg"] + (decimal)quinzena["MAF2CvKg"], quinzena["MCvKg"]);
 			Assert.Equal("3410", result.Rows[1]["AF1PrevProducao"].ToString());
 		}
 
@@ -118,10 +124,11 @@ namespace Producao.Tests
 		public void RelatorioSinterizacao_UmaLinhaPorDia()
 		{
 			banco.Novo<TicketMP>(t => { t.EmpresaTicket = empresa; t.DataSaida = new DateTime(2026, 12, 2, 14, 0, 0); t.Produto = banco.Ler<Material>(5); t.PesoLiquido = 3000; });
-			DataTable result = controle.RelatorioSinterizacao(Dia1, new DateTime(2026, 12, 3), 0).Tables["Result"];
+			DataTable result = controle.RelatorioSinterizacao(Dia1, new DateTime(2026, 12, 3), 5).Tables["Result"];
 			Assert.Equal(3, result.Rows.Count);
-			// Each day counts that day's tickets.
+			// Each day counts that day's tickets of the given ore.
 			Assert.Equal(new[] { "5000", "3000", "0" }, result.Select().Select(r => r["AFMinerio"].ToString()).ToArray());
+			Assert.Equal("35000", controle.RelatorioSinterizacao(Dia1, Dia1, minerio.AutoId).Tables["Result"].Rows[0]["AFMinerio"].ToString());
 		}
 
 		[Fact]
@@ -143,6 +150,7 @@ namespace Producao.Tests
 			Assert.Equal(new object[] { "300", "500", "620" }, new[] { gusaRow["Quantidade"].ToString(), gusaRow["EstoqueAnterior"].ToString(), gusaRow["EstoqueAtual"].ToString() });
 			Assert.Equal("50", Linha(result, "Ordem = '3 - Entrada de Carvão (m3)' and Almoxarifado = 'Depósito'")["Entrada"].ToString());
 			Assert.Equal("2000", Linha(result, "Ordem = '4b - Consumo de Carvão kg' and Almoxarifado = 'AF-1'")["Saida"].ToString());
+			Assert.Equal("3000", Linha(result, "Ordem = '5 - Consumo de Minério'")["Saida"].ToString());
 			// Section 6 sums the main materials of every furnace.
 			Assert.Equal("130", Linha(result, "Ordem = '6 - Consumo de Matéria Prima' and Almoxarifado = 'Calcário'")["Saida"].ToString());
 			Assert.Equal(new object[] { "101", "102" }, result.Select("Ordem = '7 - Lotes de Gusa'").Select(r => r["Almoxarifado"].ToString()).ToArray());
@@ -151,11 +159,16 @@ namespace Producao.Tests
 		[Fact]
 		public void GerarEstoqueGusa_LotesAbertosEProgramacao()
 		{
+			DateTime mes = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+			banco.Novo<ProgramacaoProducao>(p => { p.FornoProgramacao = af2; p.EmpresaProgramacao = empresa; p.DataInicial = mes; p.DataFinal = mes.AddMonths(1).AddDays(-1); p.QuantidadeGerar = 1500m; });
 			DataSet ds = controle.GerarEstoqueGusa(new DateTime(2026, 12, 2));
 			DataRow a = Linha(ds.Tables["Result"], "Lote = '101'");
 			Assert.Equal(new object[] { "200", "50", "50", "200" }, new[] { a["Patio"].ToString(), a["Embarcado"].ToString(), a["FaltaEmbarcar"].ToString(), a["FaltaTransportar"].ToString() });
 			Assert.Equal(2, ds.Tables["Result"].Rows.Count);
-			Assert.Equal(3100m, Linha(ds.Tables["ResultProgramacao"], "Total > 0")["ProgMes01"]);
+			// Each furnace's monthly average is its own; the lot rows carry every furnace's programme.
+			Assert.Equal(3100m / 30m, Linha(ds.Tables["ResultProgramacao"], "ProgMes01 = 3100")["MediaMes01"]);
+			Assert.Equal(50m, Linha(ds.Tables["ResultProgramacao"], "ProgMes01 = 1500")["MediaMes01"]);
+			Assert.Contains(" AF-2 = ", a["ProgramacaoProducao"].ToString());
 
 			banco.Pb.Execute("DELETE FROM ProgramacaoProducao");
 			Assert.Contains("cadastrar uma Programção", Assert.Throws<Exception>(() => controle.GerarEstoqueGusa(new DateTime(2026, 12, 2))).Message);
