@@ -122,9 +122,16 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 			// are located by key, so the totals do not depend on this order.
 			objProducoesGusa.SortByFornoProducao();
 			objProducoesGusa.LoadSet();
+			// Output of each furnace in the period: every per-unit figure divides the furnace's
+			// accumulated consumption by it.
+			Hashtable producaoPorForno = new Hashtable();
+			foreach(PelsaZa.SGE.Siderurgia.Entidade.ProducaoGusa objItemProdutividade in objProducoesGusa)
+				producaoPorForno[objItemProdutividade.FornoProducao.AutoId] = Convert.ToDecimal(producaoPorForno[objItemProdutividade.FornoProducao.AutoId]) + objItemProdutividade.ProducaoTotal;
+			if(objProducoesGusa.HasObjects) objProducoesGusa.MoveFirst();
 
 			foreach(PelsaZa.SGE.Siderurgia.Entidade.ProducaoGusa objItemProdutividade in objProducoesGusa)
 			{
+				decimal producaoForno = (decimal)producaoPorForno[objItemProdutividade.FornoProducao.AutoId];
 				// objCargas gets only a filter and no LoadSet. It is used as the parent filter for
 				// the four child queries below.
 				objCargas.Clear();
@@ -146,12 +153,12 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				objCargTrat.FilterByCargaTratada(objCargas);
 				objCargTrat.LoadSet();
 
-				// Both lookups take the furnace from the first charcoal charge, which assumes this
-				// production has at least one charcoal charge. The row for cubic metres is the one
-				// checked for null, and it is assumed that the kilogram row is present whenever
-				// the cubic-metre row is.
-				DataRow row=Table.Rows.Find(new object [] {objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.AutoId, objConfigProducoes.CurrentObject.CodigoCarvaoMetroCubico.Descricao});
-				DataRow rowKg=Table.Rows.Find(new object [] {objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.AutoId, objConfigProducoes.CurrentObject.CodigoCarvaoKilograma.Descricao});
+				// Both lookups take the furnace from the production, so a production without
+				// charcoal charges is reported too. The row for cubic metres is the one checked
+				// for null, and it is assumed that the kilogram row is present whenever the
+				// cubic-metre row is.
+				DataRow row=Table.Rows.Find(new object [] {objItemProdutividade.FornoProducao.AutoId, objConfigProducoes.CurrentObject.CodigoCarvaoMetroCubico.Descricao});
+				DataRow rowKg=Table.Rows.Find(new object [] {objItemProdutividade.FornoProducao.AutoId, objConfigProducoes.CurrentObject.CodigoCarvaoKilograma.Descricao});
 				
 				Decimal TOTALPESOFINOS = 0;
 				Decimal TOTALPESO = 0;
@@ -171,8 +178,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					TOTALM3 += Decimal.Round(objItemCarvao.QuantidadeMetro,4);
 					TOTALM3FINOS += Decimal.Round(objItemCarvao.FinoM3,4);
 				}
-				// MoveFirst is needed because the code below reads the production and furnace
-				// through objCarvao.CurrentObject.
+				// MoveFirst rewinds the charcoal charges; the production and furnace below are
+				// read from the production itself.
 				objCarvao.MoveFirst();		
 
 				if(row == null)											
@@ -184,17 +191,17 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 					// A production of zero gives a specific consumption of 0 and avoids dividing
 					// by zero.
-					if(objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					if(producaoForno!=0)
 					{
-						Linha[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(Linha[COLUNA_CONSUMOREAL]) / objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+						Linha[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(Linha[COLUNA_CONSUMOREAL]) / producaoForno,4);
 					}
 					else
 					{
 						Linha[COLUNA_CONSUMOREALESPEC] = Decimal.Round(0,4);
 					}
 
-					Linha["CodForno"] = objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.Descricao;
-					Linha["Forno"] = objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.AutoId;
+					Linha["CodForno"] = objItemProdutividade.FornoProducao.Descricao;
+					Linha["Forno"] = objItemProdutividade.FornoProducao.AutoId;
 					Linha["Unidade"] = "KG";
 
 					if (!verifFinos)			
@@ -227,9 +234,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 					}
 										
-					if (objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					if (producaoForno!=0)
 					{
-						Linha["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(Linha["ConsumoBruto"])/objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+						Linha["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(Linha["ConsumoBruto"])/producaoForno,4);
 					}
 					else
 					{
@@ -245,17 +252,17 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					Linha["Descricao"] = objConfigProducoes.CurrentObject.CodigoCarvaoMetroCubico.Descricao;
 					Linha[COLUNA_CONSUMOREAL] = Decimal.Round(TOTALM3,3);
 					
-					if(objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					if(producaoForno!=0)
 					{
-						Linha[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(Linha[COLUNA_CONSUMOREAL]) / objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+						Linha[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(Linha[COLUNA_CONSUMOREAL]) / producaoForno,4);
 					}
 					else
 					{
 						Linha[COLUNA_CONSUMOREALESPEC] = Decimal.Round(0,4);
 					}
 
-					Linha["CodForno"] = objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.Descricao;
-					Linha["Forno"] = objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.AutoId;
+					Linha["CodForno"] = objItemProdutividade.FornoProducao.Descricao;
+					Linha["Forno"] = objItemProdutividade.FornoProducao.AutoId;
 					Linha["Unidade"] = "M3";
 
 					if (!verifFinos)		
@@ -273,9 +280,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 					}
 					
-					if (objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					if (producaoForno!=0)
 					{
-						Linha["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(Linha["ConsumoBruto"])/objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+						Linha["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(Linha["ConsumoBruto"])/producaoForno,4);
 					}
 					else
 					{
@@ -290,13 +297,12 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				{
 					rowKg[COLUNA_CONSUMOREAL] = Decimal.Round(System.Convert.ToDecimal(rowKg[COLUNA_CONSUMOREAL]) + TOTALPESO,4);
 					
-					if(objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					if(producaoForno!=0)
 					{
-						// The specific consumption adds the accumulated real consumption divided
-						// by this production's total to the value already stored. For example,
-						// with 1000 stored and a specific value of 2 from 500 units, adding 800
-						// over 400 gives 1800 / 400 + 2 = 6.5.
-						rowKg[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(rowKg[COLUNA_CONSUMOREALESPEC]) + System.Convert.ToDecimal(rowKg[COLUNA_CONSUMOREAL])/objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4); //Corrigido na v1.000.15 - O ConsumoEspecCarvao não estava incrementado corretamente.
+						// The specific consumption is the accumulated real consumption over the
+						// furnace's output in the period. For example, 1000 and then 800 more over
+						// 500 + 400 units gives 1800 / 900 = 2.
+						rowKg[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(rowKg[COLUNA_CONSUMOREAL])/producaoForno,4);
 					}
 					if (!verifFinos)			
 					{
@@ -323,16 +329,16 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						rowKg["ConsumoBruto"] = Decimal.Round(System.Convert.ToDecimal(rowKg["ConsumoBruto"])+ QUANT_FINOS + TOTALPESOFINOS,3);	
 					}
 					
-					if (objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					if (producaoForno!=0)
 					{
-						rowKg["ConsumoBrutoEspec"] = Decimal.Round(System.Convert.ToDecimal(rowKg["ConsumoBrutoEspec"]) + System.Convert.ToDecimal(rowKg["ConsumoBruto"])/objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+						rowKg["ConsumoBrutoEspec"] = Decimal.Round(System.Convert.ToDecimal(rowKg["ConsumoBruto"])/producaoForno,4);
 					}
 
 					row[COLUNA_CONSUMOREAL] = Decimal.Round(System.Convert.ToDecimal(row[COLUNA_CONSUMOREAL]) + TOTALM3,4);
 					
-					if (objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					if (producaoForno!=0)
 					{
-						row[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(row[COLUNA_CONSUMOREALESPEC]) + System.Convert.ToDecimal(row[COLUNA_CONSUMOREAL])/objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+						row[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(row[COLUNA_CONSUMOREAL])/producaoForno,4);
 					}
 
 					if (!verifFinos)				
@@ -348,9 +354,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 					}
 					
-					if (objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal!=0)
+					if (producaoForno!=0)
 					{
-						row["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(row["ConsumoBrutoEspec"])+Convert.ToDecimal(row["ConsumoBruto"])/objCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal,4);
+						row["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(row["ConsumoBruto"])/producaoForno,4);
 					}
 				}
 				
@@ -379,7 +385,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 							total,
 							objItemMinerio.CargaCargaMinerio.ProducaoCarga.FornoProducao.AutoId,
 							"Minério",
-							objItemMinerio.CargaCargaMinerio.ProducaoCarga.ProducaoTotal,
+							producaoForno,
 							objPF.HasObjects?objPF.CurrentObject.QuantidadeFinos:0);
 					}
 					else
@@ -393,12 +399,11 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						//não configurável, multiplica a quantidade de carga pelo número de panelas
 						total2 += (objItemMinerio.QuantidadeCargaMinerio * total);
 						row1[COLUNA_CONSUMOREAL] = total2;
-						if(objItemMinerio.CargaCargaMinerio.ProducaoCarga.ProducaoTotal!=0)
+						if(producaoForno!=0)
 						{
-							// Specific values are recomputed using only the current production's
-							// total, so they are not accumulated across productions the way the
-							// charcoal values are, and they are rounded to 3 places.
-							row1[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(row1[COLUNA_CONSUMOREAL]) / objItemMinerio.CargaCargaMinerio.ProducaoCarga.ProducaoTotal,3);
+							// Specific values are recomputed over the furnace's output in the period,
+							// as the charcoal values are, and rounded to 3 places.
+							row1[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(row1[COLUNA_CONSUMOREAL]) / producaoForno,3);
 						}
 						else
 						{
@@ -408,9 +413,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						ConsumoEspecMineiro = Decimal.Round(objItemMinerio.FinoMinerio * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]);
 						row1["ConsumoBruto"] = ConsumoEspecMineiro;
 
-						if(objItemMinerio.CargaCargaMinerio.ProducaoCarga.ProducaoTotal!=0)
+						if(producaoForno!=0)
 						{
-							row1["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(row1["ConsumoBruto"]) / objItemMinerio.CargaCargaMinerio.ProducaoCarga.ProducaoTotal,3);	
+							row1["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(row1["ConsumoBruto"]) / producaoForno,3);	
 						}
 						else
 						{
@@ -442,7 +447,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 							total,
 							objItemMatPrimFund.CargaMatFund.ProducaoCarga.FornoProducao.AutoId,
 							"Matéria Prima e Fundentes",
-							objItemMatPrimFund.CargaMatFund.ProducaoCarga.ProducaoTotal,
+							producaoForno,
 							objPF.HasObjects?objPF.CurrentObject.QuantidadeFinos:0);
 					}
 					else
@@ -455,9 +460,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						total2 += (objItemMatPrimFund.Quantidade *  total);
 						row1[COLUNA_CONSUMOREAL] = total2;
 						
-						if(objItemMatPrimFund.CargaMatFund.ProducaoCarga.ProducaoTotal!=0)
+						if(producaoForno!=0)
 						{
-							row1[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(row1[COLUNA_CONSUMOREAL]) / objItemMatPrimFund.CargaMatFund.ProducaoCarga.ProducaoTotal,3);
+							row1[COLUNA_CONSUMOREALESPEC] = Decimal.Round(System.Convert.ToDecimal(row1[COLUNA_CONSUMOREAL]) / producaoForno,3);
 						}
 						else
 						{
@@ -466,9 +471,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 						ConsumoEspecMatPrimFund =  Decimal.Round(objItemMatPrimFund.FinosMatPrim * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]);
 						row1["ConsumoBruto"] = ConsumoEspecMatPrimFund ;
-						if(objItemMatPrimFund.CargaMatFund.ProducaoCarga.ProducaoTotal!=0)
+						if(producaoForno!=0)
 						{
-							row1["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(row1["ConsumoBruto"]) / objItemMatPrimFund.CargaMatFund.ProducaoCarga.ProducaoTotal,3);
+							row1["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(row1["ConsumoBruto"]) / producaoForno,3);
 						}
 						else
 						{
@@ -488,14 +493,14 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						Linha = Table.NewRow();
 						Linha["Descricao"] = "(*)" + objItemTratamento.MaterialTratamento.Descricao;
 						Linha[COLUNA_CONSUMOREAL] = objItemTratamento.QuantidadeTratamento;
-						// For a new treatment row, the specific columns hold the raw quantity
-						// rather than a value divided by production.
-						Linha[COLUNA_CONSUMOREALESPEC] = objItemTratamento.QuantidadeTratamento;
+						// For a new treatment row, the specific columns divide by the furnace's
+						// output, 0 when it has none.
+						Linha[COLUNA_CONSUMOREALESPEC] = producaoForno != 0 ? Decimal.Round(objItemTratamento.QuantidadeTratamento / producaoForno, 3) : 0;
 						Linha["Forno"] = objItemTratamento.CargaTratada.ProducaoCarga.FornoProducao.AutoId;
 						Linha["CodForno"] = objItemTratamento.CargaTratada.ProducaoCarga.FornoProducao.Descricao;
 						Linha["Unidade"] = objItemTratamento.MaterialTratamento.UnidadeEstoque.Codigo;
 						Linha["ConsumoBruto"] = objItemTratamento.QuantidadeTratamento;
-						Linha["ConsumoBrutoEspec"] = objItemTratamento.QuantidadeTratamento;
+						Linha["ConsumoBrutoEspec"] = producaoForno != 0 ? Decimal.Round(objItemTratamento.QuantidadeTratamento / producaoForno, 3) : 0;
 						Table.Rows.Add(Linha);
 					}
 					else
@@ -507,13 +512,12 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						ConsumoEspecTratamento = Convert.ToDecimal(row1["ConsumoBrutoEspec"]);
 						total += objItemTratamento.QuantidadeTratamento;
 						row1[COLUNA_CONSUMOREAL] = total;
-						// The specific value divides the accumulated total by the current
-						// treatment quantity instead of by production. For example, 10 + 5 = 15,
-						// and 15 / 5 = 3. A treatment quantity of 0 throws DivideByZeroException.
-						row1[COLUNA_CONSUMOREALESPEC] =Decimal.Round(Convert.ToDecimal(row1[COLUNA_CONSUMOREAL])/objItemTratamento.QuantidadeTratamento,3);
+						// The specific value divides the accumulated total by the furnace's
+						// output in the period, 0 when it has none.
+						row1[COLUNA_CONSUMOREALESPEC] = producaoForno != 0 ? Decimal.Round(Convert.ToDecimal(row1[COLUNA_CONSUMOREAL])/producaoForno,3) : 0;
 						ConsumoEspecTratamento =  Decimal.Round(objItemTratamento.QuantidadeTratamento,4) + Convert.ToDecimal(row1["ConsumoBruto"]);
 						row1["ConsumoBruto"] = ConsumoEspecTratamento;
-						row1["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(row1["ConsumoBruto"])/objItemTratamento.QuantidadeTratamento,3);
+						row1["ConsumoBrutoEspec"] = producaoForno != 0 ? Decimal.Round(Convert.ToDecimal(row1["ConsumoBruto"])/producaoForno,3) : 0;
 					}
 				}
 				

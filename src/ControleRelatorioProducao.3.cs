@@ -109,6 +109,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 }
             }
 
+            // The period's output; with none, every per-unit figure below is 0.
+            decimal totalProducaoPeriodo = dtT.Rows.Count > 0 ? Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]) : 0;
+
             // Charcoal gets two fixed rows, one in kilograms and one in cubic metres, named from
             // the production settings rather than from the charged materials.
             if (cgcv.HasObjects)
@@ -140,7 +143,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
                 nl["Descricao"] = confprod.CurrentObject.CodigoCarvaoKilograma.Descricao;
                 nl["ConsumoReal"] = decimal.Round(quantidadeKg, 4);
-                nl["ConsumoRealEspec"] = Convert.ToDecimal(nl["ConsumoReal"]) / Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]);
+                nl["ConsumoRealEspec"] = totalProducaoPeriodo != 0 ? Convert.ToDecimal(nl["ConsumoReal"]) / totalProducaoPeriodo : 0;
                 nl["CodForno"] = cgcv.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.Descricao;
                 nl["Forno"] = 1;
                 nl["Unidade"] = "KG";
@@ -175,8 +178,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     nl["ConsumoBruto"] = Convert.ToDecimal(cbruto) + decimal.Round(quantidadeFino, 3);
                 }
 
-                nl["ConsumoBrutoEspec"] = Convert.ToDecimal(nl["ConsumoBruto"]) /
-                                                 Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]);
+                nl["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? Convert.ToDecimal(nl["ConsumoBruto"]) / totalProducaoPeriodo : 0;
 
                 nl.EndEdit();
                 dt.Rows.Add(nl);
@@ -185,7 +187,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 nl.BeginEdit();
                 nl["Descricao"] = confprod.CurrentObject.CodigoCarvaoMetroCubico.Descricao;
                 nl["ConsumoReal"] = decimal.Round(quantidadeM3, 4);
-                nl["ConsumoRealEspec"] = Convert.ToDecimal(nl["ConsumoReal"]) / Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]);
+                nl["ConsumoRealEspec"] = totalProducaoPeriodo != 0 ? Convert.ToDecimal(nl["ConsumoReal"]) / totalProducaoPeriodo : 0;
                 nl["CodForno"] = cgcv.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.Descricao;
                 nl["Forno"] = 1;
                 nl["Unidade"] = "M3";
@@ -203,8 +205,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     // cubic-metre row reuses it, so the kilogram row must be built first.
                     nl["ConsumoBruto"] = cbrutofino + decimal.Round(quantidadeFinoM3, 3);
                 }
-                nl["ConsumoBrutoEspec"] = Convert.ToDecimal(nl["ConsumoBruto"]) /
-                                                 Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]);
+                nl["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? Convert.ToDecimal(nl["ConsumoBruto"]) / totalProducaoPeriodo : 0;
                 nl.EndEdit();
                 dt.Rows.Add(nl);
             }
@@ -214,9 +215,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             foreach (CargaMinerio cm in cgmin)
             {
                 decimal pcpd = cm.CargaCargaMinerio.CargaFinal - cm.CargaCargaMinerio.CargaInicial + 1;
-                // The description goes into the filter text unescaped, so a quote in it breaks the
-                // Select expression. The treatment loop escapes it.
-                DataRow[] dw = dt.Select("Forno = " + 1 + " and " + "Descricao = '" + cm.MaterialCargaMinerio.Descricao + "'");
+                // Quotes in the description are doubled, as in the treatment loop, so the Select
+                // expression stays valid.
+                DataRow[] dw = dt.Select("Forno = " + 1 + " and " + "Descricao = '" + cm.MaterialCargaMinerio.Descricao.Replace("'", "''") + "'");
                 if (dw.Length <= 0)
                 {
                     nl = dt.NewRow();
@@ -237,7 +238,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     // The first occurrence goes through InserirLinhaMineiro with the charge count,
                     // furnace 1, the period output and the weighed fines.
                     InserirLinhaMineiro(nl, dt, cm, pcpd, 1, cm.MaterialCargaMinerio.Descricao, 
-                                       Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]), cbruto);
+                                       totalProducaoPeriodo, cbruto);
                 }
                 else
                 {
@@ -248,10 +249,10 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     decimal qtfoft = Convert.ToDecimal(dw[0]["ConsumoBrutoEspec"]);
                     qtdcalen = qtdcalen + (cm.QuantidadeCargaMinerio * pcpd);
                     dw[0]["ConsumoReal"] = qtdcalen;
-                    dw[0]["ConsumoRealEspec"] = decimal.Round((Convert.ToDecimal(dw[0]["ConsumoReal"]) / Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"])), 4);
+                    dw[0]["ConsumoRealEspec"] = totalProducaoPeriodo != 0 ? decimal.Round((Convert.ToDecimal(dw[0]["ConsumoReal"]) / totalProducaoPeriodo), 4) : 0;
                     qtfoft = decimal.Round(cm.FinoMinerio * pcpd, 4) + Convert.ToDecimal(dw[0]["ConsumoBruto"]);
                     dw[0]["ConsumoBruto"] = qtfoft;
-                    dw[0]["ConsumoBrutoEspec"] = decimal.Round(Convert.ToDecimal(dw[0]["ConsumoBruto"]) / Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]), 4);
+                    dw[0]["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? decimal.Round(Convert.ToDecimal(dw[0]["ConsumoBruto"]) / totalProducaoPeriodo, 4) : 0;
                 }
             }
 
@@ -260,7 +261,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             foreach (CargaMateriaPrimaFundente mpf in cmpf)
             {
                 decimal pcpd = mpf.CargaMatFund.CargaFinal - mpf.CargaMatFund.CargaInicial + 1;
-                DataRow[] dw = dt.Select("Forno = " + 1 + " and " + "Descricao = '" + mpf.MaterialCargaMatPrimFund.Descricao + "'");
+                DataRow[] dw = dt.Select("Forno = " + 1 + " and " + "Descricao = '" + mpf.MaterialCargaMatPrimFund.Descricao.Replace("'", "''") + "'");
                 if (dw.Length <= 0)
                 {
                     nl = dt.NewRow();
@@ -276,7 +277,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     {
                         cbruto = cbruto + p.QuantidadeFinos;
                     }
-                    InserirLinhaMateriaPrima(nl, dt, mpf, pcpd, 1, mpf.MaterialCargaMatPrimFund.Descricao, Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]), cbruto);
+                    InserirLinhaMateriaPrima(nl, dt, mpf, pcpd, 1, mpf.MaterialCargaMatPrimFund.Descricao, totalProducaoPeriodo, cbruto);
                 }
                 else
                 {
@@ -284,11 +285,11 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     decimal qtfoft = Convert.ToDecimal(dw[0]["ConsumoBrutoEspec"]);
                     qtdcalen = qtdcalen + (mpf.Quantidade * pcpd);
                     dw[0]["ConsumoReal"] = qtdcalen;
-                    dw[0]["ConsumoRealEspec"] = decimal.Round((Convert.ToDecimal(dw[0]["ConsumoReal"]) / Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"])), 4);
+                    dw[0]["ConsumoRealEspec"] = totalProducaoPeriodo != 0 ? decimal.Round((Convert.ToDecimal(dw[0]["ConsumoReal"]) / totalProducaoPeriodo), 4) : 0;
 
                     qtfoft = decimal.Round(mpf.FinosMatPrim * pcpd, 4) + Convert.ToDecimal(dw[0]["ConsumoBruto"]);
                     dw[0]["ConsumoBruto"] = qtfoft;
-                    dw[0]["ConsumoBrutoEspec"] = decimal.Round(Convert.ToDecimal(dw[0]["ConsumoBruto"]) / Convert.ToDecimal(dtT.Rows[0]["TotalPeriodo"]), 4);
+                    dw[0]["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? decimal.Round(Convert.ToDecimal(dw[0]["ConsumoBruto"]) / totalProducaoPeriodo, 4) : 0;
                 }
             }
 
@@ -306,14 +307,13 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     // Unlike other materials, treatment quantities are not multiplied by a charge
                     // count.
                     nl["ConsumoReal"] = tcr.QuantidadeTratamento;
-                    // The first treatment row stores the raw quantity as its per-unit value, not a
-                    // ratio to iron output.
-                    nl["ConsumoRealEspec"] = tcr.QuantidadeTratamento;
+                    // The per-unit values are ratios to the period's iron output.
+                    nl["ConsumoRealEspec"] = totalProducaoPeriodo != 0 ? decimal.Round(tcr.QuantidadeTratamento / totalProducaoPeriodo, 3) : 0;
                     nl["Forno"] = tcr.CargaTratada.ProducaoCarga.FornoProducao.AutoId;
                     nl["CodForno"] = tcr.CargaTratada.ProducaoCarga.FornoProducao.Descricao;
                     nl["Unidade"] = tcr.MaterialTratamento.UnidadeEstoque.Codigo;
                     nl["ConsumoBruto"] = tcr.QuantidadeTratamento;
-                    nl["ConsumoBrutoEspec"] = tcr.QuantidadeTratamento;
+                    nl["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? decimal.Round(tcr.QuantidadeTratamento / totalProducaoPeriodo, 3) : 0;
 
                     dt.Rows.Add(nl);
                 }
@@ -323,13 +323,11 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     decimal sledf = Convert.ToDecimal(dw["ConsumoBrutoEspec"]);
                     slecl = slecl + tcr.QuantidadeTratamento;
                     dw[COLUNA_CONSUMOREAL] = slecl;
-                    // On merge, the per-unit value divides the running total by the current
-                    // record's quantity, not by the period output. For example, 10 + 5 gives 15 /
-                    // 5 = 3. A zero quantity throws here.
-                    dw[COLUNA_CONSUMOREALESPEC] = decimal.Round((Convert.ToDecimal(dw[COLUNA_CONSUMOREAL]) / tcr.QuantidadeTratamento), 3);
+                    // On merge, the per-unit value divides the running total by the period output.
+                    dw[COLUNA_CONSUMOREALESPEC] = totalProducaoPeriodo != 0 ? decimal.Round((Convert.ToDecimal(dw[COLUNA_CONSUMOREAL]) / totalProducaoPeriodo), 3) : 0;
                     sledf = decimal.Round(tcr.QuantidadeTratamento, 4) + Convert.ToDecimal(dw["ConsumoBruto"]);
                     dw["ConsumoBruto"] = sledf;
-                    dw["ConsumoBrutoEspec"] = decimal.Round((Convert.ToDecimal(dw["ConsumoBruto"]) / tcr.QuantidadeTratamento), 3);
+                    dw["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? decimal.Round((Convert.ToDecimal(dw["ConsumoBruto"]) / totalProducaoPeriodo), 3) : 0;
                 }
             }
 

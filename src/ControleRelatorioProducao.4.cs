@@ -122,6 +122,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				}
 			}
 
+			// The period's output; with none, every per-unit figure below is 0.
+			decimal totalProducaoPeriodo = dtTotalProducao.Rows.Count > 0 ? Convert.ToDecimal(dtTotalProducao.Rows[0]["TotalPeriodo"]) : 0;
+
 			decimal quantidadebrutokg = 0;
 			decimal quantidaderealkg = 0;
 			decimal quantidaderealm3 = 0;
@@ -142,9 +145,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				dr[COLUNA_CONSUMOREAL] = Decimal.Round(quantidaderealkg, 4);
 				// Rows[0] exists only if at least one production was loaded; the charcoal branch
 				// runs only when loads exist, and loads are filtered by those productions, so a
-				// row is present here. A total of zero would throw a divide-by-zero, unlike the
-				// mineral helpers which check for it.
-				dr[COLUNA_CONSUMOREALESPEC] = Convert.ToDecimal(dr[COLUNA_CONSUMOREAL]) / Convert.ToDecimal(dtTotalProducao.Rows[0]["TotalPeriodo"]);
+				// row is present here. A total of zero gives 0, as in the mineral helpers.
+				dr[COLUNA_CONSUMOREALESPEC] = totalProducaoPeriodo != 0 ? Convert.ToDecimal(dr[COLUNA_CONSUMOREAL]) / totalProducaoPeriodo : 0;
 
 				dr["CodForno"] = _cargascarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.Descricao;
 				dr["Forno"] = 1;
@@ -181,7 +183,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					// charcoal fines, e.g. 200 kg weighed + 1500.125 kg from loads = 1700.125 kg.
 					dr["ConsumoBruto"] = Convert.ToDecimal(consumokgfinosprocarv) + Decimal.Round(quantidadebrutokg, 3);
 				}
-				dr["ConsumoBrutoEspec"] = Convert.ToDecimal(dr["ConsumoBruto"]) / Convert.ToDecimal(dtTotalProducao.Rows[0]["TotalPeriodo"]);
+				dr["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? Convert.ToDecimal(dr["ConsumoBruto"]) / totalProducaoPeriodo : 0;
 
 				dr.EndEdit();
 				dt.Rows.Add(dr);
@@ -191,7 +193,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				dr.BeginEdit();
 				dr["Descricao"] = configsProd.CurrentObject.CodigoCarvaoMetroCubico.Descricao;
 				dr[COLUNA_CONSUMOREAL] = Decimal.Round(quantidaderealm3, 4);
-				dr[COLUNA_CONSUMOREALESPEC] = Convert.ToDecimal(dr[COLUNA_CONSUMOREAL]) / Convert.ToDecimal(dtTotalProducao.Rows[0]["TotalPeriodo"]);
+				dr[COLUNA_CONSUMOREALESPEC] = totalProducaoPeriodo != 0 ? Convert.ToDecimal(dr[COLUNA_CONSUMOREAL]) / totalProducaoPeriodo : 0;
 
 				dr["CodForno"] = _cargascarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.Descricao;
 				dr["Forno"] = 1;
@@ -214,18 +216,20 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				}
 
 				
-				dr["ConsumoBrutoEspec"] = Convert.ToDecimal(dr["ConsumoBruto"]) / Convert.ToDecimal(dtTotalProducao.Rows[0]["TotalPeriodo"]);
+				dr["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? Convert.ToDecimal(dr["ConsumoBruto"]) / totalProducaoPeriodo : 0;
 
 				dr.EndEdit();
 				dt.Rows.Add(dr);
 			}
 			
+			// Materials whose weighed fines are already in the gross figure.
+			Hashtable materiaisComFinos = new Hashtable();
 			foreach (CargaMinerio _cargaminerio in _cargasminerios)
 			{
 				//O total da quantidade de cargas
 				decimal quantidadetotal = _cargaminerio.CargaCargaMinerio.CargaFinal - _cargaminerio.CargaCargaMinerio.CargaInicial + 1;
 				// Ore is grouped under one row by the fixed description, so every ore material is
-				// added together and only the first ore material's weighed fines are counted.
+				// added together, with each material's weighed fines counted once.
 				DataRow[] aux = dt.Select("Forno = 1 and Descricao ='Minério' ");
 
 				if (aux.Length <= 0)
@@ -249,7 +253,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						finosproducao += _pesag.QuantidadeFinos;
 					}
 
-					InserirLinhaMineiro(dr, dt, _cargaminerio, quantidadetotal, 1, "Minério", Convert.ToDecimal(dtTotalProducao.Rows[0]["TotalPeriodo"]), finosproducao);
+					materiaisComFinos[_cargaminerio.MaterialCargaMinerio.AutoId] = true;
+					InserirLinhaMineiro(dr, dt, _cargaminerio, quantidadetotal, 1, "Minério", totalProducaoPeriodo, finosproducao);
 				}
 				else
 				{
@@ -261,20 +266,34 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					consumototalreal += _cargaminerio.QuantidadeCargaMinerio * quantidadetotal;
 					aux[0][COLUNA_CONSUMOREAL] = consumototalreal;
 
-					aux[0][COLUNA_CONSUMOREALESPEC] = Decimal.Round(Convert.ToDecimal(aux[0][COLUNA_CONSUMOREAL]) / Convert.ToDecimal(dtTotalProducao.Rows[0]["TotalPeriodo"]), 4);
+					aux[0][COLUNA_CONSUMOREALESPEC] = totalProducaoPeriodo != 0 ? Decimal.Round(Convert.ToDecimal(aux[0][COLUNA_CONSUMOREAL]) / totalProducaoPeriodo, 4) : 0;
 
-					// Later loads add only their own fines times the load count; weighed fines
-					// were added once when the row was created.
-					consumototalbruto = Decimal.Round(_cargaminerio.FinoMinerio * quantidadetotal, 4) + Convert.ToDecimal(aux[0]["ConsumoBruto"]);
+					// Later loads add their own fines times the load count, and the weighed fines
+					// of a material not counted yet.
+					decimal finosMaterial = 0;
+					if (!materiaisComFinos.ContainsKey(_cargaminerio.MaterialCargaMinerio.AutoId))
+					{
+						materiaisComFinos[_cargaminerio.MaterialCargaMinerio.AutoId] = true;
+						pesagemFinos.Clear();
+						pesagemFinos.FilterByProducaoPesagem(_producoesgusa);
+						pesagemFinos.FilterByMaterialPesagem(_cargaminerio.MaterialCargaMinerio);
+						pesagemFinos.LoadSet();
+						foreach (PesagemFinos _pesag in pesagemFinos)
+						{
+							finosMaterial += _pesag.QuantidadeFinos;
+						}
+					}
+					consumototalbruto = Decimal.Round(_cargaminerio.FinoMinerio * quantidadetotal, 4) + Convert.ToDecimal(aux[0]["ConsumoBruto"]) + finosMaterial;
 					aux[0]["ConsumoBruto"] = consumototalbruto;
 
-					aux[0]["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(aux[0]["ConsumoBruto"]) / Convert.ToDecimal(dtTotalProducao.Rows[0]["TotalPeriodo"]), 4);
+					aux[0]["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? Decimal.Round(Convert.ToDecimal(aux[0]["ConsumoBruto"]) / totalProducaoPeriodo, 4) : 0;
 
 
 				}
 			}
 
 			
+			materiaisComFinos.Clear();
 			foreach (CargaMateriaPrimaFundente _cargamateria in _cargascomposicao)
 			{
 				//O total da quantidade de cargas
@@ -303,7 +322,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					{
 						finosproducao += _pesag.QuantidadeFinos;
 					}
-					InserirLinhaMateriaPrima(dr, dt, _cargamateria, quantidadetotal, 1, "Matéria Prima e Fundentes", Convert.ToDecimal(dtTotalProducao.Rows[0]["TotalPeriodo"]), finosproducao);
+					materiaisComFinos[_cargamateria.MaterialCargaMatPrimFund.AutoId] = true;
+					InserirLinhaMateriaPrima(dr, dt, _cargamateria, quantidadetotal, 1, "Matéria Prima e Fundentes", totalProducaoPeriodo, finosproducao);
 				}
 				else
 				{
@@ -314,12 +334,25 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					consumototalreal += _cargamateria.Quantidade * quantidadetotal;
 
 					aux[0][COLUNA_CONSUMOREAL] = consumototalreal;
-					aux[0][COLUNA_CONSUMOREALESPEC] = Decimal.Round(Convert.ToDecimal(aux[0][COLUNA_CONSUMOREAL]) / Convert.ToDecimal(dtTotalProducao.Rows[0]["TotalPeriodo"]), 4);
+					aux[0][COLUNA_CONSUMOREALESPEC] = totalProducaoPeriodo != 0 ? Decimal.Round(Convert.ToDecimal(aux[0][COLUNA_CONSUMOREAL]) / totalProducaoPeriodo, 4) : 0;
 
-					consumototalbruto = Decimal.Round(_cargamateria.FinosMatPrim * quantidadetotal, 4) + Convert.ToDecimal(aux[0]["ConsumoBruto"]);
+					decimal finosMaterial = 0;
+					if (!materiaisComFinos.ContainsKey(_cargamateria.MaterialCargaMatPrimFund.AutoId))
+					{
+						materiaisComFinos[_cargamateria.MaterialCargaMatPrimFund.AutoId] = true;
+						pesagemFinos.Clear();
+						pesagemFinos.FilterByProducaoPesagem(_producoesgusa);
+						pesagemFinos.FilterByMaterialPesagem(_cargamateria.MaterialCargaMatPrimFund);
+						pesagemFinos.LoadSet();
+						foreach (PesagemFinos _pesag in pesagemFinos)
+						{
+							finosMaterial += _pesag.QuantidadeFinos;
+						}
+					}
+					consumototalbruto = Decimal.Round(_cargamateria.FinosMatPrim * quantidadetotal, 4) + Convert.ToDecimal(aux[0]["ConsumoBruto"]) + finosMaterial;
 					aux[0]["ConsumoBruto"] = consumototalbruto;
 
-					aux[0]["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(aux[0]["ConsumoBruto"]) / Convert.ToDecimal(dtTotalProducao.Rows[0]["TotalPeriodo"]), 4);
+					aux[0]["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? Decimal.Round(Convert.ToDecimal(aux[0]["ConsumoBruto"]) / totalProducaoPeriodo, 4) : 0;
 
 				}
 			}

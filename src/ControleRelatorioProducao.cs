@@ -148,8 +148,16 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             TratamentosCargas tratamentoCargas = new TratamentosCargas(telosPb);
 
             producoesGusa.LoadSet();
+            // Output of each furnace in the period: every per-tonne figure divides the furnace's
+            // accumulated consumption by it.
+            System.Collections.Hashtable producaoPorForno = new System.Collections.Hashtable();
+            foreach (ProducaoGusa producao in producoesGusa)
+                producaoPorForno[producao.FornoProducao.AutoId] = Convert.ToDecimal(producaoPorForno[producao.FornoProducao.AutoId]) + producao.ProducaoTotal;
+            if (producoesGusa.HasObjects)
+                producoesGusa.MoveFirst();
             foreach (ProducaoGusa producao in producoesGusa)
             {
+                decimal producaoForno = (decimal)producaoPorForno[producao.FornoProducao.AutoId];
                 // The collections are reused for every production. Clearing them first stops
                 // filters from the previous production from piling up on the new query.
                 cargas.Clear();
@@ -172,8 +180,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 tratamentoCargas.LoadSet();
 
                 // verifica se a linha ja existe
-                DataRow linhaMetroCubico = tabela.Rows.Find(new object[] { cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.AutoId, configuracoes.CurrentObject.CodigoCarvaoMetroCubico.Descricao });
-                DataRow linhaKilograma = tabela.Rows.Find(new object[] { cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.AutoId, configuracoes.CurrentObject.CodigoCarvaoKilograma.Descricao });
+                DataRow linhaMetroCubico = tabela.Rows.Find(new object[] { producao.FornoProducao.AutoId, configuracoes.CurrentObject.CodigoCarvaoMetroCubico.Descricao });
+                DataRow linhaKilograma = tabela.Rows.Find(new object[] { producao.FornoProducao.AutoId, configuracoes.CurrentObject.CodigoCarvaoKilograma.Descricao });
 
                 // These totals start from zero for each production and are added into the table
                 // rows afterwards.
@@ -200,8 +208,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 }
 
                 // The foreach above leaves the cursor at the end. Rewinding it makes CurrentObject
-                // the first charcoal load again, and the furnace, production total and description
-                // below are read from that load.
+                // the first charcoal load again; the furnace and its output below are read from
+                // the production itself, so a production without charcoal loads is reported too.
                 cargasCarvao.MoveFirst();
 
                 // Verificando consumoReal
@@ -214,17 +222,17 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     // A production with a zero total records 0 per tonne instead of throwing
                     // DivideByZeroException. The same guard comes before every per-tonne division
                     // for charcoal, ore and flux.
-                    if (cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal != 0)
+                    if (producaoForno != 0)
                     {
                         linha[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round(Convert.ToDecimal(linha[ControleRelatorioProducao.COLUNA_CONSUMOREAL])
-                        / cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal, 4);
+                        / producaoForno, 4);
                     }
                     else
                     {
                         linha[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round(0, 4);
                     }
-                    linha["CodForno"] = cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.Descricao;
-                    linha["Forno"] = cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.AutoId;
+                    linha["CodForno"] = producao.FornoProducao.Descricao;
+                    linha["Forno"] = producao.FornoProducao.AutoId;
                     linha["Unidade"] = "KG";
 
                     // se o parametro esta setado para pesagens de finos
@@ -260,10 +268,10 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         linha["ConsumoBruto"] = finoKilograma + decimal.Round(consumoRealKilograma, 3);
                     }
 
-					if (cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal != 0)
+					if (producaoForno != 0)
 					{
 						linha["ConsumoBrutoEspec"] = decimal.Round((Convert.ToDecimal(linha["ConsumoBruto"])
-						/ cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal), 4);
+						/ producaoForno), 4);
 					}
 					else
 					{
@@ -277,17 +285,17 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     linha["Descricao"] = configuracoes.CurrentObject.CodigoCarvaoMetroCubico.Descricao;
                     linha[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = decimal.Round(fundentesGusaKilograma, 3);
 
-                    if (cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal != 0)
+                    if (producaoForno != 0)
                     {
                         linha[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round(Convert.ToDecimal(linha[ControleRelatorioProducao.COLUNA_CONSUMOREAL])
-                        / cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal, 4);
+                        / producaoForno, 4);
                     }
                     else
                     {
                         linha[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round(0, 4);
                     }
-                    linha["CodForno"] = cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.Descricao;
-                    linha["Forno"] = cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.FornoProducao.AutoId;
+                    linha["CodForno"] = producao.FornoProducao.Descricao;
+                    linha["Forno"] = producao.FornoProducao.AutoId;
                     linha["Unidade"] = "M3";
 
                     if (!finos)
@@ -305,9 +313,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         // branch above. With no weighing they are 0.
                         linha["ConsumoBruto"] = finoMetroCubico + decimal.Round(fundentesMetroCubicoGusa, 3);
                     }
-					if (cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal != 0)
+					if (producaoForno != 0)
 					{
-						linha["ConsumoBrutoEspec"] = decimal.Round((Convert.ToDecimal(linha["ConsumoBruto"]) / cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal), 4);
+						linha["ConsumoBrutoEspec"] = decimal.Round((Convert.ToDecimal(linha["ConsumoBruto"]) / producaoForno), 4);
 					}
 					else
 					{
@@ -321,10 +329,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     // The rows already exist from an earlier production of this furnace, so this
                     // production's amounts are added to the stored values.
                     linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = decimal.Round(Convert.ToDecimal(linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) + consumoRealMetroCubico, 4);
-					if (cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal != 0)
+					if (producaoForno != 0)
 					{
-						linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round(Convert.ToDecimal(linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC])
-						+ (Convert.ToDecimal(linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) / cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal), 4);
+						linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round((Convert.ToDecimal(linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) / producaoForno), 4);
 					}
 
                     if (!finos)
@@ -353,17 +360,15 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         linhaKilograma["ConsumoBruto"] = decimal.Round(Convert.ToDecimal(linhaKilograma["ConsumoBruto"]) + finoKilograma + consumoRealKilograma, 3);
                     }
 
-					if (cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal != 0)
+					if (producaoForno != 0)
 					{
-						linhaKilograma["ConsumoBrutoEspec"] = decimal.Round(Convert.ToDecimal(linhaKilograma["ConsumoBrutoEspec"])
-						+ (Convert.ToDecimal(linhaKilograma["ConsumoBruto"])) / cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal, 4);
+						linhaKilograma["ConsumoBrutoEspec"] = decimal.Round((Convert.ToDecimal(linhaKilograma["ConsumoBruto"])) / producaoForno, 4);
 					}
                    
                     linhaMetroCubico[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = decimal.Round(Convert.ToDecimal(linhaMetroCubico[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) + fundentesGusaKilograma, 4);
-					if (cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal != 0)
+					if (producaoForno != 0)
 					{
-						linhaMetroCubico[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round(Convert.ToDecimal(linhaMetroCubico[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC])
-						+ (Convert.ToDecimal(linhaMetroCubico[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) / cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal), 4);
+						linhaMetroCubico[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round((Convert.ToDecimal(linhaMetroCubico[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) / producaoForno), 4);
 					}
 
                     if (!finos)
@@ -380,10 +385,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         linhaMetroCubico["ConsumoBruto"] = Convert.ToDecimal(linhaMetroCubico["ConsumoBruto"]) + finoMetroCubico + decimal.Round(fundentesMetroCubicoGusa, 4);
                     }
 
-					if (cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal != 0)
+					if (producaoForno != 0)
 					{
-						linhaMetroCubico["ConsumoBrutoEspec"] = decimal.Round(Convert.ToDecimal(linhaMetroCubico["ConsumoBrutoEspec"])
-						+ Convert.ToDecimal(linhaMetroCubico["ConsumoBruto"]) / cargasCarvao.CurrentObject.CargaCargaCarvao.ProducaoCarga.ProducaoTotal, 4);
+						linhaMetroCubico["ConsumoBrutoEspec"] = decimal.Round(Convert.ToDecimal(linhaMetroCubico["ConsumoBruto"]) / producaoForno, 4);
 					}
                 }
                 // Resets the fines filters so the per-material lookups below start from an empty
@@ -421,7 +425,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
                         // A missing weighing passes 0 fines, so the new row's gross starts from
                         // the loads alone.
-                        InserirLinhaMineiro(linha, tabela, carga, diferencaPeriodoCarregamento, carga.CargaCargaMinerio.ProducaoCarga.FornoProducao.AutoId, carga.MaterialCargaMinerio.Descricao, carga.CargaCargaMinerio.ProducaoCarga.ProducaoTotal, pesagensFinos.HasObjects ? pesagensFinos.CurrentObject.QuantidadeFinos : 0);
+                        InserirLinhaMineiro(linha, tabela, carga, diferencaPeriodoCarregamento, carga.CargaCargaMinerio.ProducaoCarga.FornoProducao.AutoId, carga.MaterialCargaMinerio.Descricao, producaoForno, pesagensFinos.HasObjects ? pesagensFinos.CurrentObject.QuantidadeFinos : 0);
                     }
                     else
                     {
@@ -432,13 +436,13 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         // inclusive load count as the charcoal loads.
                         consumoReal += carga.QuantidadeCargaMinerio * diferencaPeriodoCarregamento;
                         linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = consumoReal;
-						if (carga.CargaCargaMinerio.ProducaoCarga.ProducaoTotal != 0)
+						if (producaoForno != 0)
 						{
 							// The per-tonne figure is recomputed from the cumulative net value
-							// divided by this production's total and rounded to 3 places. It is
-							// not a running sum.
+							// divided by the furnace's output in the period and rounded to 3
+							// places. It is not a running sum.
 							linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round((Convert.ToDecimal(linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREAL])
-							/ carga.CargaCargaMinerio.ProducaoCarga.ProducaoTotal), 3);
+							/ producaoForno), 3);
 						}
 						else
 						{
@@ -450,9 +454,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         consumoRealEspec = decimal.Round(carga.FinoMinerio * diferencaPeriodoCarregamento, 4) + Convert.ToDecimal(linhaEquipamento["ConsumoBruto"])
                             ;
                         linhaEquipamento["ConsumoBruto"] = consumoRealEspec;
-						if (carga.CargaCargaMinerio.ProducaoCarga.ProducaoTotal != 0)
+						if (producaoForno != 0)
 						{
-							linhaEquipamento["ConsumoBrutoEspec"] = decimal.Round((Convert.ToDecimal(linhaEquipamento["ConsumoBruto"]) / carga.CargaCargaMinerio.ProducaoCarga.ProducaoTotal), 3);
+							linhaEquipamento["ConsumoBrutoEspec"] = decimal.Round((Convert.ToDecimal(linhaEquipamento["ConsumoBruto"]) / producaoForno), 3);
 						}
 						else
 						{
@@ -491,7 +495,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         pesagensFinos.LoadSet();
 
                         // As with ore, a missing weighing passes 0 fines to the new row.
-                        InserirLinhaMateriaPrima(linha, tabela, carga, diferencaPeriodoCarregamento, carga.CargaMatFund.ProducaoCarga.FornoProducao.AutoId, carga.MaterialCargaMatPrimFund.Descricao, carga.CargaMatFund.ProducaoCarga.ProducaoTotal, pesagensFinos.HasObjects ? pesagensFinos.CurrentObject.QuantidadeFinos : 0);
+                        InserirLinhaMateriaPrima(linha, tabela, carga, diferencaPeriodoCarregamento, carga.CargaMatFund.ProducaoCarga.FornoProducao.AutoId, carga.MaterialCargaMatPrimFund.Descricao, producaoForno, pesagensFinos.HasObjects ? pesagensFinos.CurrentObject.QuantidadeFinos : 0);
                     }
                     else
                     {
@@ -503,10 +507,10 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         // inclusive load count.
                         consumoReal += carga.Quantidade * diferencaPeriodoCarregamento;
                         linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = consumoReal;
-                        if (carga.CargaMatFund.ProducaoCarga.ProducaoTotal != 0)
+                        if (producaoForno != 0)
                         {
                             linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round((Convert.ToDecimal(linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREAL])
-                            / carga.CargaMatFund.ProducaoCarga.ProducaoTotal), 3);
+                            / producaoForno), 3);
                         }
                         else
                         {
@@ -517,9 +521,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                             ;
                         linhaEquipamento["ConsumoBruto"] = consumoRealEspec;
 
-                        if (carga.CargaMatFund.ProducaoCarga.ProducaoTotal != 0)
+                        if (producaoForno != 0)
                         {
-                            linhaEquipamento["ConsumoBrutoEspec"] = decimal.Round((Convert.ToDecimal(linhaEquipamento["ConsumoBruto"]) / carga.CargaMatFund.ProducaoCarga.ProducaoTotal), 3);
+                            linhaEquipamento["ConsumoBrutoEspec"] = decimal.Round((Convert.ToDecimal(linhaEquipamento["ConsumoBruto"]) / producaoForno), 3);
                         }
                         else
                         {
@@ -544,16 +548,15 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         // try to insert a duplicate key.
                         linha["Descricao"] = "(*)" + carga.MaterialTratamento.Descricao;
                         linha[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = carga.QuantidadeTratamento;
-                        // On first insert, the per-tonne columns hold the raw treatment quantity,
-                        // with no division by production.
-                        linha[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = carga.QuantidadeTratamento;
+                        // The per-tonne columns divide by the furnace's output, 0 when it has none.
+                        linha[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = producaoForno != 0 ? decimal.Round(carga.QuantidadeTratamento / producaoForno, 3) : 0;
                         linha["Forno"] = carga.CargaTratada.ProducaoCarga.FornoProducao.AutoId;
                         linha["CodForno"] = carga.CargaTratada.ProducaoCarga.FornoProducao.Descricao;
                         // Treatment rows take their unit from the material's stock unit, while
                         // charcoal rows use the fixed "KG" and "M3".
                         linha["Unidade"] = carga.MaterialTratamento.UnidadeEstoque.Codigo;
                         linha["ConsumoBruto"] = carga.QuantidadeTratamento;
-                        linha["ConsumoBrutoEspec"] = carga.QuantidadeTratamento;
+                        linha["ConsumoBrutoEspec"] = producaoForno != 0 ? decimal.Round(carga.QuantidadeTratamento / producaoForno, 3) : 0;
                         tabela.Rows.Add(linha);
                     }
                     else
@@ -564,13 +567,13 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         // Treatment quantities are added directly, with no load-count multiplier.
                         consumoReal += carga.QuantidadeTratamento;
                         linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = consumoReal;
-                        linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round((Convert.ToDecimal(linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREAL])
-                        / carga.QuantidadeTratamento), 3);
+                        linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = producaoForno != 0 ? decimal.Round((Convert.ToDecimal(linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREAL])
+                        / producaoForno), 3) : 0;
 
                         consumoRealEspec = decimal.Round(carga.QuantidadeTratamento, 4) + Convert.ToDecimal(linhaEquipamento["ConsumoBruto"]);
                         linhaEquipamento["ConsumoBruto"] = consumoRealEspec;
 
-                        linhaEquipamento["ConsumoBrutoEspec"] = decimal.Round(Convert.ToDecimal(linhaEquipamento["ConsumoBruto"]) / carga.QuantidadeTratamento, 3);
+                        linhaEquipamento["ConsumoBrutoEspec"] = producaoForno != 0 ? decimal.Round(Convert.ToDecimal(linhaEquipamento["ConsumoBruto"]) / producaoForno, 3) : 0;
 
                     }
 

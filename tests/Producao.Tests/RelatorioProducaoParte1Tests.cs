@@ -104,6 +104,7 @@ namespace Producao.Tests
 		{
 			// Furnace 1's second production adds 3 loads of 50 kg (gross 60) of Calcário.
 			banco.Novo<CargaMateriaPrimaFundente>(f => { f.CargaMatFund = Carga(banco.Ler<ProducaoGusa>(2), 2, 4); f.MaterialCargaMatPrimFund = calcario; f.Quantidade = 50m; f.FinosMatPrim = 60m; });
+			SemCarvaoETratamentoZero();
 			DataSet ds = controle.RelatorioProducaoGusa(new DateTime(2026, 12, 1), DateTime.MinValue, 0);
 			// Furnace 1: 2 loads of 1000 kg (gross 1100) plus 1 load of 1000 kg (gross 1050).
 			DataRow kg = Linha(ds, af1.AutoId, "Carvão (kg)");
@@ -116,6 +117,9 @@ namespace Producao.Tests
 			Assert.Equal(new[] { 350m, 400m }, new[] { Valor(calc, "ConsumoReal"), Valor(calc, "ConsumoBruto") });
 			Assert.Equal(1000m, Valor(Linha(ds, af2.AutoId, "Minério Fino"), "ConsumoReal"));
 			Assert.Equal(220m, Valor(ds.Tables["Gusa"].Rows.Find(af1.AutoId.ToString()), "TotalPeriodo"));
+			// Per-tonne figures are over the furnace's output in the period, 220 t.
+			Assert.Equal(new[] { decimal.Round(3000m / 220m, 4), decimal.Round(4000m / 220m, 4), decimal.Round(350m / 220m, 3), decimal.Round(10m / 220m, 3) },
+				new[] { Valor(kg, "ConsumoRealEspec"), Valor(Linha(ds, af1.AutoId, "Minério Fino"), "ConsumoRealEspec"), Valor(calc, "ConsumoRealEspec"), Valor(Linha(ds, af1.AutoId, "(*)Quartzo"), "ConsumoRealEspec") });
 
 			// One furnace and a closed period.
 			DataSet so2 = controle.RelatorioProducaoGusa(new DateTime(2026, 12, 1), new DateTime(2026, 12, 1), af2.AutoId);
@@ -138,6 +142,13 @@ namespace Producao.Tests
 			Assert.Equal(570m, Valor(Linha(controle.RelatorioProducaoGusa(new DateTime(2026, 12, 1), DateTime.MinValue, 0), af2.AutoId, "Carvão (kg)"), "ConsumoBruto"));
 		}
 
+		// Furnace 2 produces on day 3 with flux only, and furnace 1's second production gets an empty treatment.
+		private void SemCarvaoETratamentoZero()
+		{
+			banco.Novo<CargaMateriaPrimaFundente>(f => { f.CargaMatFund = Carga(Producao(af2, 3, 40m), 1, 1); f.MaterialCargaMatPrimFund = calcario; f.Quantidade = 20m; });
+			banco.Novo<TratamentoCarga>(x => { x.CargaTratada = banco.Ler<Carga>(2); x.MaterialTratamento = banco.Ler<Material>(5); x.QuantidadeTratamento = 0m; });
+		}
+
 		private void PesarFinos(int producao, decimal kg, decimal m3)
 		{
 			config.PesagemFinos = true;
@@ -148,17 +159,30 @@ namespace Producao.Tests
 		[Fact]
 		public void RelatorioProducaoGusa_SemFornoSomaComoForno1()
 		{
+			// Quotes in material names, and a treatment repeated with no quantity.
+			banco.Novo<CargaMinerio>(m => { m.CargaCargaMinerio = banco.Ler<Carga>(2); m.MaterialCargaMinerio = banco.Novo<Material>(x => { x.Descricao = "Minério D'Ouro"; x.UnidadeEstoque = minerio.UnidadeEstoque; }); m.QuantidadeCargaMinerio = 30m; });
+			banco.Novo<CargaMateriaPrimaFundente>(f => { f.CargaMatFund = banco.Ler<Carga>(2); f.MaterialCargaMatPrimFund = banco.Novo<Material>(x => { x.Descricao = "Calcário D'Água"; x.UnidadeEstoque = minerio.UnidadeEstoque; }); f.Quantidade = 6m; });
+			banco.Novo<TratamentoCarga>(x => { x.CargaTratada = banco.Ler<Carga>(1); x.MaterialTratamento = banco.Ler<Material>(5); x.QuantidadeTratamento = 0m; });
 			DataSet ds = controle.RelatorioProducaoGusa(new DateTime(2026, 12, 1), DateTime.MinValue);
 			Assert.Equal(300m, Valor(ds.Tables["Gusa"].Rows[0], "TotalPeriodo"));
 			Assert.Equal("1", ds.Tables["Gusa"].Rows[0]["Forno"]);
 			Assert.Equal(5000m, Valor(ds.Tables["Result"].Select("Descricao = 'Minério Fino'")[0], "ConsumoReal"));
+			Assert.Equal(2, ds.Tables["Result"].Select("Descricao like '*D''*'").Length);
+			Assert.Equal(decimal.Round(10m / 300m, 3), Valor(ds.Tables["Result"].Select("Descricao = '(*)Quartzo'")[0], "ConsumoRealEspec"));
+			// With no output yet, every per-unit figure is 0.
+			banco.Pb.Execute("UPDATE ProducaoGusa SET ProducaoTotal = 0");
+			Assert.Equal(0m, Valor(controle.RelatorioProducaoGusa(new DateTime(2026, 12, 1), DateTime.MinValue).Tables["Result"].Rows[0], "ConsumoRealEspec"));
 		}
 
 		[Fact]
 		public void RelatorioProducaoGusa_Sintetico_AgrupaMinerioEFundentes()
 		{
+			SemCarvaoETratamentoZero();
 			DataSet ds = controle.RelatorioProducaoGusa_Sintetico(new DateTime(2026, 12, 1), DateTime.MinValue, 0);
 			Assert.Equal(4000m, Valor(Linha(ds, af1.AutoId, "Minério"), "ConsumoReal"));
+			// Per-unit figures are over the furnace's output in the period, 220 t.
+			Assert.Equal(new[] { decimal.Round(2000m / 220m, 4), decimal.Round(4000m / 220m, 4), decimal.Round(10m / 220m, 3) },
+				new[] { Valor(Linha(ds, af1.AutoId, "Carvão (kg)"), "ConsumoRealEspec"), Valor(Linha(ds, af1.AutoId, "Minério"), "ConsumoRealEspec"), Valor(Linha(ds, af1.AutoId, "(*)Quartzo"), "ConsumoRealEspec") });
 			Assert.Equal(200m, Valor(Linha(ds, af1.AutoId, "Matéria Prima e Fundentes"), "ConsumoReal"));
 			Assert.Null(Linha(ds, af1.AutoId, "Calcário"));
 			Assert.Equal(2, ds.Tables["Gusa"].Rows.Count);
@@ -173,9 +197,21 @@ namespace Producao.Tests
 		[Fact]
 		public void RelatorioProducaoGusa_SinteticoSemForno_UmaLinhaPorItem()
 		{
+			// A second ore and a second flux material, each with weighed fines.
+			Material hematita = banco.Novo<Material>(x => x.Descricao = "Hematita");
+			banco.Novo<CargaMinerio>(m => { m.CargaCargaMinerio = banco.Ler<Carga>(2); m.MaterialCargaMinerio = hematita; m.QuantidadeCargaMinerio = 100m; m.FinoMinerio = 100m; });
+			banco.Novo<CargaMateriaPrimaFundente>(f => { f.CargaMatFund = banco.Ler<Carga>(2); f.MaterialCargaMatPrimFund = banco.Ler<Material>(5); f.Quantidade = 5m; f.FinosMatPrim = 5m; });
+			foreach (var (material, kg) in new[] { (minerio, 50m), (hematita, 30m), (calcario, 20m), (banco.Ler<Material>(5), 7m) })
+				banco.Novo<PesagemFinos>(f => { f.ProducaoPesagem = banco.Ler<ProducaoGusa>(2); f.MaterialPesagem = material; f.QuantidadeFinos = kg; });
 			DataSet ds = controle.RelatorioProducaoGusa_Sintetico(new DateTime(2026, 12, 1), DateTime.MinValue);
-			Assert.Equal(5000m, Valor(ds.Tables["Result"].Select("Descricao = 'Minério'")[0], "ConsumoReal"));
+			Assert.Equal(5100m, Valor(ds.Tables["Result"].Select("Descricao = 'Minério'")[0], "ConsumoReal"));
 			Assert.Equal(300m, Valor(ds.Tables["Gusa"].Rows[0], "TotalPeriodo"));
+			// Loads' fines 4200 + 1000 + 100 and weighed 50 + 30; flux 220 + 5 and weighed 20 + 7.
+			Assert.Equal(5380m, Valor(ds.Tables["Result"].Select("Descricao = 'Minério'")[0], "ConsumoBruto"));
+			Assert.Equal(252m, Valor(ds.Tables["Result"].Select("Descricao = 'Matéria Prima e Fundentes'")[0], "ConsumoBruto"));
+			// With no output yet, every per-unit figure is 0.
+			banco.Pb.Execute("UPDATE ProducaoGusa SET ProducaoTotal = 0");
+			Assert.Equal(0m, Valor(controle.RelatorioProducaoGusa_Sintetico(new DateTime(2026, 12, 1), DateTime.MinValue).Tables["Result"].Rows[0], "ConsumoRealEspec"));
 		}
 
 		[Fact]
