@@ -132,6 +132,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 			foreach(PelsaZa.SGE.Siderurgia.Entidade.ProducaoGusa objItemProdutividade in objProducoesGusa)
 			{
 				decimal producaoForno = (decimal)producaoPorForno[objItemProdutividade.FornoProducao.AutoId];
+				// Production and material pairs whose weighed fines are already in a merged row.
+				Hashtable finosContados = new Hashtable();
 				// objCargas gets only a filter and no LoadSet. It is used as the parent filter for
 				// the four child queries below.
 				objCargas.Clear();
@@ -366,7 +368,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					// For example, charges 5 through 8 give 4.
 					decimal total = (decimal)((objItemMinerio.CargaCargaMinerio.CargaFinal-objItemMinerio.CargaCargaMinerio.CargaInicial) + 1);
 
-					// All ore materials for a furnace are combined into the single "Minério" row.
+					// All ore materials for a furnace are combined into the single "Minério" row,
+					// with the weighed fines of each material of each production.
 					DataRow row1 = Table.Rows.Find(new object [] {objItemMinerio.CargaCargaMinerio.ProducaoCarga.FornoProducao.AutoId, "Minério"});
 
 					if(row1 == null)
@@ -379,6 +382,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						objPF.FilterByProducaoPesagem(objItemProdutividade);
 						objPF.FilterByMaterialPesagem(objMat.CurrentObject);
 						objPF.LoadSet();
+						finosContados[objItemProdutividade.AutoId + "/" + objItemMinerio.MaterialCargaMinerio.AutoId] = true;
 						InserirLinhaMineiro(Linha,
 							Table,
 							objItemMinerio,
@@ -410,7 +414,17 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 							row1[COLUNA_CONSUMOREALESPEC] = Decimal.Round(0,3);
 						}
 
-						ConsumoEspecMineiro = Decimal.Round(objItemMinerio.FinoMinerio * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]);
+						decimal finosMaterial = 0;
+						if (!finosContados.ContainsKey(objItemProdutividade.AutoId + "/" + objItemMinerio.MaterialCargaMinerio.AutoId))
+						{
+							finosContados[objItemProdutividade.AutoId + "/" + objItemMinerio.MaterialCargaMinerio.AutoId] = true;
+							objPF.Clear();
+							objPF.FilterByProducaoPesagem(objItemProdutividade);
+							objPF.FilterByMaterialPesagem(objItemMinerio.MaterialCargaMinerio);
+							objPF.LoadSet();
+							finosMaterial = objPF.HasObjects?objPF.CurrentObject.QuantidadeFinos:0;
+						}
+						ConsumoEspecMineiro = Decimal.Round(objItemMinerio.FinoMinerio * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]) + finosMaterial;
 						row1["ConsumoBruto"] = ConsumoEspecMineiro;
 
 						if(producaoForno!=0)
@@ -441,6 +455,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						objPF.FilterByProducaoPesagem(objItemProdutividade);
 						objPF.FilterByMaterialPesagem(objMat.CurrentObject);
 						objPF.LoadSet();
+						finosContados[objItemProdutividade.AutoId + "/" + objItemMatPrimFund.MaterialCargaMatPrimFund.AutoId] = true;
 						InserirLinhaMateriaPrima(Linha,
 							Table,
 							objItemMatPrimFund,
@@ -469,7 +484,17 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 							row1[COLUNA_CONSUMOREALESPEC] = Decimal.Round(0,3);
 						}
 
-						ConsumoEspecMatPrimFund =  Decimal.Round(objItemMatPrimFund.FinosMatPrim * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]);
+						decimal finosMaterial = 0;
+						if (!finosContados.ContainsKey(objItemProdutividade.AutoId + "/" + objItemMatPrimFund.MaterialCargaMatPrimFund.AutoId))
+						{
+							finosContados[objItemProdutividade.AutoId + "/" + objItemMatPrimFund.MaterialCargaMatPrimFund.AutoId] = true;
+							objPF.Clear();
+							objPF.FilterByProducaoPesagem(objItemProdutividade);
+							objPF.FilterByMaterialPesagem(objItemMatPrimFund.MaterialCargaMatPrimFund);
+							objPF.LoadSet();
+							finosMaterial = objPF.HasObjects?objPF.CurrentObject.QuantidadeFinos:0;
+						}
+						ConsumoEspecMatPrimFund =  Decimal.Round(objItemMatPrimFund.FinosMatPrim * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]) + finosMaterial;
 						row1["ConsumoBruto"] = ConsumoEspecMatPrimFund ;
 						if(producaoForno!=0)
 						{

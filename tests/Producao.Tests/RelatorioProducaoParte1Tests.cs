@@ -178,10 +178,15 @@ namespace Producao.Tests
 		public void RelatorioProducaoGusa_Sintetico_AgrupaMinerioEFundentes()
 		{
 			SemCarvaoETratamentoZero();
+			// A second ore material with its own weighed fines joins furnace 1's ore row.
+			Material hematita = banco.Novo<Material>(x => x.Descricao = "Hematita");
+			banco.Novo<CargaMinerio>(m => { m.CargaCargaMinerio = banco.Ler<Carga>(1); m.MaterialCargaMinerio = hematita; m.FinoMinerio = 10m; });
+			banco.Novo<PesagemFinos>(f => { f.ProducaoPesagem = banco.Ler<ProducaoGusa>(1); f.MaterialPesagem = hematita; f.QuantidadeFinos = 30m; });
 			DataSet ds = controle.RelatorioProducaoGusa_Sintetico(new DateTime(2026, 12, 1), DateTime.MinValue, 0);
 			Assert.Equal(4000m, Valor(Linha(ds, af1.AutoId, "Minério"), "ConsumoReal"));
+			Assert.Equal(4250m, Valor(Linha(ds, af1.AutoId, "Minério"), "ConsumoBruto"));
 			// Per-unit figures are over the furnace's output in the period, 220 t.
-			Assert.Equal(new[] { decimal.Round(2000m / 220m, 4), decimal.Round(4000m / 220m, 4), decimal.Round(10m / 220m, 3) },
+			Assert.Equal(new[] { decimal.Round(2000m / 220m, 4), decimal.Round(4000m / 220m, 3), decimal.Round(10m / 220m, 3) },
 				new[] { Valor(Linha(ds, af1.AutoId, "Carvão (kg)"), "ConsumoRealEspec"), Valor(Linha(ds, af1.AutoId, "Minério"), "ConsumoRealEspec"), Valor(Linha(ds, af1.AutoId, "(*)Quartzo"), "ConsumoRealEspec") });
 			Assert.Equal(200m, Valor(Linha(ds, af1.AutoId, "Matéria Prima e Fundentes"), "ConsumoReal"));
 			Assert.Null(Linha(ds, af1.AutoId, "Calcário"));
