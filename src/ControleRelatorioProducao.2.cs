@@ -132,7 +132,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 			foreach(PelsaZa.SGE.Siderurgia.Entidade.ProducaoGusa objItemProdutividade in objProducoesGusa)
 			{
 				decimal producaoForno = (decimal)producaoPorForno[objItemProdutividade.FornoProducao.AutoId];
-				// Production and material pairs whose weighed fines are already in a merged row.
+				// Materials of this production whose weighed fines are already in a merged row.
 				Hashtable finosContados = new Hashtable();
 				// objCargas gets only a filter and no LoadSet. It is used as the parent filter for
 				// the four child queries below.
@@ -382,7 +382,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						objPF.FilterByProducaoPesagem(objItemProdutividade);
 						objPF.FilterByMaterialPesagem(objMat.CurrentObject);
 						objPF.LoadSet();
-						finosContados[objItemProdutividade.AutoId + "/" + objItemMinerio.MaterialCargaMinerio.AutoId] = true;
+						finosContados[objItemMinerio.MaterialCargaMinerio.AutoId] = true;
 						InserirLinhaMineiro(Linha,
 							Table,
 							objItemMinerio,
@@ -414,16 +414,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 							row1[COLUNA_CONSUMOREALESPEC] = Decimal.Round(0,3);
 						}
 
-						decimal finosMaterial = 0;
-						if (!finosContados.ContainsKey(objItemProdutividade.AutoId + "/" + objItemMinerio.MaterialCargaMinerio.AutoId))
-						{
-							finosContados[objItemProdutividade.AutoId + "/" + objItemMinerio.MaterialCargaMinerio.AutoId] = true;
-							objPF.Clear();
-							objPF.FilterByProducaoPesagem(objItemProdutividade);
-							objPF.FilterByMaterialPesagem(objItemMinerio.MaterialCargaMinerio);
-							objPF.LoadSet();
-							finosMaterial = objPF.HasObjects?objPF.CurrentObject.QuantidadeFinos:0;
-						}
+						decimal finosMaterial = FinosPesadosUmaVez(finosContados, objItemMinerio.MaterialCargaMinerio.AutoId, objPF, objItemProdutividade, objItemMinerio.MaterialCargaMinerio);
 						ConsumoEspecMineiro = Decimal.Round(objItemMinerio.FinoMinerio * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]) + finosMaterial;
 						row1["ConsumoBruto"] = ConsumoEspecMineiro;
 
@@ -455,7 +446,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						objPF.FilterByProducaoPesagem(objItemProdutividade);
 						objPF.FilterByMaterialPesagem(objMat.CurrentObject);
 						objPF.LoadSet();
-						finosContados[objItemProdutividade.AutoId + "/" + objItemMatPrimFund.MaterialCargaMatPrimFund.AutoId] = true;
+						finosContados[objItemMatPrimFund.MaterialCargaMatPrimFund.AutoId] = true;
 						InserirLinhaMateriaPrima(Linha,
 							Table,
 							objItemMatPrimFund,
@@ -484,16 +475,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 							row1[COLUNA_CONSUMOREALESPEC] = Decimal.Round(0,3);
 						}
 
-						decimal finosMaterial = 0;
-						if (!finosContados.ContainsKey(objItemProdutividade.AutoId + "/" + objItemMatPrimFund.MaterialCargaMatPrimFund.AutoId))
-						{
-							finosContados[objItemProdutividade.AutoId + "/" + objItemMatPrimFund.MaterialCargaMatPrimFund.AutoId] = true;
-							objPF.Clear();
-							objPF.FilterByProducaoPesagem(objItemProdutividade);
-							objPF.FilterByMaterialPesagem(objItemMatPrimFund.MaterialCargaMatPrimFund);
-							objPF.LoadSet();
-							finosMaterial = objPF.HasObjects?objPF.CurrentObject.QuantidadeFinos:0;
-						}
+						decimal finosMaterial = FinosPesadosUmaVez(finosContados, objItemMatPrimFund.MaterialCargaMatPrimFund.AutoId, objPF, objItemProdutividade, objItemMatPrimFund.MaterialCargaMatPrimFund);
 						ConsumoEspecMatPrimFund =  Decimal.Round(objItemMatPrimFund.FinosMatPrim * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]) + finosMaterial;
 						row1["ConsumoBruto"] = ConsumoEspecMatPrimFund ;
 						if(producaoForno!=0)

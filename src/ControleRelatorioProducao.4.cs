@@ -270,19 +270,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 					// Later loads add their own fines times the load count, and the weighed fines
 					// of a material not counted yet.
-					decimal finosMaterial = 0;
-					if (!materiaisComFinos.ContainsKey(_cargaminerio.MaterialCargaMinerio.AutoId))
-					{
-						materiaisComFinos[_cargaminerio.MaterialCargaMinerio.AutoId] = true;
-						pesagemFinos.Clear();
-						pesagemFinos.FilterByProducaoPesagem(_producoesgusa);
-						pesagemFinos.FilterByMaterialPesagem(_cargaminerio.MaterialCargaMinerio);
-						pesagemFinos.LoadSet();
-						foreach (PesagemFinos _pesag in pesagemFinos)
-						{
-							finosMaterial += _pesag.QuantidadeFinos;
-						}
-					}
+					decimal finosMaterial = FinosPesadosUmaVez(materiaisComFinos, _cargaminerio.MaterialCargaMinerio.AutoId, pesagemFinos, _producoesgusa, _cargaminerio.MaterialCargaMinerio);
 					consumototalbruto = Decimal.Round(_cargaminerio.FinoMinerio * quantidadetotal, 4) + Convert.ToDecimal(aux[0]["ConsumoBruto"]) + finosMaterial;
 					aux[0]["ConsumoBruto"] = consumototalbruto;
 
@@ -336,19 +324,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					aux[0][COLUNA_CONSUMOREAL] = consumototalreal;
 					aux[0][COLUNA_CONSUMOREALESPEC] = totalProducaoPeriodo != 0 ? Decimal.Round(Convert.ToDecimal(aux[0][COLUNA_CONSUMOREAL]) / totalProducaoPeriodo, 4) : 0;
 
-					decimal finosMaterial = 0;
-					if (!materiaisComFinos.ContainsKey(_cargamateria.MaterialCargaMatPrimFund.AutoId))
-					{
-						materiaisComFinos[_cargamateria.MaterialCargaMatPrimFund.AutoId] = true;
-						pesagemFinos.Clear();
-						pesagemFinos.FilterByProducaoPesagem(_producoesgusa);
-						pesagemFinos.FilterByMaterialPesagem(_cargamateria.MaterialCargaMatPrimFund);
-						pesagemFinos.LoadSet();
-						foreach (PesagemFinos _pesag in pesagemFinos)
-						{
-							finosMaterial += _pesag.QuantidadeFinos;
-						}
-					}
+					decimal finosMaterial = FinosPesadosUmaVez(materiaisComFinos, _cargamateria.MaterialCargaMatPrimFund.AutoId, pesagemFinos, _producoesgusa, _cargamateria.MaterialCargaMatPrimFund);
 					consumototalbruto = Decimal.Round(_cargamateria.FinosMatPrim * quantidadetotal, 4) + Convert.ToDecimal(aux[0]["ConsumoBruto"]) + finosMaterial;
 					aux[0]["ConsumoBruto"] = consumototalbruto;
 
@@ -434,6 +410,25 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 			dr.EndEdit();
 			dt.Rows.Add(dr);
+		}
+
+		/// <summary>
+		/// Weighed fines of a material in the given productions, counted once per key: 0 when the
+		/// key is already in contados.
+		/// </summary>
+		private decimal FinosPesadosUmaVez(Hashtable contados, object chave, PesagensFinos pesagens, object producoes, Material material)
+		{
+			if (contados.ContainsKey(chave))
+				return 0;
+			contados[chave] = true;
+			pesagens.Clear();
+			pesagens.FilterByProducaoPesagem(producoes);
+			pesagens.FilterByMaterialPesagem(material);
+			pesagens.LoadSet();
+			decimal finos = 0;
+			foreach (PesagemFinos pesagem in pesagens)
+				finos += pesagem.QuantidadeFinos;
+			return finos;
 		}
 
 		//Colhe todos os dados de carvão
