@@ -508,8 +508,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     // followed by one row per performance item.
                     rows.Add("Nº Cargas", RecuperarNumeroCargas(forno, data, data), RecuperarNumeroCargas(forno, new DateTime(data.Year, data.Month, 1), data), forno.AutoId);
                     rows.Add("Rend. Minério (%)",
-                             decimal.Round(((decimal)drPerfProd["QuantidadeGusaDia"] - ((decimal)RecuperarTotalSucata(forno, data, data) * (decimal)0.8) * 100) / total * 100, 3),
-                             decimal.Round((((decimal)drPerfProd["QuantidadeGusaMes"] - ((decimal)RecuperarTotalSucata(forno, new DateTime(data.Year, data.Month, 1), data) * (decimal)0.8 * 100)) / totalMes) * 100, 3), forno.AutoId);
+                             total == 0 ? 0 : decimal.Round(((decimal)drPerfProd["QuantidadeGusaDia"] - ((decimal)RecuperarTotalSucata(forno, data, data) * (decimal)0.8) * 100) / total * 100, 3),
+                             totalMes == 0 ? 0 : decimal.Round((((decimal)drPerfProd["QuantidadeGusaMes"] - ((decimal)RecuperarTotalSucata(forno, new DateTime(data.Year, data.Month, 1), data) * (decimal)0.8 * 100)) / totalMes) * 100, 3), forno.AutoId);
 
                     avaliacoesPerformance.MoveFirst();
                     foreach (ItemAvaliacaoPerformance itemAvaliaPerfo in avaliacoesPerformance)

@@ -154,8 +154,9 @@ namespace Producao.Tests
 			Exception e = Assert.Throws<Exception>(() => controle.GerarDadosRelGerencialProducao(0, new DateTime(2026, 12, 3), false, false, DateTime.MinValue, DateTime.MinValue));
 			Assert.StartsWith("ControleProducao", e.Message);
 
-			// A furnace without charcoal charges on the day still gets its row.
+			// A furnace without charcoal or ore charges on the day still gets its row.
 			banco.Pb.Execute("DELETE FROM CargaCarvao WHERE QuantidadeMetro = 3");
+			banco.Pb.Execute("DELETE FROM CargaMinerio WHERE QuantidadeCargaMinerio = 1500");
 			Assert.Equal(2, controle.GerarDadosRelGerencialProducao(0, Dia2, false, false, DateTime.MinValue, DateTime.MinValue).Tables["Result"].Rows.Count);
 
 			// A furnace without air consumption.
