@@ -19,7 +19,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
         /// Builds every table of the management production report for one furnace, or for all
         /// furnaces of the current company when idForno is zero or negative. The whole report is
         /// for the day "data". The dataInicial..dataFinal range only drives the day-by-day
-        /// production rows and one scrap total.
+        /// production rows.
         /// </summary>
         public DataSet GerarDadosRelGerencialProducao(int idForno, DateTime data, bool mostrarProducaoDiaDia, bool soMostrarProducaoDiaDia, DateTime dataInicial, DateTime dataFinal)
         {
@@ -508,8 +508,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     // followed by one row per performance item.
                     rows.Add("Nº Cargas", RecuperarNumeroCargas(forno, data, data), RecuperarNumeroCargas(forno, new DateTime(data.Year, data.Month, 1), data), forno.AutoId);
                     rows.Add("Rend. Minério (%)",
-                             total == 0 ? 0 : decimal.Round(((decimal)drPerfProd["QuantidadeGusaDia"] - ((decimal)RecuperarTotalSucata(forno, data, data) * (decimal)0.8) * 100) / total * 100, 3),
-                             totalMes == 0 ? 0 : decimal.Round((((decimal)drPerfProd["QuantidadeGusaMes"] - ((decimal)RecuperarTotalSucata(forno, new DateTime(data.Year, data.Month, 1), data) * (decimal)0.8 * 100)) / totalMes) * 100, 3), forno.AutoId);
+                             total == 0 ? 0 : decimal.Round(((decimal)drPerfProd["QuantidadeGusaDia"] - ((decimal)RecuperarTotalSucata(forno, data, data) * (decimal)0.8)) / total * 100, 3),
+                             totalMes == 0 ? 0 : decimal.Round((((decimal)drPerfProd["QuantidadeGusaMes"] - ((decimal)RecuperarTotalSucata(forno, new DateTime(data.Year, data.Month, 1), data) * (decimal)0.8)) / totalMes) * 100, 3), forno.AutoId);
 
                     avaliacoesPerformance.MoveFirst();
                     foreach (ItemAvaliacaoPerformance itemAvaliaPerfo in avaliacoesPerformance)
@@ -569,10 +569,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     if (dicOutrasInformacoesDia.ContainsKey(DESCRICAO_DENCIDADE_SECO))
                         tabOutrasInformacoes.Rows.Add(forno.AutoId, DESCRICAO_DENCIDADE_SECO, dicOutrasInformacoesDia[DESCRICAO_DENCIDADE_SECO], dicOutrasInformacoesMes[DESCRICAO_DENCIDADE_SECO], System.DBNull.Value, System.DBNull.Value);
                     // The carbon rates go in the specific columns: total carbon per tonne of day
-                    // or month pig iron, minus 0.8 times the scrap. The month term takes scrap
-                    // over dataInicial..dataFinal rather than the month.
+                    // or month pig iron, minus 0.8 times the day's or month's scrap.
                     if (dicOutrasInformacoesDia.ContainsKey(DESCRICAO_CARBONO_TOTAL))
-                        tabOutrasInformacoes.Rows.Add(forno.AutoId, DESCRICAO_CARBONO_TOTAL, System.DBNull.Value, System.DBNull.Value, (decimal)dicOutrasInformacoesDia[DESCRICAO_CARBONO_TOTAL] / (decimal)drPerfProd["QuantidadeGusaDia"] - (RecuperarTotalSucata(forno, data, data) * (decimal)0.8), (decimal)dicOutrasInformacoesMes[DESCRICAO_CARBONO_TOTAL] / (decimal)drPerfProd["QuantidadeGusaMes"] - (this.RecuperarTotalSucata(forno, dataInicial, dataFinal) * (decimal)0.8));
+                        tabOutrasInformacoes.Rows.Add(forno.AutoId, DESCRICAO_CARBONO_TOTAL, System.DBNull.Value, System.DBNull.Value, (decimal)dicOutrasInformacoesDia[DESCRICAO_CARBONO_TOTAL] / (decimal)drPerfProd["QuantidadeGusaDia"] - (RecuperarTotalSucata(forno, data, data) * (decimal)0.8), (decimal)dicOutrasInformacoesMes[DESCRICAO_CARBONO_TOTAL] / (decimal)drPerfProd["QuantidadeGusaMes"] - (this.RecuperarTotalSucata(forno, new DateTime(data.Year, data.Month, 1), data) * (decimal)0.8));
                     if (dicOutrasInformacoesDia.ContainsKey(DESCRICAO_CARBONO_SEM_SUCATA))
                         tabOutrasInformacoes.Rows.Add(forno.AutoId, DESCRICAO_CARBONO_SEM_SUCATA, System.DBNull.Value, System.DBNull.Value, (decimal)dicOutrasInformacoesDia[DESCRICAO_CARBONO_SEM_SUCATA] / (decimal)drPerfProd["QuantidadeGusaDia"], (decimal)dicOutrasInformacoesMes[DESCRICAO_CARBONO_SEM_SUCATA] / (decimal)drPerfProd["QuantidadeGusaMes"]);
                     if (dicOutrasInformacoesDia.ContainsKey(DESCRICAO_PERCENTUAL_MOINHA))

@@ -105,7 +105,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         anaQui.FilterByCorridaAnalise(itemCorrida.CorridaAtendimento);
                         anaQui.LoadSet();
                         // CurrentObject is the first analysis loaded for the heat; if a heat has
-                        // several analyses, only that one is shown.
+                        // several analyses, only that one is shown, and a heat without one gets a
+                        // row with no element values.
+                        if (anaQui.CurrentObject != null)
                         foreach (ElementoAnalisadoGusa elemento in anaQui.CurrentObject.ElementosAnalisados)
                         {
                             if (!elementos.ContainsKey(elemento.Elemento.Descricao))

@@ -100,7 +100,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             CargasMinerios cargasMinerios = new CargasMinerios(telosPb);
             cargasMinerios.FilterByCargaCargaMinerio(cargas);
             cargasMinerios.LoadSet();
-            int materialPesado = 0;
+            Hashtable materiaisPesados = new Hashtable();
             foreach (CargaMinerio carga in cargasMinerios)
             {
                 decimal totalFrequencia = carga.CargaCargaMinerio.CargaFinal - carga.CargaCargaMinerio.CargaInicial + 1;
@@ -114,10 +114,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     quantidades.Add(carga.MaterialCargaMinerio.Descricao, (totalFrequencia * carga.QuantidadeCargaMinerio));
                     finos.Add(carga.MaterialCargaMinerio.Descricao, (totalFrequencia * (carga.FinoMinerio - carga.QuantidadeCargaMinerio)));
                 }
-                // Weighed fines are added when the material differs from the previous charge only.
-                // If the same material comes back after another one, its weighings are added
-                // again, so the result depends on the order LoadSet returns charges in.
-                if (materialPesado != carga.MaterialCargaMinerio.AutoId)
+                // Weighed fines are added once per material, at its first charge, whatever the
+                // order LoadSet returns charges in.
+                if (!materiaisPesados.ContainsKey(carga.MaterialCargaMinerio.AutoId))
                 {
                     PesagensFinos pesagensFinos = new PesagensFinos(telosPb);
                     pesagensFinos.FilterByProducaoPesagem(producoesGusa);
@@ -131,14 +130,14 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     // The entry always exists at this point, because the block above has just
                     // added or updated it for this material.
                     finos[carga.MaterialCargaMinerio.Descricao] = (decimal)finos[carga.MaterialCargaMinerio.Descricao] + totalFinos;
-                    materialPesado = carga.MaterialCargaMinerio.AutoId;
+                    materiaisPesados[carga.MaterialCargaMinerio.AutoId] = true;
                 }
             }            
         }
 
         /// <summary>
-        /// Same scheme as the ore version, applied to raw materials and flux charges, with the same
-        /// order-dependent addition of weighed fines.
+        /// Same scheme as the ore version, applied to raw materials and flux charges, with weighed
+        /// fines added once per material.
         /// </summary>
         private void CalcularConsumoMatPrimaFund(Forno forno, DateTime dataInicio, DateTime dataFim, out Hashtable quantidades, out Hashtable finos)
         {
@@ -158,7 +157,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             CargasMateriasPrimasFundentes cargasMatFund = new CargasMateriasPrimasFundentes(telosPb);
             cargasMatFund.FilterByCargaMatFund(cargas);
             cargasMatFund.LoadSet();
-            int materialPesado = 0;
+            Hashtable materiaisPesados = new Hashtable();
             foreach (CargaMateriaPrimaFundente carga in cargasMatFund)
             {
                 decimal totalFrequencia = carga.CargaMatFund.CargaFinal - carga.CargaMatFund.CargaInicial + 1;
@@ -172,9 +171,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     quantidades.Add(carga.MaterialCargaMatPrimFund.Descricao, (totalFrequencia * carga.Quantidade));
                     finos.Add(carga.MaterialCargaMatPrimFund.Descricao, (totalFrequencia * (carga.FinosMatPrim - carga.Quantidade)));
                 }
-                // Weighings for a material are loaded again each time the material changes between
-                // consecutive charges.
-                if (materialPesado != carga.MaterialCargaMatPrimFund.AutoId)
+                // Weighings for a material are loaded once, at its first charge.
+                if (!materiaisPesados.ContainsKey(carga.MaterialCargaMatPrimFund.AutoId))
                 {
                     PesagensFinos pesagensFinos = new PesagensFinos(telosPb);
                     pesagensFinos.FilterByProducaoPesagem(producoesGusa);
@@ -186,7 +184,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         totalFinos = totalFinos + pesagem.QuantidadeFinos;
                     }
                     finos[carga.MaterialCargaMatPrimFund.Descricao] = (decimal)finos[carga.MaterialCargaMatPrimFund.Descricao] + totalFinos;
-                    materialPesado = carga.MaterialCargaMatPrimFund.AutoId;
+                    materiaisPesados[carga.MaterialCargaMatPrimFund.AutoId] = true;
 				}
             }
         }

@@ -100,6 +100,13 @@ namespace Producao.Tests
 				banco.Novo<ProducaoGusa>(p => { p.FornoProducao = af1; p.DataProducao = dia; p.ProducaoTotal = 40m; p.Processado = true; });
 			// The month's stops pass 24 hours.
 			banco.Pb.Execute("UPDATE ProducaoGusa SET HorasParadas = '23:30' WHERE AutoId = 1");
+			// Charges of another material come between a material's charges; its weighed fines count once.
+			banco.Novo<CargaMinerio>(m => { m.CargaCargaMinerio = banco.Ler<Carga>(2); m.MaterialCargaMinerio = calcario; m.QuantidadeCargaMinerio = 100m; m.FinoMinerio = 100m; });
+			banco.Novo<CargaMinerio>(m => { m.CargaCargaMinerio = banco.Ler<Carga>(2); m.MaterialCargaMinerio = minerio; m.QuantidadeCargaMinerio = 500m; m.FinoMinerio = 500m; });
+			banco.Novo<PesagemFinos>(f => { f.ProducaoPesagem = banco.Ler<ProducaoGusa>(2); f.MaterialPesagem = minerio; f.QuantidadeFinos = 50m; });
+			banco.Novo<CargaMateriaPrimaFundente>(f => { f.CargaMatFund = banco.Ler<Carga>(1); f.MaterialCargaMatPrimFund = minerio; f.Quantidade = 10m; f.FinosMatPrim = 10m; });
+			banco.Novo<CargaMateriaPrimaFundente>(f => { f.CargaMatFund = banco.Ler<Carga>(1); f.MaterialCargaMatPrimFund = calcario; f.Quantidade = 50m; f.FinosMatPrim = 50m; });
+			banco.Novo<PesagemFinos>(f => { f.ProducaoPesagem = banco.Ler<ProducaoGusa>(1); f.MaterialPesagem = calcario; f.QuantidadeFinos = 30m; });
 			DataSet ds = controle.GerarDadosRelGerencialProducao(0, Dia2, true, false, Dia1, Dia2);
 
 			DataRow f1 = Linha(ds.Tables["Result"], "IdForno = " + af1.AutoId);
@@ -120,9 +127,13 @@ namespace Producao.Tests
 			DataRow queda = Linha(perf, "DescricaoItemPerformance = 'Queda de carga'");
 			Assert.Equal(new object[] { "2", "3" }, new[] { queda["ValorDia"], queda["ValorMes"] });
 
-			DataRow consumo = Linha(ds.Tables["Consumo"], "IdForno = " + af1.AutoId + " and Classificacao = 'CARGA METÁLICA'");
-			Assert.Equal(new object[] { 2000m, 6000m, 6200m }, new[] { consumo["Dia"], consumo["Mes"], consumo["BrutoMes"] });
-			Assert.Equal(0m, Linha(ds.Tables["Consumo"], "IdForno = " + af1.AutoId + " and Classificacao = 'FUNDENTES'")["Dia"]);
+			DataRow consumo = Linha(ds.Tables["Consumo"], "IdForno = " + af1.AutoId + " and Classificacao = 'CARGA METÁLICA' and DescricaoGrupo = 'Minério Fino'");
+			Assert.Equal(new object[] { 2500m, 6500m, 6750m, 2550m }, new[] { consumo["Dia"], consumo["Mes"], consumo["BrutoMes"], consumo["BrutoDia"] });
+			DataRow fundente = Linha(ds.Tables["Consumo"], "IdForno = " + af1.AutoId + " and Classificacao = 'FUNDENTES' and DescricaoGrupo = 'Calcário'");
+			Assert.Equal(new object[] { 0m, 300m, 350m }, new[] { fundente["Dia"], fundente["Mes"], fundente["BrutoMes"] });
+			// Ore yield: (120 t - 0.8 x 3 t of scrap) over the day's 2600 t of ore; (220 - 2.4) over the month's 6600.
+			DataRow rendimento = Linha(perf, "IdForno = " + af1.AutoId + " and DescricaoItemPerformance = 'Rend. Minério (%)'");
+			Assert.Equal(new object[] { "4.523", "3.297" }, new[] { rendimento["ValorDia"], rendimento["ValorMes"] });
 			DataRow kg = Linha(ds.Tables["OutrasInformacoes"], "IdForno = " + af1.AutoId + " and Descricao = 'Carvão (kg)'");
 			Assert.Equal(new object[] { 1000m, 3000m, 1050m }, new[] { kg["Dia"], kg["Mes"], kg["BrutoDia"] });
 			Assert.Equal(2.5m, Linha(ds.Tables["OutrasInformacoes"], "IdForno = " + af1.AutoId + " and Descricao = 'Sucata Gerada(%)'")["Dia"]);
@@ -157,7 +168,11 @@ namespace Producao.Tests
 			// A furnace without charcoal or ore charges on the day still gets its row.
 			banco.Pb.Execute("DELETE FROM CargaCarvao WHERE QuantidadeMetro = 3");
 			banco.Pb.Execute("DELETE FROM CargaMinerio WHERE QuantidadeCargaMinerio = 1500");
-			Assert.Equal(2, controle.GerarDadosRelGerencialProducao(0, Dia2, false, false, DateTime.MinValue, DateTime.MinValue).Tables["Result"].Rows.Count);
+			// Without the day-by-day range, the month carbon rate still takes the month's scrap (2 + 3 t).
+			banco.Pb.Execute("UPDATE ProducaoGusa SET SucataGerada = 2 WHERE AutoId = 1");
+			DataSet semCarga = controle.GerarDadosRelGerencialProducao(0, Dia2, false, false, DateTime.MinValue, DateTime.MinValue);
+			Assert.Equal(2, semCarga.Tables["Result"].Rows.Count);
+			Assert.Equal(3000m * 0.95m * 0.7m / 220m - 4m, Linha(semCarga.Tables["OutrasInformacoes"], "IdForno = " + af1.AutoId + " and Descricao = 'Carbono Total(Kg/ton)'")["EspecificoMes"]);
 
 			// A furnace without air consumption.
 			af1.ConsumoAr = 0m;

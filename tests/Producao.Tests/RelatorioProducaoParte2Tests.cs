@@ -160,13 +160,17 @@ namespace Producao.Tests
 		[Fact]
 		public void GerarDadosRelBoletimAnaliseNota_PedidosPesoEAnalises()
 		{
+			// Heat 101, served on the second note, has no chemical analysis.
+			banco.Novo<AtendimentoCorrida>(a => { a.ItemNFSAtendido = banco.Ler<ItemNFSProduto>(2); a.CorridaAtendimento = corrida1; a.QuantidadeAtendida = 4m; });
 			Hashtable elementos;
 			DataSet ds = controle.GerarDadosRelBoletimAnaliseNota(0, 0, DateTime.MinValue, DateTime.MinValue, out elementos);
 			DataRow n1 = ds.Tables["Result"].Select("IdNota = " + nota1.AutoId)[0];
 			Assert.Equal("PV-10, PV-11", n1["Pedidos"]);
 			Assert.Equal("20", n1["Peso"].ToString());
+			Assert.Equal("11", ds.Tables["Result"].Select("IdNota = " + nota2.AutoId)[0]["Peso"].ToString());
 			DataTable analise = ds.Tables["Analise"];
-			Assert.Equal(3, analise.Rows.Count);
+			Assert.Equal(4, analise.Rows.Count);
+			Assert.Equal(DBNull.Value, analise.Select("CorridaLote = '101'")[0][(string)elementos["Silício"]]);
 			Assert.Equal("0.95", analise.Select("CorridaLote = '201'")[0][(string)elementos["Silício"]].ToString());
 			Assert.Equal("0.6", analise.Select("CorridaLote = 'C1'")[0][(string)elementos["Silício"]].ToString());
 
