@@ -214,7 +214,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     // elements are mapped, any further new element is skipped for every row.
                     if (!elementos.ContainsKey(elemento.Elemento.Descricao))
                     {
-                        if (elementos.Count == 6)
+                        if (elementos.Count == NUMERO_MAXIMO_ELEMENTOS)
                         {
                             continue;
                         }
@@ -381,7 +381,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     {
                         if (!elementos.ContainsKey(elemento.Elemento.Descricao))
                         {
-                            if (elementos.Count == 6)
+                            if (elementos.Count == NUMERO_MAXIMO_ELEMENTOS)
                             {
                                 continue;
                             }

@@ -185,10 +185,10 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
                 // These totals start from zero for each production and are added into the table
                 // rows afterwards.
+                decimal consumoBrutoKilograma = 0;
                 decimal consumoRealKilograma = 0;
                 decimal consumoRealMetroCubico = 0;
-                decimal fundentesGusaKilograma = 0;
-                decimal fundentesMetroCubicoGusa = 0;
+                decimal consumoBrutoMetroCubico = 0;
                 decimal finoKilograma = 0;
                 decimal finoMetroCubico = 0;
 
@@ -201,10 +201,10 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
                     // Each load's product is rounded to 4 places before it is summed, so the total
                     // is a sum of rounded values.
-                    consumoRealKilograma += decimal.Round(carga.FinoCarvao * diferencaPeriodoCarregamento, 4);
-                    consumoRealMetroCubico += decimal.Round(carga.Quantidade * diferencaPeriodoCarregamento, 4);
-                    fundentesGusaKilograma += decimal.Round(carga.QuantidadeMetro * diferencaPeriodoCarregamento, 4);
-                    fundentesMetroCubicoGusa += decimal.Round(carga.FinoM3 * diferencaPeriodoCarregamento, 4);
+                    consumoBrutoKilograma += decimal.Round(carga.FinoCarvao * diferencaPeriodoCarregamento, 4);
+                    consumoRealKilograma += decimal.Round(carga.Quantidade * diferencaPeriodoCarregamento, 4);
+                    consumoRealMetroCubico += decimal.Round(carga.QuantidadeMetro * diferencaPeriodoCarregamento, 4);
+                    consumoBrutoMetroCubico += decimal.Round(carga.FinoM3 * diferencaPeriodoCarregamento, 4);
                 }
 
                 // The foreach above leaves the cursor at the end. Rewinding it makes CurrentObject
@@ -218,7 +218,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     linha = tabela.NewRow();
                     linha.BeginEdit();
                     linha["Descricao"] = configuracoes.CurrentObject.CodigoCarvaoKilograma.Descricao;
-                    linha[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = decimal.Round(consumoRealMetroCubico, 3);
+                    linha[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = decimal.Round(consumoRealKilograma, 3);
                     // A production with a zero total records 0 per tonne instead of throwing
                     // DivideByZeroException. The same guard comes before every per-tonne division
                     // for charcoal, ore and flux.
@@ -238,7 +238,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     // se o parametro esta setado para pesagens de finos
                     if (!finos)
                     {
-                        linha["ConsumoBruto"] = decimal.Round(consumoRealKilograma, 3);
+                        linha["ConsumoBruto"] = decimal.Round(consumoBrutoKilograma, 3);
                     }
                     else
                     {
@@ -265,7 +265,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
                         // Fines from the weighing are added unrounded, and only the load total is
                         // rounded to 3 places.
-                        linha["ConsumoBruto"] = finoKilograma + decimal.Round(consumoRealKilograma, 3);
+                        linha["ConsumoBruto"] = finoKilograma + decimal.Round(consumoBrutoKilograma, 3);
                     }
 
 					if (producaoForno != 0)
@@ -283,7 +283,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     linha = tabela.NewRow();
                     linha.BeginEdit();
                     linha["Descricao"] = configuracoes.CurrentObject.CodigoCarvaoMetroCubico.Descricao;
-                    linha[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = decimal.Round(fundentesGusaKilograma, 3);
+                    linha[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = decimal.Round(consumoRealMetroCubico, 3);
 
                     if (producaoForno != 0)
                     {
@@ -300,7 +300,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
                     if (!finos)
                     {
-                        linha["ConsumoBruto"] = decimal.Round(fundentesMetroCubicoGusa, 3);
+                        linha["ConsumoBruto"] = decimal.Round(consumoBrutoMetroCubico, 3);
                     }
                     else
                     {
@@ -311,7 +311,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
                         // The cubic-metre fines come from the weighing loaded in the kilogram
                         // branch above. With no weighing they are 0.
-                        linha["ConsumoBruto"] = finoMetroCubico + decimal.Round(fundentesMetroCubicoGusa, 3);
+                        linha["ConsumoBruto"] = finoMetroCubico + decimal.Round(consumoBrutoMetroCubico, 3);
                     }
 					if (producaoForno != 0)
 					{
@@ -328,7 +328,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 {
                     // The rows already exist from an earlier production of this furnace, so this
                     // production's amounts are added to the stored values.
-                    linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = decimal.Round(Convert.ToDecimal(linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) + consumoRealMetroCubico, 4);
+                    linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = decimal.Round(Convert.ToDecimal(linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) + consumoRealKilograma, 4);
 					if (producaoForno != 0)
 					{
 						linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round((Convert.ToDecimal(linhaKilograma[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) / producaoForno), 4);
@@ -336,7 +336,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
                     if (!finos)
                     {
-                        linhaKilograma["ConsumoBruto"] = decimal.Round(Convert.ToDecimal(linhaKilograma["ConsumoBruto"]) + consumoRealKilograma, 3);
+                        linhaKilograma["ConsumoBruto"] = decimal.Round(Convert.ToDecimal(linhaKilograma["ConsumoBruto"]) + consumoBrutoKilograma, 3);
                     }
                     else
                     {
@@ -357,7 +357,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                             finoMetroCubico = pesagensFinos.CurrentObject.QuantidadeM3;
                         }
                         
-                        linhaKilograma["ConsumoBruto"] = decimal.Round(Convert.ToDecimal(linhaKilograma["ConsumoBruto"]) + finoKilograma + consumoRealKilograma, 3);
+                        linhaKilograma["ConsumoBruto"] = decimal.Round(Convert.ToDecimal(linhaKilograma["ConsumoBruto"]) + finoKilograma + consumoBrutoKilograma, 3);
                     }
 
 					if (producaoForno != 0)
@@ -365,7 +365,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						linhaKilograma["ConsumoBrutoEspec"] = decimal.Round((Convert.ToDecimal(linhaKilograma["ConsumoBruto"])) / producaoForno, 4);
 					}
                    
-                    linhaMetroCubico[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = decimal.Round(Convert.ToDecimal(linhaMetroCubico[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) + fundentesGusaKilograma, 4);
+                    linhaMetroCubico[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = decimal.Round(Convert.ToDecimal(linhaMetroCubico[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) + consumoRealMetroCubico, 4);
 					if (producaoForno != 0)
 					{
 						linhaMetroCubico[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round((Convert.ToDecimal(linhaMetroCubico[ControleRelatorioProducao.COLUNA_CONSUMOREAL]) / producaoForno), 4);
@@ -373,7 +373,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
                     if (!finos)
                     {
-                        linhaMetroCubico["ConsumoBruto"] = decimal.Round(Convert.ToDecimal(linhaMetroCubico["ConsumoBruto"]) + fundentesMetroCubicoGusa, 4);
+                        linhaMetroCubico["ConsumoBruto"] = decimal.Round(Convert.ToDecimal(linhaMetroCubico["ConsumoBruto"]) + consumoBrutoMetroCubico, 4);
                     }
                     else
                     {
@@ -382,7 +382,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         materialCarvao.FilterByDescricao(configuracoes.CurrentObject.CodigoCarvaoMetroCubico.Descricao);
                         materialCarvao.LoadSet();
 
-                        linhaMetroCubico["ConsumoBruto"] = Convert.ToDecimal(linhaMetroCubico["ConsumoBruto"]) + finoMetroCubico + decimal.Round(fundentesMetroCubicoGusa, 4);
+                        linhaMetroCubico["ConsumoBruto"] = Convert.ToDecimal(linhaMetroCubico["ConsumoBruto"]) + finoMetroCubico + decimal.Round(consumoBrutoMetroCubico, 4);
                     }
 
 					if (producaoForno != 0)
@@ -431,7 +431,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     {
                         // Verificando consumo realespec
                         decimal consumoReal = Convert.ToDecimal(linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREAL]);
-                        decimal consumoRealEspec = Convert.ToDecimal(linhaEquipamento["ConsumoBrutoEspec"]);
+                        decimal consumoBruto = Convert.ToDecimal(linhaEquipamento["ConsumoBrutoEspec"]);
                         // Net ore consumption is accumulated across productions, using the same
                         // inclusive load count as the charcoal loads.
                         consumoReal += carga.QuantidadeCargaMinerio * diferencaPeriodoCarregamento;
@@ -451,9 +451,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
                         // Gross equals this production's fines per load times the load count, plus
                         // the gross already stored for the row.
-                        consumoRealEspec = decimal.Round(carga.FinoMinerio * diferencaPeriodoCarregamento, 4) + Convert.ToDecimal(linhaEquipamento["ConsumoBruto"])
+                        consumoBruto = decimal.Round(carga.FinoMinerio * diferencaPeriodoCarregamento, 4) + Convert.ToDecimal(linhaEquipamento["ConsumoBruto"])
                             ;
-                        linhaEquipamento["ConsumoBruto"] = consumoRealEspec;
+                        linhaEquipamento["ConsumoBruto"] = consumoBruto;
 						if (producaoForno != 0)
 						{
 							linhaEquipamento["ConsumoBrutoEspec"] = decimal.Round((Convert.ToDecimal(linhaEquipamento["ConsumoBruto"]) / producaoForno), 3);
@@ -501,7 +501,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     {
                         // Verificando consumo realespec
                         decimal consumoReal = Convert.ToDecimal(linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREAL]);
-                        decimal consumoRealEspec = Convert.ToDecimal(linhaEquipamento["ConsumoBrutoEspec"]);
+                        decimal consumoBruto = Convert.ToDecimal(linhaEquipamento["ConsumoBrutoEspec"]);
 
                         // Net flux consumption accumulates the per-load quantity times the
                         // inclusive load count.
@@ -517,9 +517,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                             linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = decimal.Round(0, 3);
                         }
 
-                        consumoRealEspec = decimal.Round(carga.FinosMatPrim * diferencaPeriodoCarregamento, 4) + Convert.ToDecimal(linhaEquipamento["ConsumoBruto"])
+                        consumoBruto = decimal.Round(carga.FinosMatPrim * diferencaPeriodoCarregamento, 4) + Convert.ToDecimal(linhaEquipamento["ConsumoBruto"])
                             ;
-                        linhaEquipamento["ConsumoBruto"] = consumoRealEspec;
+                        linhaEquipamento["ConsumoBruto"] = consumoBruto;
 
                         if (producaoForno != 0)
                         {
@@ -563,15 +563,15 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     {
                         // Verificando consumo realespec
                         decimal consumoReal = Convert.ToDecimal(linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREAL]);
-                        decimal consumoRealEspec = Convert.ToDecimal(linhaEquipamento["ConsumoBrutoEspec"]);
+                        decimal consumoBruto = Convert.ToDecimal(linhaEquipamento["ConsumoBrutoEspec"]);
                         // Treatment quantities are added directly, with no load-count multiplier.
                         consumoReal += carga.QuantidadeTratamento;
                         linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREAL] = consumoReal;
                         linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREALESPEC] = producaoForno != 0 ? decimal.Round((Convert.ToDecimal(linhaEquipamento[ControleRelatorioProducao.COLUNA_CONSUMOREAL])
                         / producaoForno), 3) : 0;
 
-                        consumoRealEspec = decimal.Round(carga.QuantidadeTratamento, 4) + Convert.ToDecimal(linhaEquipamento["ConsumoBruto"]);
-                        linhaEquipamento["ConsumoBruto"] = consumoRealEspec;
+                        consumoBruto = decimal.Round(carga.QuantidadeTratamento, 4) + Convert.ToDecimal(linhaEquipamento["ConsumoBruto"]);
+                        linhaEquipamento["ConsumoBruto"] = consumoBruto;
 
                         linhaEquipamento["ConsumoBrutoEspec"] = producaoForno != 0 ? decimal.Round(Convert.ToDecimal(linhaEquipamento["ConsumoBruto"]) / producaoForno, 3) : 0;
 
