@@ -32,7 +32,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
         {
             Performances listaPerformances = new Performances(telosPb);
             Empresa empresaCorrente = new Empresa(telosPb);
-            empresaCorrente.Codigo = ((Hashtable)((Telos.Context.TelosSessionContext)Thread.Session).CustomValue)[(object)"EmpresaCorrente"].ToString();
+            empresaCorrente.Codigo = ((Hashtable)Thread.Session.CustomValue)["EmpresaCorrente"].ToString();
             empresaCorrente.Load();
 
             Fornos listaFornos = new Fornos(telosPb);

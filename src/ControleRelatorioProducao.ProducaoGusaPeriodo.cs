@@ -14,8 +14,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
     {
         /// <summary>
         /// Builds two tables: per-material consumption rows and a "Gusa" table holding the period's
-        /// iron output. Every per-unit figure divides by that output, so a period with zero output
-        /// throws on division when any charge exists.
+        /// iron output. Every per-unit figure divides by that output, and is 0 for a period without
+        /// output.
         /// </summary>
         public DataSet RelatorioProducaoGusa(object periodoinicio, object periodofim)
         {
@@ -89,8 +89,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             // they came from; dtT.Rows[0] below depends on this row existing.
             foreach (ProducaoGusa pr in prod)
             {
-                DataRow[] ofns = dtT.Select("Forno = " + 1);
-                if (ofns.Length <= 0)
+                DataRow[] linhasTotal = dtT.Select("Forno = " + 1);
+                if (linhasTotal.Length <= 0)
                 {
                     nlT = dtT.NewRow();
 
@@ -103,9 +103,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 }
                 else
                 {
-                    decimal ofnpt = Convert.ToDecimal(ofns[0]["TotalPeriodo"]);
-                    ofnpt = ofnpt + pr.ProducaoTotal;
-                    ofns[0]["TotalPeriodo"] = ofnpt;
+                    decimal totalPeriodo = Convert.ToDecimal(linhasTotal[0]["TotalPeriodo"]);
+                    totalPeriodo = totalPeriodo + pr.ProducaoTotal;
+                    linhasTotal[0]["TotalPeriodo"] = totalPeriodo;
                 }
             }
 
@@ -125,13 +125,13 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 {
                     // Number of charges covered by the record, counting both ends: charges 5 to 7
                     // give 3.
-                    decimal pcpd = cc.CargaCargaCarvao.CargaFinal - cc.CargaCargaCarvao.CargaInicial + 1;
+                    decimal numeroCargas = cc.CargaCargaCarvao.CargaFinal - cc.CargaCargaCarvao.CargaInicial + 1;
                     // Each product is rounded to 4 places before summing, so the totals can differ
                     // slightly from rounding only the final sum.
-                    quantidadeFino = quantidadeFino + decimal.Round((cc.FinoCarvao * pcpd), 4);
-                    quantidadeKg = quantidadeKg + decimal.Round((cc.Quantidade * pcpd), 4);
-                    quantidadeM3 = quantidadeM3 + decimal.Round((cc.QuantidadeMetro * pcpd), 4);
-                    quantidadeFinoM3 = quantidadeFinoM3 + decimal.Round((cc.FinoM3 * pcpd), 4);
+                    quantidadeFino = quantidadeFino + decimal.Round((cc.FinoCarvao * numeroCargas), 4);
+                    quantidadeKg = quantidadeKg + decimal.Round((cc.Quantidade * numeroCargas), 4);
+                    quantidadeM3 = quantidadeM3 + decimal.Round((cc.QuantidadeMetro * numeroCargas), 4);
+                    quantidadeFinoM3 = quantidadeFinoM3 + decimal.Round((cc.FinoM3 * numeroCargas), 4);
                 }
 
                 // The furnace name for both charcoal rows is taken from the first charcoal record
@@ -148,8 +148,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 nl["Forno"] = 1;
                 nl["Unidade"] = "KG";
 
-                decimal cbruto = new decimal(0);
-                decimal cbrutofino = new decimal(0);
+                decimal finoKilograma = new decimal(0);
+                decimal finoMetroCubico = new decimal(0);
                 // Without fines weighing, the gross figure is only the fines recorded on the
                 // charges. With it, the separately weighed fines are added on top.
                 if(!exibeFinosNaoProcessado)
@@ -158,24 +158,24 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 }
                 else
                 {
-                    Materiais mtfnfopd = new Materiais(this.telosPb);
-                    mtfnfopd.FilterByDescricao(confprod.CurrentObject.CodigoCarvaoKilograma.Descricao);
-                    mtfnfopd.LoadSet();
+                    Materiais materialCarvao = new Materiais(this.telosPb);
+                    materialCarvao.FilterByDescricao(confprod.CurrentObject.CodigoCarvaoKilograma.Descricao);
+                    materialCarvao.LoadSet();
 
                     // pfinos is not cleared here; it is the first use of the collection, and later
                     // uses clear it before refiltering.
                     pfinos.FilterByProducaoPesagem(prod);
-                    pfinos.FilterByMaterialPesagem(mtfnfopd.CurrentObject);
+                    pfinos.FilterByMaterialPesagem(materialCarvao.CurrentObject);
                     pfinos.LoadSet();
 
                     foreach (PesagemFinos p in pfinos)
                     {
-                        cbruto = cbruto + p.QuantidadeFinos;
-                        cbrutofino = cbrutofino + p.QuantidadeM3;
+                        finoKilograma = finoKilograma + p.QuantidadeFinos;
+                        finoMetroCubico = finoMetroCubico + p.QuantidadeM3;
                     }
 
                     // Charge fines are rounded to 3 places here but to 4 in the branch above.
-                    nl["ConsumoBruto"] = Convert.ToDecimal(cbruto) + decimal.Round(quantidadeFino, 3);
+                    nl["ConsumoBruto"] = finoKilograma + decimal.Round(quantidadeFino, 3);
                 }
 
                 nl["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? Convert.ToDecimal(nl["ConsumoBruto"]) / totalProducaoPeriodo : 0;
@@ -197,13 +197,13 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 }
                 else
                 {
-                    Materiais mtfnpd = new Materiais(this.telosPb);
-                    mtfnpd.FilterByDescricao(confprod.CurrentObject.CodigoCarvaoMetroCubico.Descricao);
-                    mtfnpd.LoadSet();
+                    Materiais materialCarvao = new Materiais(this.telosPb);
+                    materialCarvao.FilterByDescricao(confprod.CurrentObject.CodigoCarvaoMetroCubico.Descricao);
+                    materialCarvao.LoadSet();
 
-                    // cbrutofino was filled by the fines loop in the kilogram row's branch; the
+                    // finoMetroCubico was filled by the fines loop in the kilogram row's branch; the
                     // cubic-metre row reuses it, so the kilogram row must be built first.
-                    nl["ConsumoBruto"] = cbrutofino + decimal.Round(quantidadeFinoM3, 3);
+                    nl["ConsumoBruto"] = finoMetroCubico + decimal.Round(quantidadeFinoM3, 3);
                 }
                 nl["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? Convert.ToDecimal(nl["ConsumoBruto"]) / totalProducaoPeriodo : 0;
                 nl.EndEdit();
@@ -214,44 +214,44 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             // once, when the row is first created.
             foreach (CargaMinerio cm in cgmin)
             {
-                decimal pcpd = cm.CargaCargaMinerio.CargaFinal - cm.CargaCargaMinerio.CargaInicial + 1;
+                decimal numeroCargas = cm.CargaCargaMinerio.CargaFinal - cm.CargaCargaMinerio.CargaInicial + 1;
                 // Quotes in the description are doubled, as in the treatment loop, so the Select
                 // expression stays valid.
                 DataRow[] dw = dt.Select("Forno = " + 1 + " and " + "Descricao = '" + cm.MaterialCargaMinerio.Descricao.Replace("'", "''") + "'");
                 if (dw.Length <= 0)
                 {
                     nl = dt.NewRow();
-                    Materiais mtoff = new Materiais(this.telosPb);
-                    mtoff.FilterByDescricao(cm.MaterialCargaMinerio.Descricao);
-                    mtoff.LoadSet();
+                    Materiais material = new Materiais(this.telosPb);
+                    material.FilterByDescricao(cm.MaterialCargaMinerio.Descricao);
+                    material.LoadSet();
                     pfinos.Clear();
                     pfinos.FilterByProducaoPesagem(prod);
-                    pfinos.FilterByMaterialPesagem(mtoff.CurrentObject);
+                    pfinos.FilterByMaterialPesagem(material.CurrentObject);
                     pfinos.LoadSet();
-                    decimal cbruto = new decimal(0);
+                    decimal finoKilograma = new decimal(0);
 
                     foreach (PesagemFinos p in pfinos)
                     {
-                        cbruto = cbruto + p.QuantidadeFinos;
+                        finoKilograma = finoKilograma + p.QuantidadeFinos;
                     }
 
                     // The first occurrence goes through InserirLinhaMineiro with the charge count,
                     // furnace 1, the period output and the weighed fines.
-                    InserirLinhaMineiro(nl, dt, cm, pcpd, 1, cm.MaterialCargaMinerio.Descricao, 
-                                       totalProducaoPeriodo, cbruto);
+                    InserirLinhaMineiro(nl, dt, cm, numeroCargas, 1, cm.MaterialCargaMinerio.Descricao, 
+                                       totalProducaoPeriodo, finoKilograma);
                 }
                 else
                 {
                     // Later records of the same ore add quantity times charge count, then
                     // recompute the per-unit values against the period output, rounded to 4
                     // places.
-                    decimal qtdcalen = Convert.ToDecimal(dw[0]["ConsumoReal"]);
-                    decimal qtfoft = Convert.ToDecimal(dw[0]["ConsumoBrutoEspec"]);
-                    qtdcalen = qtdcalen + (cm.QuantidadeCargaMinerio * pcpd);
-                    dw[0]["ConsumoReal"] = qtdcalen;
+                    decimal consumoReal = Convert.ToDecimal(dw[0]["ConsumoReal"]);
+                    decimal consumoBruto = Convert.ToDecimal(dw[0]["ConsumoBrutoEspec"]);
+                    consumoReal = consumoReal + (cm.QuantidadeCargaMinerio * numeroCargas);
+                    dw[0]["ConsumoReal"] = consumoReal;
                     dw[0]["ConsumoRealEspec"] = totalProducaoPeriodo != 0 ? decimal.Round((Convert.ToDecimal(dw[0]["ConsumoReal"]) / totalProducaoPeriodo), 4) : 0;
-                    qtfoft = decimal.Round(cm.FinoMinerio * pcpd, 4) + Convert.ToDecimal(dw[0]["ConsumoBruto"]);
-                    dw[0]["ConsumoBruto"] = qtfoft;
+                    consumoBruto = decimal.Round(cm.FinoMinerio * numeroCargas, 4) + Convert.ToDecimal(dw[0]["ConsumoBruto"]);
+                    dw[0]["ConsumoBruto"] = consumoBruto;
                     dw[0]["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? decimal.Round(Convert.ToDecimal(dw[0]["ConsumoBruto"]) / totalProducaoPeriodo, 4) : 0;
                 }
             }
@@ -260,35 +260,35 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             // under furnace 1.
             foreach (CargaMateriaPrimaFundente mpf in cmpf)
             {
-                decimal pcpd = mpf.CargaMatFund.CargaFinal - mpf.CargaMatFund.CargaInicial + 1;
+                decimal numeroCargas = mpf.CargaMatFund.CargaFinal - mpf.CargaMatFund.CargaInicial + 1;
                 DataRow[] dw = dt.Select("Forno = " + 1 + " and " + "Descricao = '" + mpf.MaterialCargaMatPrimFund.Descricao.Replace("'", "''") + "'");
                 if (dw.Length <= 0)
                 {
                     nl = dt.NewRow();
-                    Materiais mtoff = new Materiais(this.telosPb);
-                    mtoff.FilterByDescricao(mpf.MaterialCargaMatPrimFund.Descricao);
-                    mtoff.LoadSet();
+                    Materiais material = new Materiais(this.telosPb);
+                    material.FilterByDescricao(mpf.MaterialCargaMatPrimFund.Descricao);
+                    material.LoadSet();
                     pfinos.Clear();
                     pfinos.FilterByProducaoPesagem(prod);
-                    pfinos.FilterByMaterialPesagem(mtoff.CurrentObject);
+                    pfinos.FilterByMaterialPesagem(material.CurrentObject);
                     pfinos.LoadSet();
-                    decimal cbruto = new decimal(0);
+                    decimal finoKilograma = new decimal(0);
                     foreach (PesagemFinos p in pfinos)
                     {
-                        cbruto = cbruto + p.QuantidadeFinos;
+                        finoKilograma = finoKilograma + p.QuantidadeFinos;
                     }
-                    InserirLinhaMateriaPrima(nl, dt, mpf, pcpd, 1, mpf.MaterialCargaMatPrimFund.Descricao, totalProducaoPeriodo, cbruto);
+                    InserirLinhaMateriaPrima(nl, dt, mpf, numeroCargas, 1, mpf.MaterialCargaMatPrimFund.Descricao, totalProducaoPeriodo, finoKilograma);
                 }
                 else
                 {
-                    decimal qtdcalen = Convert.ToDecimal(dw[0]["ConsumoReal"]);
-                    decimal qtfoft = Convert.ToDecimal(dw[0]["ConsumoBrutoEspec"]);
-                    qtdcalen = qtdcalen + (mpf.Quantidade * pcpd);
-                    dw[0]["ConsumoReal"] = qtdcalen;
+                    decimal consumoReal = Convert.ToDecimal(dw[0]["ConsumoReal"]);
+                    decimal consumoBruto = Convert.ToDecimal(dw[0]["ConsumoBrutoEspec"]);
+                    consumoReal = consumoReal + (mpf.Quantidade * numeroCargas);
+                    dw[0]["ConsumoReal"] = consumoReal;
                     dw[0]["ConsumoRealEspec"] = totalProducaoPeriodo != 0 ? decimal.Round((Convert.ToDecimal(dw[0]["ConsumoReal"]) / totalProducaoPeriodo), 4) : 0;
 
-                    qtfoft = decimal.Round(mpf.FinosMatPrim * pcpd, 4) + Convert.ToDecimal(dw[0]["ConsumoBruto"]);
-                    dw[0]["ConsumoBruto"] = qtfoft;
+                    consumoBruto = decimal.Round(mpf.FinosMatPrim * numeroCargas, 4) + Convert.ToDecimal(dw[0]["ConsumoBruto"]);
+                    dw[0]["ConsumoBruto"] = consumoBruto;
                     dw[0]["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? decimal.Round(Convert.ToDecimal(dw[0]["ConsumoBruto"]) / totalProducaoPeriodo, 4) : 0;
                 }
             }
@@ -319,14 +319,14 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 }
                 else
                 {
-                    decimal slecl = Convert.ToDecimal(dw[COLUNA_CONSUMOREAL]);
-                    decimal sledf = Convert.ToDecimal(dw["ConsumoBrutoEspec"]);
-                    slecl = slecl + tcr.QuantidadeTratamento;
-                    dw[COLUNA_CONSUMOREAL] = slecl;
+                    decimal consumoReal = Convert.ToDecimal(dw[COLUNA_CONSUMOREAL]);
+                    decimal consumoBruto = Convert.ToDecimal(dw["ConsumoBrutoEspec"]);
+                    consumoReal = consumoReal + tcr.QuantidadeTratamento;
+                    dw[COLUNA_CONSUMOREAL] = consumoReal;
                     // On merge, the per-unit value divides the running total by the period output.
                     dw[COLUNA_CONSUMOREALESPEC] = totalProducaoPeriodo != 0 ? decimal.Round((Convert.ToDecimal(dw[COLUNA_CONSUMOREAL]) / totalProducaoPeriodo), 3) : 0;
-                    sledf = decimal.Round(tcr.QuantidadeTratamento, 4) + Convert.ToDecimal(dw["ConsumoBruto"]);
-                    dw["ConsumoBruto"] = sledf;
+                    consumoBruto = decimal.Round(tcr.QuantidadeTratamento, 4) + Convert.ToDecimal(dw["ConsumoBruto"]);
+                    dw["ConsumoBruto"] = consumoBruto;
                     dw["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? decimal.Round((Convert.ToDecimal(dw["ConsumoBruto"]) / totalProducaoPeriodo), 3) : 0;
                 }
             }
