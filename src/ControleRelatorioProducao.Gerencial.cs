@@ -80,17 +80,17 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 
             // One row per production in the chosen range, for each furnace that is reported.
-            DataTable tabPoroducaoDiaDia = new DataTable("ProducaoDiaDiaPeriodo");
-            tabPoroducaoDiaDia.Columns.Add("IdForno", Type.GetType("System.Int32"));
-            tabPoroducaoDiaDia.Columns.Add(COLUNA_DATA, Type.GetType("System.DateTime"));
-            tabPoroducaoDiaDia.Columns.Add("QuantidadeGusaDia", Type.GetType("System.Decimal"));
-            tabPoroducaoDiaDia.Columns.Add("QuantidadeGusaMes", Type.GetType("System.Decimal"));
-            tabPoroducaoDiaDia.Columns.Add("QuantidadeGusaAno", Type.GetType("System.Decimal"));
-            tabPoroducaoDiaDia.Columns.Add("QuantidadeGusaCampanha", Type.GetType("System.Decimal"));
-            tabPoroducaoDiaDia.Columns.Add("RitimoMensalGusa", Type.GetType("System.Decimal"));
-            tabPoroducaoDiaDia.Columns.Add("RitimoAnualGusa", Type.GetType("System.Decimal"));
-            tabPoroducaoDiaDia.Columns.Add("QuantidadeGusaCampanhaAnterior", Type.GetType("System.Decimal"));
-            dset.Tables.Add(tabPoroducaoDiaDia);
+            DataTable tabProducaoDiaDia = new DataTable("ProducaoDiaDiaPeriodo");
+            tabProducaoDiaDia.Columns.Add("IdForno", Type.GetType("System.Int32"));
+            tabProducaoDiaDia.Columns.Add(COLUNA_DATA, Type.GetType("System.DateTime"));
+            tabProducaoDiaDia.Columns.Add("QuantidadeGusaDia", Type.GetType("System.Decimal"));
+            tabProducaoDiaDia.Columns.Add("QuantidadeGusaMes", Type.GetType("System.Decimal"));
+            tabProducaoDiaDia.Columns.Add("QuantidadeGusaAno", Type.GetType("System.Decimal"));
+            tabProducaoDiaDia.Columns.Add("QuantidadeGusaCampanha", Type.GetType("System.Decimal"));
+            tabProducaoDiaDia.Columns.Add("RitimoMensalGusa", Type.GetType("System.Decimal"));
+            tabProducaoDiaDia.Columns.Add("RitimoAnualGusa", Type.GetType("System.Decimal"));
+            tabProducaoDiaDia.Columns.Add("QuantidadeGusaCampanhaAnterior", Type.GetType("System.Decimal"));
+            dset.Tables.Add(tabProducaoDiaDia);
 
 
             DataTable tabPerformance = new DataTable("Performance");
@@ -313,7 +313,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     {
                         Reforma reformaData = RecuperarReformaData(forno, producao.DataProducao);
                         Reforma reformaAnterior = RecuperarReformaAnteriorData(forno, producao.DataProducao);
-                        drPerfProd = tabPoroducaoDiaDia.NewRow();
+                        drPerfProd = tabProducaoDiaDia.NewRow();
                         drPerfProd["IdForno"] = forno.AutoId;
                         drPerfProd[COLUNA_DATA] = producao.DataProducao;
                         drPerfProd["QuantidadeGusaDia"] = producao.ProducaoTotal;
@@ -334,7 +334,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                         // the current reform.
                         drPerfProd["QuantidadeGusaCampanhaAnterior"] = reformaAnterior != null ? this.RecuperarQuantidadeTotalProducao(forno, reformaAnterior.DataReforma,reformaData.DataReforma.AddDays(-1)) : 0;
 
-                        tabPoroducaoDiaDia.Rows.Add(drPerfProd);
+                        tabProducaoDiaDia.Rows.Add(drPerfProd);
                     }
                     // The per-tap weight, temperature and Si columns of the furnace row are filled
                     // by PreencherInformacoesCorridas, which reads the taps itself.

@@ -289,12 +289,12 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				row["AF2Ritmo"] = AF2Ritmo;
 				row["AF3Ritmo"] = AF3Ritmo;
 
-				decimal c3 = 0;
-				decimal cKg = 0;
-				decimal c3_2 = 0;
-				decimal cKg_2 = 0;
-				decimal c3_3 = 0;
-				decimal cKg_3 = 0;
+				decimal cvM3Af1 = 0;
+				decimal cvKgAf1 = 0;
+				decimal cvM3Af2 = 0;
+				decimal cvKgAf2 = 0;
+				decimal cvM3Af3 = 0;
+				decimal cvKgAf3 = 0;
 
 				// These collections are chained by filter: a production for a furnace and day,
 				// then its loads, then the charcoal loads and flux or raw material loads. Only the
@@ -320,19 +320,19 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				// exists; if none does, the day shows 0.
 				if (cargasCvs.HasObjects)
 				{
-					c3 = cargasCvs.CurrentObject.QuantidadeMetro;
-					cKg = cargasCvs.CurrentObject.Quantidade;
+					cvM3Af1 = cargasCvs.CurrentObject.QuantidadeMetro;
+					cvKgAf1 = cargasCvs.CurrentObject.Quantidade;
 
 					AF1CargaMetroTotal += cargasCvs.CurrentObject.QuantidadeMetro;
 					AF1CargaKgTotal += cargasCvs.CurrentObject.Quantidade;
 				}
 				else
 				{
-					c3 = 0;
-					cKg = 0;
+					cvM3Af1 = 0;
+					cvKgAf1 = 0;
 				}
-				row["AF1ConsumoCvM3"] = c3;
-				row["AF1ConsumoCvKg"] = cKg;
+				row["AF1ConsumoCvM3"] = cvM3Af1;
+				row["AF1ConsumoCvKg"] = cvKgAf1;
 
 				// The sinter material is looked up once for each day and reused for all three
 				// furnaces.
@@ -370,19 +370,19 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				cargasCvs.LoadSet();
 				if (cargasCvs.HasObjects)
 				{
-					c3_2 = cargasCvs.CurrentObject.QuantidadeMetro;
-					cKg_2 = cargasCvs.CurrentObject.Quantidade;
+					cvM3Af2 = cargasCvs.CurrentObject.QuantidadeMetro;
+					cvKgAf2 = cargasCvs.CurrentObject.Quantidade;
 
 					AF2CargaMetroTotal += cargasCvs.CurrentObject.QuantidadeMetro;
 					AF2CargaKgTotal += cargasCvs.CurrentObject.Quantidade;
 				}
 				else
 				{
-					c3_2 = 0;
-					cKg_2 = 0;
+					cvM3Af2 = 0;
+					cvKgAf2 = 0;
 				}
-				row["AF2ConsumoCvM3"] = c3_2;
-				row["AF2ConsumoCvKg"] = cKg_2;
+				row["AF2ConsumoCvM3"] = cvM3Af2;
+				row["AF2ConsumoCvKg"] = cvKgAf2;
 
 				cmpfs.Clear();
 				cmpfs.FilterByCargaMatFund(cargas);
@@ -413,19 +413,19 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				cargasCvs.LoadSet();
 				if (cargasCvs.HasObjects)
 				{
-					c3_3 = cargasCvs.CurrentObject.QuantidadeMetro;
-					cKg_3 = cargasCvs.CurrentObject.Quantidade;
+					cvM3Af3 = cargasCvs.CurrentObject.QuantidadeMetro;
+					cvKgAf3 = cargasCvs.CurrentObject.Quantidade;
 
 					AF3CargaMetroTotal += cargasCvs.CurrentObject.QuantidadeMetro;
 					AF3CargaKgTotal += cargasCvs.CurrentObject.Quantidade;
 				}
 				else
 				{
-					c3_3 = 0;
-					cKg_3 = 0;
+					cvM3Af3 = 0;
+					cvKgAf3 = 0;
 				}
-				row["AF3ConsumoCvM3"] = c3_3;
-				row["AF3ConsumoCvKg"] = cKg_3;
+				row["AF3ConsumoCvM3"] = cvM3Af3;
+				row["AF3ConsumoCvKg"] = cvKgAf3;
 
 				cmpfs.Clear();
 				cmpfs.FilterByCargaMatFund(cargas);
@@ -444,21 +444,21 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 				// These per-furnace sums are added to here but are not used anywhere in this
 				// method.
-				AF1CargaMetro += c3;
-				AF2CargaMetro += c3_2;
-				AF3CargaMetro += c3_3;
+				AF1CargaMetro += cvM3Af1;
+				AF2CargaMetro += cvM3Af2;
+				AF3CargaMetro += cvM3Af3;
 
-				AF1CargaKg += cKg;
-				AF2CargaKg += cKg_2;
-				AF3CargaKg += cKg_3;
+				AF1CargaKg += cvKgAf1;
+				AF2CargaKg += cvKgAf2;
+				AF3CargaKg += cvKgAf3;
 
-				AF1CargaMetroTotalMedia += c3;
-		        AF2CargaMetroTotalMedia += c3_2;
-				AF3CargaMetroTotalMedia += c3_3;
+				AF1CargaMetroTotalMedia += cvM3Af1;
+		        AF2CargaMetroTotalMedia += cvM3Af2;
+				AF3CargaMetroTotalMedia += cvM3Af3;
 
-				AF1CargaKgTotalMedia += cKg;
-				AF2CargaKgTotalMedia += cKg_2;
-				AF3CargaKgTotalMedia += cKg_3;
+				AF1CargaKgTotalMedia += cvKgAf1;
+				AF2CargaKgTotalMedia += cvKgAf2;
+				AF3CargaKgTotalMedia += cvKgAf3;
 
 				// The guard avoids dividing by zero on a day with no production. The result is
 				// charcoal per unit of output. For example, 400 m3 over 200 of production gives 2.
@@ -467,8 +467,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					// "Af1CvM3" differs from the declared "AF1CvM3" only in letter case. DataTable
 					// falls back to a case-insensitive column lookup, so these writes reach the AF
 					// columns.
-					row["Af1CvM3"] = c3 / producao1;
-			        row["Af1CvKg"] = cKg / producao1;
+					row["Af1CvM3"] = cvM3Af1 / producao1;
+			        row["Af1CvKg"] = cvKgAf1 / producao1;
 				}
 				else
 				{
@@ -477,8 +477,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				}
 				if (producao2 > 0)
 				{
-			        row["Af2CvM3"] = c3_2 / producao2;
-			        row["Af2CvKg"] = cKg_2 / producao2;
+			        row["Af2CvM3"] = cvM3Af2 / producao2;
+			        row["Af2CvKg"] = cvKgAf2 / producao2;
 				}
 				else
 				{
@@ -487,8 +487,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				}
 				if (producao3 > 0)
 				{
-			        row["Af3CvM3"] = c3_3 / producao3;
-			        row["Af3CvKg"] = cKg_3 / producao3;
+			        row["Af3CvM3"] = cvM3Af3 / producao3;
+			        row["Af3CvKg"] = cvKgAf3 / producao3;
 				}
 				else
 				{

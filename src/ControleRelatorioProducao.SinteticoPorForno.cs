@@ -395,10 +395,10 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					else
 					{
 						decimal total2 = 0;
-						decimal ConsumoEspecMineiro = 0;
+						decimal ConsumoBrutoMineiro = 0;
 
 						total2 = Convert.ToDecimal(row1[COLUNA_CONSUMOREAL]);
-						ConsumoEspecMineiro = Convert.ToDecimal(row1["ConsumoBrutoEspec"]);
+						ConsumoBrutoMineiro = Convert.ToDecimal(row1["ConsumoBrutoEspec"]);
 
 						//não configurável, multiplica a quantidade de carga pelo número de panelas
 						total2 += (objItemMinerio.QuantidadeCargaMinerio * total);
@@ -415,8 +415,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						}
 
 						decimal finosMaterial = FinosPesadosUmaVez(finosContados, objItemMinerio.MaterialCargaMinerio.AutoId, objPF, objItemProdutividade, objItemMinerio.MaterialCargaMinerio);
-						ConsumoEspecMineiro = Decimal.Round(objItemMinerio.FinoMinerio * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]) + finosMaterial;
-						row1["ConsumoBruto"] = ConsumoEspecMineiro;
+						ConsumoBrutoMineiro = Decimal.Round(objItemMinerio.FinoMinerio * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]) + finosMaterial;
+						row1["ConsumoBruto"] = ConsumoBrutoMineiro;
 
 						if(producaoForno!=0)
 						{
@@ -459,10 +459,10 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					else
 					{
 						decimal total2 = 0;
-						decimal ConsumoEspecMatPrimFund = 0;
+						decimal ConsumoBrutoMatPrimFund = 0;
 
 						total2 = Convert.ToDecimal(row1[COLUNA_CONSUMOREAL]);
-						ConsumoEspecMatPrimFund = Convert.ToDecimal(row1["ConsumoBrutoEspec"]);
+						ConsumoBrutoMatPrimFund = Convert.ToDecimal(row1["ConsumoBrutoEspec"]);
 						total2 += (objItemMatPrimFund.Quantidade *  total);
 						row1[COLUNA_CONSUMOREAL] = total2;
 						
@@ -476,8 +476,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 						}
 
 						decimal finosMaterial = FinosPesadosUmaVez(finosContados, objItemMatPrimFund.MaterialCargaMatPrimFund.AutoId, objPF, objItemProdutividade, objItemMatPrimFund.MaterialCargaMatPrimFund);
-						ConsumoEspecMatPrimFund =  Decimal.Round(objItemMatPrimFund.FinosMatPrim * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]) + finosMaterial;
-						row1["ConsumoBruto"] = ConsumoEspecMatPrimFund ;
+						ConsumoBrutoMatPrimFund =  Decimal.Round(objItemMatPrimFund.FinosMatPrim * total,4) + Convert.ToDecimal(row1["ConsumoBruto"]) + finosMaterial;
+						row1["ConsumoBruto"] = ConsumoBrutoMatPrimFund ;
 						if(producaoForno!=0)
 						{
 							row1["ConsumoBrutoEspec"] = Decimal.Round(Convert.ToDecimal(row1["ConsumoBruto"]) / producaoForno,3);
@@ -513,17 +513,17 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 					else
 					{
 						decimal total = 0;
-						decimal ConsumoEspecTratamento = 0;
+						decimal ConsumoBrutoTratamento = 0;
 
 						total = Convert.ToDecimal(row1[COLUNA_CONSUMOREAL]);
-						ConsumoEspecTratamento = Convert.ToDecimal(row1["ConsumoBrutoEspec"]);
+						ConsumoBrutoTratamento = Convert.ToDecimal(row1["ConsumoBrutoEspec"]);
 						total += objItemTratamento.QuantidadeTratamento;
 						row1[COLUNA_CONSUMOREAL] = total;
 						// The specific value divides the accumulated total by the furnace's
 						// output in the period, 0 when it has none.
 						row1[COLUNA_CONSUMOREALESPEC] = producaoForno != 0 ? Decimal.Round(Convert.ToDecimal(row1[COLUNA_CONSUMOREAL])/producaoForno,3) : 0;
-						ConsumoEspecTratamento =  Decimal.Round(objItemTratamento.QuantidadeTratamento,4) + Convert.ToDecimal(row1["ConsumoBruto"]);
-						row1["ConsumoBruto"] = ConsumoEspecTratamento;
+						ConsumoBrutoTratamento =  Decimal.Round(objItemTratamento.QuantidadeTratamento,4) + Convert.ToDecimal(row1["ConsumoBruto"]);
+						row1["ConsumoBruto"] = ConsumoBrutoTratamento;
 						row1["ConsumoBrutoEspec"] = producaoForno != 0 ? Decimal.Round(Convert.ToDecimal(row1["ConsumoBruto"])/producaoForno,3) : 0;
 					}
 				}
