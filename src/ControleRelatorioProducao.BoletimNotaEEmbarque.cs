@@ -390,7 +390,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 filtroCargas.SortByCargaFinal(true);
                 filtroCargas.LoadSet(false, 1);
                 if (filtroCargas.HasObjects)
-                    resultado += (decimal)filtroCargas.CurrentObject.CargaFinal;
+                    resultado += filtroCargas.CurrentObject.CargaFinal;
             }
             return resultado;
         }

@@ -508,8 +508,8 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     // followed by one row per performance item.
                     rows.Add("Nº Cargas", RecuperarNumeroCargas(forno, data, data), RecuperarNumeroCargas(forno, new DateTime(data.Year, data.Month, 1), data), forno.AutoId);
                     rows.Add("Rend. Minério (%)",
-                             total == 0 ? 0 : decimal.Round(((decimal)drPerfProd["QuantidadeGusaDia"] - ((decimal)RecuperarTotalSucata(forno, data, data) * (decimal)0.8)) / total * 100, 3),
-                             totalMes == 0 ? 0 : decimal.Round((((decimal)drPerfProd["QuantidadeGusaMes"] - ((decimal)RecuperarTotalSucata(forno, new DateTime(data.Year, data.Month, 1), data) * (decimal)0.8)) / totalMes) * 100, 3), forno.AutoId);
+                             total == 0 ? 0 : decimal.Round(((decimal)drPerfProd["QuantidadeGusaDia"] - (RecuperarTotalSucata(forno, data, data) * 0.8m)) / total * 100, 3),
+                             totalMes == 0 ? 0 : decimal.Round((((decimal)drPerfProd["QuantidadeGusaMes"] - (RecuperarTotalSucata(forno, new DateTime(data.Year, data.Month, 1), data) * 0.8m)) / totalMes) * 100, 3), forno.AutoId);
 
                     avaliacoesPerformance.MoveFirst();
                     foreach (ItemAvaliacaoPerformance itemAvaliaPerfo in avaliacoesPerformance)
@@ -571,7 +571,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                     // The carbon rates go in the specific columns: total carbon per tonne of day
                     // or month pig iron, minus 0.8 times the day's or month's scrap.
                     if (dicOutrasInformacoesDia.ContainsKey(DESCRICAO_CARBONO_TOTAL))
-                        tabOutrasInformacoes.Rows.Add(forno.AutoId, DESCRICAO_CARBONO_TOTAL, System.DBNull.Value, System.DBNull.Value, (decimal)dicOutrasInformacoesDia[DESCRICAO_CARBONO_TOTAL] / (decimal)drPerfProd["QuantidadeGusaDia"] - (RecuperarTotalSucata(forno, data, data) * (decimal)0.8), (decimal)dicOutrasInformacoesMes[DESCRICAO_CARBONO_TOTAL] / (decimal)drPerfProd["QuantidadeGusaMes"] - (this.RecuperarTotalSucata(forno, new DateTime(data.Year, data.Month, 1), data) * (decimal)0.8));
+                        tabOutrasInformacoes.Rows.Add(forno.AutoId, DESCRICAO_CARBONO_TOTAL, System.DBNull.Value, System.DBNull.Value, (decimal)dicOutrasInformacoesDia[DESCRICAO_CARBONO_TOTAL] / (decimal)drPerfProd["QuantidadeGusaDia"] - (RecuperarTotalSucata(forno, data, data) * 0.8m), (decimal)dicOutrasInformacoesMes[DESCRICAO_CARBONO_TOTAL] / (decimal)drPerfProd["QuantidadeGusaMes"] - (this.RecuperarTotalSucata(forno, new DateTime(data.Year, data.Month, 1), data) * 0.8m));
                     if (dicOutrasInformacoesDia.ContainsKey(DESCRICAO_CARBONO_SEM_SUCATA))
                         tabOutrasInformacoes.Rows.Add(forno.AutoId, DESCRICAO_CARBONO_SEM_SUCATA, System.DBNull.Value, System.DBNull.Value, (decimal)dicOutrasInformacoesDia[DESCRICAO_CARBONO_SEM_SUCATA] / (decimal)drPerfProd["QuantidadeGusaDia"], (decimal)dicOutrasInformacoesMes[DESCRICAO_CARBONO_SEM_SUCATA] / (decimal)drPerfProd["QuantidadeGusaMes"]);
                     if (dicOutrasInformacoesDia.ContainsKey(DESCRICAO_PERCENTUAL_MOINHA))

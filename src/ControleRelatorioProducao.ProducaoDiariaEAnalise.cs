@@ -318,12 +318,12 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 // Counters reset when the furnace changes between consecutive weighings; the heats
                 // are sorted by furnace, so the weighings arrive grouped by furnace and the rate is
                 // per furnace.
-                if (fornoAtual != (int)pesagem.CorridaPesagem.FornoCorrida.AutoId)
+                if (fornoAtual != pesagem.CorridaPesagem.FornoCorrida.AutoId)
                 {
                     contador = 0;
                     totAprovados = 0;
                 }
-                fornoAtual = (int)pesagem.CorridaPesagem.FornoCorrida.AutoId;
+                fornoAtual = pesagem.CorridaPesagem.FornoCorrida.AutoId;
                 contador++;
 
                 DataRow newRow = tabela.NewRow();

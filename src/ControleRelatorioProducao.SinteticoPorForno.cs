@@ -366,7 +366,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				{
 					// The number of charges is CargaFinal − CargaInicial + 1, counted inclusively.
 					// For example, charges 5 through 8 give 4.
-					decimal total = (decimal)((objItemMinerio.CargaCargaMinerio.CargaFinal-objItemMinerio.CargaCargaMinerio.CargaInicial) + 1);
+					decimal total = objItemMinerio.CargaCargaMinerio.CargaFinal-objItemMinerio.CargaCargaMinerio.CargaInicial + 1;
 
 					// All ore materials for a furnace are combined into the single "Minério" row,
 					// with the weighed fines of each material of each production.
@@ -433,7 +433,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 				{
 					// The same inclusive charge count applies here. For example, charges 1 through
 					// 1 give 1.
-					decimal total = (decimal)(objItemMatPrimFund.CargaMatFund.CargaFinal -objItemMatPrimFund.CargaMatFund.CargaInicial + 1);
+					decimal total = objItemMatPrimFund.CargaMatFund.CargaFinal -objItemMatPrimFund.CargaMatFund.CargaInicial + 1;
 
 					DataRow row1 = Table.Rows.Find(new object [] {objItemMatPrimFund.CargaMatFund.ProducaoCarga.FornoProducao.AutoId, "Matéria Prima e Fundentes"});
 					if(row1 == null)
