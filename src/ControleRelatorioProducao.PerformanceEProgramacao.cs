@@ -17,10 +17,6 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
     /// </summary>
     public partial class ControleRelatorioProducao : TelosControlSv
     {
-        #region Constantes
-
-        #endregion
-
         #region Propriedades
         /// <summary>
         /// Builds the furnace performance report; parTipoDeRelatorio "S" yields one row per

@@ -11,14 +11,6 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 {
     public partial class ControleRelatorioProducao : TelosControlSv
 	{
-		#region Constantes
-
-		
-
-
-		#endregion
-
-
 		/// <summary>
 		/// Builds the summary: one table of charcoal (kg and m3), ore and flux consumption, net and
 		/// gross, per unit of iron, plus a table with the period's total production.
