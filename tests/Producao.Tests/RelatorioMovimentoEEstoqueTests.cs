@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Producao.Tests
 {
-	public class RelatorioProducaoParte4Tests : CenarioRelatorio
+	public class RelatorioMovimentoEEstoqueTests : CenarioRelatorio
 	{
 		private static readonly DateTime Dia1 = new DateTime(2026, 12, 1);
 		private readonly Almoxarifado patio, deposito;
@@ -19,7 +19,7 @@ namespace Producao.Tests
 		private readonly LoteProducao padrao, loteA, loteB;
 		private readonly CorridaLote ligacao;
 
-		public RelatorioProducaoParte4Tests()
+		public RelatorioMovimentoEEstoqueTests()
 		{
 			af1.CodigoForno = "1";
 			af1.Update();

@@ -10,12 +10,12 @@ using Xunit;
 
 namespace Producao.Tests
 {
-	public class RelatorioProducaoParte2Tests : CenarioRelatorio
+	public class RelatorioPerformanceEAnaliseTests : CenarioRelatorio
 	{
 		private readonly ElementoQuimico si, mn, p;
 		private readonly NotaFiscalSaida nota1, nota2;
 
-		public RelatorioProducaoParte2Tests()
+		public RelatorioPerformanceEAnaliseTests()
 		{
 			si = banco.Novo<ElementoQuimico>(e => { e.Codigo = "Si"; e.Descricao = "Silício"; });
 			mn = banco.Novo<ElementoQuimico>(e => { e.Codigo = "Mn"; e.Descricao = "Manganês"; });
