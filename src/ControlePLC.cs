@@ -92,7 +92,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 							}
                         
 							//	Testa se o primeiro elemnto do arquivo PLC é o mesmo que está cadastrado desta forma pode não pode ser o mesmo elemento
-							elemento = line.Substring((int)elem.ColunaInicial,(int)(elem.ColunaFinal - elem.ColunaInicial));
+							elemento = line.Substring(elem.ColunaInicial, elem.ColunaFinal - elem.ColunaInicial);
 							// A file whose header at that position does not match the registered
 							// name adds nothing for this element.
 							if (elemento==elem.NomeElemento)
@@ -105,7 +105,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 									if (line == null) break;
 									// Convert.ToInt32 throws on blank or non-numeric text, so one
 									// bad data line stops the whole run.
-									ValorElemento = (Convert.ToInt32(line.Substring((int)elem.ColunaInicial , (int)(elem.ColunaFinal - elem.ColunaInicial) )));
+									ValorElemento = (Convert.ToInt32(line.Substring(elem.ColunaInicial, elem.ColunaFinal - elem.ColunaInicial)));
 
 									//	Adiciona uma nova Linha na tabela
 									row = tabela.Rows.Find(new object[] {elem.NomeElemento,elem.LoteElemento});
