@@ -89,7 +89,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
             }
             catch (Exception ex)
             {
-                ((TelosThreadContext)(this.Thread)).Exception.Raise("ControlesGerais", 2, ex.Message);
+                this.Thread.Exception.Raise("ControlesGerais", (int)eException.MensagemFormato, ex.Message);
                 throw ex;
             }
             finally
