@@ -48,11 +48,9 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
                 // These accumulate nothing across runs except where reused below; each is
                 // reassigned before use within a run.
                 decimal outroqueimador = 0M;
-                decimal densidadequeimador = 0M;
                 decimal kilocarvao = 0M;
                 decimal resultado = 0M;
                 decimal carvaoFino = 0M;
-                decimal m3Fino = 0M;
                 decimal metrocarvao = 0M;
                 decimal qtdCargas = 0M;
                 int idCarga = 0;
