@@ -25,13 +25,13 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 			Empresa empresa = new Empresa(telosPb);
 
-            empresa.LoadByEKey(((Hashtable)((TelosSessionContext)Thread.Session).CustomValue)["EmpresaCorrente"].ToString());
+            empresa.LoadByEKey(((Hashtable)Thread.Session.CustomValue)["EmpresaCorrente"].ToString());
 
 			ConfiguracoesProducao configsProd = new ConfiguracoesProducao(telosPb);
 
 			// The current company comes from the session's custom hash table; the first loaded
 			// configuration decides whether fines weighings are added to gross consumption.
-			configsProd.FilterByEmpresaConfiguracao(((Hashtable)((TelosSessionContext)Thread.Session).CustomValue)["EmpresaCorrente"].ToString());
+			configsProd.FilterByEmpresaConfiguracao(((Hashtable)Thread.Session.CustomValue)["EmpresaCorrente"].ToString());
 			configsProd.LoadSet();
 			bool bPesagemFino = configsProd.CurrentObject.PesagemFinos;	
 
@@ -173,7 +173,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 					// Gross in kg is the weighed fines for the charcoal material plus the summed
 					// charcoal fines, e.g. 200 kg weighed + 1500.125 kg from loads = 1700.125 kg.
-					dr["ConsumoBruto"] = Convert.ToDecimal(consumokgfinosprocarv) + Decimal.Round(quantidadebrutokg, 3);
+					dr["ConsumoBruto"] = consumokgfinosprocarv + Decimal.Round(quantidadebrutokg, 3);
 				}
 				dr["ConsumoBrutoEspec"] = totalProducaoPeriodo != 0 ? Convert.ToDecimal(dr["ConsumoBruto"]) / totalProducaoPeriodo : 0;
 
@@ -451,7 +451,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
 			Empresa empresa = new Empresa(telosPb);
 
-			empresa.LoadByEKey(((Hashtable)((TelosSessionContext)Thread.Session).CustomValue)["EmpresaCorrente"].ToString());
+			empresa.LoadByEKey(((Hashtable)Thread.Session.CustomValue)["EmpresaCorrente"].ToString());
 
 			Fornos fornos = new Fornos(telosPb);
 			Corridas _corridas = new Corridas(telosPb);

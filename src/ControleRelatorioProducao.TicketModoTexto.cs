@@ -23,7 +23,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 
             // One file per user, overwritten on each call, so concurrent tickets from the same
             // user share a file.
-            string NomeArquivo = "Ticket" + ((TelosSessionContext)this.Thread.Session).UserId + ".html";
+            string NomeArquivo = "Ticket" + this.Thread.Session.UserId + ".html";
             String strPathArquivo = ((TelosApplicationContext)(this.Thread.Session.Application)).FullOnlineRptExpPath + NomeArquivo;
             StreamWriter sw = new StreamWriter(strPathArquivo, false, System.Text.Encoding.UTF8);
             try
