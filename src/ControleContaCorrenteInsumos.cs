@@ -42,7 +42,7 @@ namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
 			OrdensCompra ordensCompra = new OrdensCompra(telosPb);
 			// Orders are always limited to the company stored in the session under
 			// "EmpresaCorrente", whatever the other filters are.
-			ordensCompra.FilterByFiltroEmpresa(((Hashtable)((TelosSessionContext)Thread.Session).CustomValue)["EmpresaCorrente"]);
+			ordensCompra.FilterByFiltroEmpresa(((Hashtable)Thread.Session.CustomValue)["EmpresaCorrente"]);
 
 			// Período
 			if (dataInicial != DateTime.MinValue)
