@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Collections;
 
-using Telos.Context;
 using Telos.Server.Persistence;
 using Telos.Server.Control;
 

@@ -4,7 +4,6 @@ using System.Data;
 using PelsaZa.SGE.ControleSv;
 using PelsaZa.SGE.Entidade;
 using PelsaZa.SGE.Siderurgia.Entidade;
-using Telos.Context;
 using Telos.Server.Control;
 
 namespace PelsaZa.SGE.Siderurgia.Producao.ControleSv
